@@ -1,0 +1,33 @@
+using System;
+
+
+namespace IXNOREN.Database
+{
+    public sealed class UpdateMetadataCommand : DatabaseCommandBase
+    {
+        public override DatabaseCommandType CommandType => DatabaseCommandType.Update;
+
+        public override bool StoreResults => false;
+        public override bool RunsOwnCommand => false;
+
+        /// <summary>
+        /// time_played is incremented in SQL, so each call adds only the time since the previous
+        /// save rather than a total.
+        /// </summary>
+        private const string CommandSql = "UPDATE metadata SET last_save_datetime = '{0}', time_played = time_played + {1};";
+        private float ElapsedTimePlayed { get; }
+
+        public UpdateMetadataCommand(float elapsedTimePlayed)
+        {
+            ElapsedTimePlayed = elapsedTimePlayed;
+        }
+
+        public override string CreateQuery()
+        {
+            // The date and float are formatted with the current culture, so the stored text
+            // follows the machine's locale settings.
+            return string.Format(CommandSql, DateTime.Now, ElapsedTimePlayed);
+        }
+
+    }
+}

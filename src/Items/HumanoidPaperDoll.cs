@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace IXNOREN.Items
+{
+    public sealed class HumanoidPaperDoll : PaperDollBase
+    {
+    }
+}

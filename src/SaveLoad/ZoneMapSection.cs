@@ -1,0 +1,10 @@
+namespace IXNOREN.SaveLoad
+{
+    /// <summary>
+    /// Every zone in the scene.
+    /// </summary>
+    public sealed class ZoneMapSection : ISaveSection
+    {
+        public ZoneSection[] Zones;
+    }
+}

@@ -1,0 +1,9 @@
+using TMPro;
+
+namespace IXNOREN.UI
+{
+    public sealed class GuiIconTextButton : GuiIconButton
+    {
+        public TextMeshProUGUI TextElement;
+    }
+}

@@ -1,0 +1,9 @@
+namespace IXNOREN.UI
+{
+    /// <summary>
+    /// Has no behaviour beyond ButtonController.
+    /// </summary>
+    public sealed class SystemMenuLoadButtonController : ButtonController
+    {
+    }
+}

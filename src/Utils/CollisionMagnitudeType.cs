@@ -1,0 +1,14 @@
+namespace IXNOREN.Utils
+{
+    public enum CollisionMagnitudeType
+    {
+        /// <summary>
+        /// The values run from None upward.
+        /// </summary>
+        None,
+        Small,
+        Medium,
+        Large,
+        ExtraLarge
+    }
+}

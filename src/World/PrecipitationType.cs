@@ -1,0 +1,11 @@
+namespace IXNOREN.World
+{
+    public enum PrecipitationType
+    {
+        /// <summary>
+        /// None is the default.
+        /// </summary>
+        None,
+        Rain
+    }
+}
