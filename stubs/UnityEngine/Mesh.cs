@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine's Mesh (skeleton: its owner fills in the members the game calls).
+namespace UnityEngine
+{
+    public sealed class Mesh : Object
+    {
+    }
+}
