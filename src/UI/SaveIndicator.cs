@@ -4,8 +4,8 @@ using UnityEngine;
 namespace IXNOREN.UI
 {
     /// <summary>
-    /// Shows the save spinner for DisplayDuration seconds after each save that is not
-    /// SaveAction.None.
+    /// Shows the save spinner for DisplayDuration seconds after each runtime save; the
+    /// world generation save, the default action, shows none.
     /// </summary>
     public sealed class SaveIndicator : IXNORENBehaviour
     {
@@ -45,7 +45,7 @@ namespace IXNOREN.UI
 
         private void OnSave( SaveAction action )
         {
-            if (action == SaveAction.None)
+            if (action == SaveAction.WorldGeneration)
                 return;
 
             // A second save while the spinner is showing restarts the full duration.

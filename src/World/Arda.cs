@@ -256,14 +256,14 @@ namespace IXNOREN.World
         }
         
         /// <summary>
-        /// Dimensions and the default region are written only on Save. Child sections take whatever
+        /// Dimensions and the default region are written only on a world generation save. Child sections take whatever
         /// SafeSave returns for every action.
         /// </summary>
         public void OnSave(ArdaSection saveSection, int slot, string sceneId, SaveAction saveAction)
         {
             using (new TimedSection("Arda.OnSave"))
             {
-                if (saveAction == SaveAction.Save)
+                if (saveAction == SaveAction.WorldGeneration)
                 {
                     saveSection.WorldDimensions = WorldDimensions;
                     saveSection.TerrainsPerDimension = TerrainsPerDimensions;

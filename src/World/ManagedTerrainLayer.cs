@@ -33,8 +33,8 @@ namespace IXNOREN.World
 
 		public void OnSave(TerrainLayerSection saveSection, int slot, string sceneId, SaveAction saveAction)
 		{
-			// Only a full Save writes data; every other save action leaves the section unchanged.
-			if (saveAction != SaveAction.Save)
+			// Only a world generation save writes data; every other save action leaves the section unchanged.
+			if (saveAction != SaveAction.WorldGeneration)
 				return;
 
 			using(new TimedSection("ManagedTerrainlayer.OnSave"))

@@ -109,8 +109,8 @@ namespace IXNOREN.World
 
         public void OnSave(TerrainSegmentSection saveSection, int slot, string sceneId, SaveAction saveAction)
         {
-            // Only CreateState writes data; SegmentType is always Uninitialized.
-            if (saveAction is not SaveAction.CreateState) return;
+            // Only a world generation save writes data; SegmentType is always Uninitialized.
+            if (saveAction is not SaveAction.WorldGeneration) return;
             saveSection.SegmentType = SegmentType;
             saveSection.Dimension = Dimensions;
             saveSection.MinHeight = MinHeight;

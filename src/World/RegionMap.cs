@@ -442,12 +442,12 @@ namespace IXNOREN.World
 		}
 
 		/// <summary>
-		/// Only a real Save action writes anything; the section's tile array is reused when it
+		/// Only a world generation save writes anything; the section's tile array is reused when it
 		/// already exists.
 		/// </summary>
 		public void OnSave(RegionMapSection saveSection, int slot, string sceneId, SaveAction saveAction)
 		{
-			if (saveAction != SaveAction.Save)
+			if (saveAction != SaveAction.WorldGeneration)
 				return;
 
 			using (new TimedSection("RegionMap.OnSave"))

@@ -832,10 +832,10 @@ namespace IXNOREN.World
         {
             using var saveTimer = new TimedSection(nameof(TerrainGrid) + $".{nameof(OnSave)}");
 
-            // Grid layout is written only on a full write-and-reload, while tiles below are saved
+            // Grid layout is written only on a world generation save, while tiles below are saved
             // for every action. Other actions need a section that already has its TerrainSegments
             // array.
-            if (saveAction == SaveAction.WriteAndReload)
+            if (saveAction == SaveAction.WorldGeneration)
             {
                 saveSection.WorldDimensions = WorldDimensions;
                 saveSection.TerrainsPerDimension = TerrainsPerDimension;

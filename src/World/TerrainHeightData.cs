@@ -7,8 +7,8 @@ namespace IXNOREN.World
     public sealed class TerrainHeightData : ISaveable<TerrainHeightDataSection>
     {
         /// <summary>
-        /// Set by every height write and cleared by OnSave; a save that is not a full
-        /// write-and-reload skips tiles that have not changed.
+        /// Set by every height write and cleared by OnSave; a save that is not a world
+        /// generation save skips tiles that have not changed.
         /// </summary>
         private bool WasUpdated;
 
@@ -228,9 +228,9 @@ namespace IXNOREN.World
 
         public void OnSave(TerrainHeightDataSection saveSection, int slot, string sceneId, SaveAction saveAction)
         {
-            // A full write-and-reload always writes; other actions write only when heights changed
+            // A world generation save always writes; other actions write only when heights changed
             // since the last save.
-            if (saveAction != SaveAction.WriteAndReload && !WasUpdated)
+            if (saveAction != SaveAction.WorldGeneration && !WasUpdated)
             {
                 return;
             }

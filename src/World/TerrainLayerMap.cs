@@ -81,8 +81,8 @@ namespace IXNOREN.World
 
         public void OnSave(TerrainLayerMapSection saveSection, int slot, string sceneId, SaveAction saveAction)
         {
-            // Only CreateState writes data; every other save action leaves the section untouched.
-            if (saveAction is not SaveAction.CreateState) return;
+            // Only a world generation save writes data; every other save action leaves the section untouched.
+            if (saveAction is not SaveAction.WorldGeneration) return;
             using(new TimedSection($"{nameof(TerrainLayerMap)}.{nameof(OnSave)}"))
             {
                 saveSection.LayerId = LayerDescriptor.Id;

@@ -203,9 +203,9 @@ namespace IXNOREN.World
 
         public void OnSave(TerrainMaterialSection saveSection, int slot, string sceneId, SaveAction saveAction)
         {
-            // Dimensions, region ids and the splat map are written only on a main save; other save
+            // Dimensions, region ids and the splat map are written only on a world generation save; other save
             // actions write at most the regrowth map.
-            if (saveAction == SaveAction.SaveMain)
+            if (saveAction == SaveAction.WorldGeneration)
             {
                 saveSection.TerrainDimensions = TerrainDimensions;
                 saveSection.TerrainIndexX = TerrainIndexX;

@@ -62,9 +62,9 @@ namespace IXNOREN.World
 
         public void OnSave(TerrainMaterialRFloatSection saveSection, int slot, string sceneId, SaveAction saveAction)
         {
-            // Only a main save writes dimensions and the splat map; there are no region ids to
+            // Only a world generation save writes dimensions and the splat map; there are no region ids to
             // store for this material.
-            if (saveAction == SaveAction.SaveMain)
+            if (saveAction == SaveAction.WorldGeneration)
             {
                 saveSection.TerrainDimensions = TerrainDimensions;
                 saveSection.TerrainIndexX = TerrainIndexX;

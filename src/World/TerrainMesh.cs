@@ -209,9 +209,9 @@ namespace IXNOREN.World
 
         public void OnSave(TerrainMeshSection saveSection, int slot, string sceneId, SaveAction saveAction)
         {
-            // An unchanged mesh is skipped unless the save is forced. That leaves any previously
+            // An unchanged mesh is skipped unless it is a world generation save. That leaves any previously
             // written mesh data in the section untouched.
-            if (saveAction != SaveAction.Forced && !WasMeshUpdated)
+            if (saveAction != SaveAction.WorldGeneration && !WasMeshUpdated)
             {
                 return;
             }

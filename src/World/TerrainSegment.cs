@@ -303,9 +303,9 @@ namespace IXNOREN.World
 
         public void OnSave(TerrainSegmentSection saveSection, int slot, string sceneId, SaveAction saveAction)
         {
-            // The tile's shape fields are written only on forced saves. The child sections are
+            // The tile's shape fields are written only on world generation saves. The child sections are
             // still passed the save action so they can skip their own unchanged data.
-            if (saveAction == SaveAction.Forced)
+            if (saveAction == SaveAction.WorldGeneration)
             {
                 saveSection.SegmentType = SegmentType;
                 saveSection.Dimension = Dimensions;

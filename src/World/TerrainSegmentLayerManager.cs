@@ -136,12 +136,12 @@ namespace IXNOREN.World
         #region Save & Load
 
         /// <summary>
-        /// Layers are written only on forced saves. A section entry that already exists is reused
+        /// Layers are written only on world generation saves. A section entry that already exists is reused
         /// through InstantiateSection instead of being replaced outright.
         /// </summary>
         public void OnSave(TerrainLayersSection saveSection, int slot, string sceneId, SaveAction saveAction)
         {
-            if (saveAction != SaveAction.Forced)
+            if (saveAction != SaveAction.WorldGeneration)
             {
                 return;
             }

@@ -76,7 +76,7 @@ namespace IXNOREN.World
         public void OnSave(ZoneMapSection saveSection, int slot, string sceneId, SaveAction saveAction)
         {
             // Other save actions write nothing, so the section keeps its previous contents.
-            if(saveAction != SaveAction.Save)
+            if(saveAction != SaveAction.WorldGeneration)
             {
                 return;
             }
