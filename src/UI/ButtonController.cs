@@ -89,7 +89,7 @@ namespace IXNOREN.UI
 
             SetHoverColor(OriginalColor);
 
-            GuiManager.Instance.Events.TriggerGuiButtonContollerClickedEvent (this);
+            GuiManager.Instance.Events.TriggerGuiButtonControllerClickedEvent (this);
         }
         private void GetOriginalValues()
         {

@@ -207,7 +207,7 @@ namespace IXNOREN.UI
 
                 // A screen takes precedence over an element on the same object as the drag-drop
                 // target.
-                IDragonDrop dragDrop = (IDragonDrop)screen ?? (IDragonDrop)element;
+                IDragonDrop dragDrop = screen as IDragonDrop ?? element as IDragonDrop;
 
                 // Hits with neither a screen nor an element are skipped.
                 if (screen == null && element == null)
