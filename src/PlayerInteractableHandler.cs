@@ -1,8 +1,9 @@
 using System.Collections.Generic;
 using UnityEngine;
+using IXNOREN.Input;
 using IXNOREN.Interactables;
 using IXNOREN.Utils;
-using Logger = IXNOREN.Utils.Logger;
+using Logger = IXNOREN.Logger;
 
 namespace IXNOREN
 {

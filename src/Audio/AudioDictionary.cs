@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using IXNOREN.Utils;
-using IXNOREN.Utils.Addressable;
+using Labels = IXNOREN.Utils.Addressable.Labels;
 
 namespace IXNOREN.Audio
 {

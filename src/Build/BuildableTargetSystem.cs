@@ -185,7 +185,7 @@ namespace IXNOREN.Build
             targetHit = new RaycastHit();
             
             //Cast a ray through the camera to a maximum of MaxBuildDistance, if there is a hit, set it to be where the target is looking
-            List<CameraRayIntersection> intersections = playerCamera.GetViewIntersections();
+            List<CameraRayIntersection> intersections = playerCamera.GetViewIntersections(false);
 
             //Raycast through camera
             if(intersections.Count > 0 && intersections[0].HitInfo.distance <= MaxBuildDistance)
@@ -510,7 +510,7 @@ namespace IXNOREN.Build
             // candidate.
             Vector3 targetOriginalPosition = preview.Position;
             float distanceToClosestSnap = float.MaxValue;
-            BuildType buildType = BuildType.None;
+            BuildType buildType = BuildType.Unknown;
 
             Vector3 provisionalToSnap = Vector3.zero;
 

@@ -5,7 +5,7 @@ using Unity.Mathematics;
 using UnityEngine;
 using IXNOREN.Entities;
 using IXNOREN.Utils;
-using IXNOREN.Utils.Addressable;
+using Addressable = IXNOREN.Utils.Addressable;
 using IXNOREN.Build;
 using IXNOREN.World;
 

@@ -8,9 +8,9 @@ namespace IXNOREN.Entities;
 public static class DamageTypeExtensions {
     public static bool IsPhysicalDamage(this DamageType type) => type is 
         DamageType.Blunt or 
-        DamageType.Pierce or 
-        DamageType.Slicing or 
-        DamageType.Pulverize;
+        DamageType.Strike or 
+        DamageType.Slash or 
+        DamageType.Chop;
 }
 
 /// <summary>
@@ -89,7 +89,7 @@ public sealed class EntityStatResolver {
 
     private void ProcessDamageModifiers(StatModificationDescriptor descriptor, Entity target) {
         // Only health reductions can be blocked; heals and changes to other stats pass unchanged.
-        if (descriptor.Stat != StatDescriptor.Health || descriptor.IsPositiveModification()) {
+        if (descriptor.Stat != StatType.Health || descriptor.IsPositiveModification()) {
             return;
         }
         // A block needs all four conditions: the target is a character, it is blocking, it has a

@@ -212,7 +212,7 @@ namespace IXNOREN.Input {
             );
             // Water is the only trigger layer kept, so the camera stops at the water surface but
             // passes through other triggers.
-            PhysicsUtils.TrimTriggersExcept(hits, PhysicsLayerIndices.Water);
+            PhysicsUtils.TrimTriggersExcept(hits, LayerMasks.Only(LayerMasks.Water));
 
             if(hits.Count > 0) {
                 // A zero hit point marks a cast that started inside a collider; the camera then
@@ -272,7 +272,7 @@ namespace IXNOREN.Input {
             var hits = PhysicsUtils.RaycastAllOrdered(
                 fwdRay, 
                 ThisCamera.farClipPlane, 
-                LayerMasks.Except(8, PhysicsLayerIndices.Water, 2),
+                LayerMasks.Except(8, LayerMasks.Water, 2),
                 true
             );
 

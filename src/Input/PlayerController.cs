@@ -250,7 +250,7 @@ namespace IXNOREN.Input
             var entity = Systems.Entities.GetEntity(struckEntityId);
 
             // apply recoil for vunerable surfaces
-            if (entity.SurfaceType == SurfaceType.None) return;
+            if (entity.SurfaceType == SurfaceMaterial.None) return;
             if (entity.SurfaceAllowsPassThrough) return;
 
             // apply recoil based upon surface hardness

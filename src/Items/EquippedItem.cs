@@ -198,9 +198,9 @@ namespace IXNOREN.Items
             {
                 foreach(var collider in colliders)
                 {
-                    // Every collider moves to the Equipment layer. Colliders without a Rigidbody
+                    // Every collider moves to the IgnoreRaycast layer. Colliders without a Rigidbody
                     // on the same object become triggers, so they do not block movement.
-                    collider.gameObject.layer = (int)Layers.Equipment;
+                    collider.gameObject.layer = (int)LayerMasks.IgnoreRaycast;
 
                     if(collider.gameObject.GetComponent<Rigidbody>() == null)
                     {

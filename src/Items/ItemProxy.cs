@@ -67,7 +67,7 @@ namespace IXNOREN.Items
             {
                 float maxSize = itemCollider.bounds.size.Max();
                 if (PhysicsUtils.IsThereSphereOverlap(itemCollider.bounds.center, maxSize, 
-                        PhysicsUtils.Layer.DefaultLandscape))
+                        LayerMasks.Only(LayerMasks.Default, LayerMasks.Terrain)))
                 {
                     // Raises by the largest bounds extent so the item clears the landscape it
                     // overlaps.

@@ -1,3 +1,4 @@
+using IXNOREN.SaveLoad.SaveObjects;
 using IXNOREN.World;
 
 namespace IXNOREN.SaveLoad

@@ -32,8 +32,8 @@ namespace IXNOREN.UI
                 return;
             }
 
-            // Any stage other than None, including Finished, counts as loading.
-            bool isLoadingScene = Systems.SceneLoader.CurrentStage != LoadStageType.None;
+            // Any stage other than NotStarted, including Finished, counts as loading.
+            bool isLoadingScene = Systems.SceneLoader.CurrentStage != LoadStageType.NotStarted;
 
             // Text and bars refresh every frame even while the holder is hidden.
             UpdateLoadingText();

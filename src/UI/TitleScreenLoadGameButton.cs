@@ -13,7 +13,7 @@ namespace IXNOREN.UI
 
             // Slot 0 is fixed here; the scene name is hard-coded, unlike the new-game button.
             GameManager.Instance.Saves.CurrentSlot = 0;
-            SceneManager.LoadScene("MainGame");
+            UnityEngine.SceneManagement.SceneManager.LoadScene("MainGame");
         }
     }
 }

@@ -20,7 +20,7 @@ namespace IXNOREN.UI
             // loads.
             GameManager.Instance.Saves.DeleteSave(0);
             // NewGameScene has to be set in the inspector; it defaults to null.
-            SceneManager.LoadScene(NewGameScene);
+            UnityEngine.SceneManagement.SceneManager.LoadScene(NewGameScene);
         }
     }
 }

@@ -9,7 +9,7 @@ namespace IXNOREN.Utils
 {
     /// <summary>
     /// Loads every asset under one label asynchronously and maps it by its location's primary key.
-    /// Populate runs at most once per instance; Status moves NotLoaded, InProgress, then Complete
+    /// Populate runs at most once per instance; Status moves NotStarted, InProgress, then Complete
     /// or Failed.
     /// </summary>
     public class AddressableMap<T> where T : class
@@ -53,7 +53,7 @@ namespace IXNOREN.Utils
         /// </summary>
         public void Populate()
         {
-            if (Status != AddressableLoadStatus.NotLoaded)
+            if (Status != AddressableLoadStatus.NotStarted)
             {
                 return;
             }

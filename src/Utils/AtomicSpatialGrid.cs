@@ -127,7 +127,7 @@ namespace IXNOREN.Utils
             return (updatedCell, currGridX, currGridZ);
         }
 
-        public List<(Guid guid, float x, float z)> OverlapBox(float originX, float originZ, float dimensionX, float dimensionZ)
+        public List<(Guid id, float x, float z)> OverlapBox(float originX, float originZ, float dimensionX, float dimensionZ)
         {
             var collection = new List<(Guid guid, float x, float z)>(32);
 
@@ -158,7 +158,7 @@ namespace IXNOREN.Utils
             return collection;
         }
 
-        public List<(Guid guid, float x, float z)> OverlapCircle(float x, float z, float radius)
+        public List<(Guid id, float x, float z)> OverlapCircle(float x, float z, float radius)
         {
             var radiusSq = radius * radius;
             // Box query first, then entries outside the radius are dropped, iterating backwards so

@@ -74,12 +74,12 @@ namespace IXNOREN.Utils
         /// <param name="originZ">The z origin for the test.</param>
         /// <param name="dimensionX">The x dimension of the AABB.</param>
         /// <param name="dimensionZ">The z dimension of the AABB.</param>
-        public List<(Guid, float, float)> OverlapBox(float originX, float originZ, float dimensionX, float dimensionZ);
+        public List<(Guid id, float x, float z)> OverlapBox(float originX, float originZ, float dimensionX, float dimensionZ);
 
         /// <summary>
         /// Performs an overlap circle intersection test.
         /// </summary>
-        public List<(Guid, float, float)> OverlapCircle(float x, float z, float radius);
+        public List<(Guid id, float x, float z)> OverlapCircle(float x, float z, float radius);
 
         /// <summary>
         /// Gets the cell position of a given world space position.

@@ -10,8 +10,8 @@ namespace IXNOREN.Utils
         public int CellDimensions { get; }
         public int CellsPerDimension { get; }
         public List<Guid> GetAllInCell(int x, int z) => new List<Guid>();
-        public List<(Guid, float, float)> OverlapBox(float originX, float originZ, float dimensionX, float dimensionZ) => new List<(Guid, float, float)>();
-        public List<(Guid, float, float)> OverlapCircle(float x, float z, float radius) => new List<(Guid, float, float)>();
+        public List<(Guid id, float x, float z)> OverlapBox(float originX, float originZ, float dimensionX, float dimensionZ) => new List<(Guid id, float x, float z)>();
+        public List<(Guid id, float x, float z)> OverlapCircle(float x, float z, float radius) => new List<(Guid id, float x, float z)>();
         public void Track(Guid guid, float x, float z) { }
         public void Untrack(Guid guid, float x, float z) { }
         /// <summary>

@@ -5,7 +5,7 @@ using UnityEngine;
 namespace IXNOREN.Utils
 {
     /// <summary>
-    /// Loads all assets of a collection and maps them; Status goes NotLoaded, LoadingInProgress,
+    /// Loads all assets of a collection and maps them; Status goes Invalid, LoadingInProgress,
     /// LoadingComplete, MappingInProgress, Ready. Populate is allowed again from Ready.
     /// </summary>
     public abstract class ResourceMapBase<T> where T : class
@@ -24,7 +24,7 @@ namespace IXNOREN.Utils
         /// </summary>
         public bool Populate()
         {
-            if (Status != ResourceMapStatus.NotLoaded && Status != ResourceMapStatus.Ready)
+            if (Status != ResourceMapStatus.Invalid && Status != ResourceMapStatus.Ready)
             {
                 return false;
             }

@@ -152,12 +152,12 @@ namespace IXNOREN.World
             UniformPoissonSampler2D sampler = new UniformPoissonSampler2D
             (
                 rng: rng,
-                radius: sampleDistance,
-                xDim: dimensions,
-                zDim: dimensions,
-                minDistance: 0,
-                minDistanceOffset: 0,
-                newPointsPerIteration: 30
+                sampleRadius: sampleDistance,
+                width: dimensions,
+                height: dimensions,
+                offsetX: 0,
+                offsetY: 0,
+                rejectionLimit: 30
             );
 
             sampler.Generate();

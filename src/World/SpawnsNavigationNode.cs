@@ -51,7 +51,7 @@ namespace IXNOREN.World
 
 			SpawnedNode = Systems.World.Navigation.AddNode (
 				transform.position + Offset,
-				new WorldGraph.WorldGraphNodeRequest {
+				new Navigation.WorldGraph.WorldGraphNodeRequest {
 					MaxConnections = TotalMaxConnections,
 					MaxYVariance = MaxYVariance,
 					FavorCardinalDirections = FavorCardinalDirections,

@@ -82,9 +82,9 @@ namespace IXNOREN.World
 
 			foreach (RaycastHit hit in hits) {
 				Entity hitEntity = hit.collider.gameObject.GetComponentInParent<Entity> ();
-				// Entities with the Default surface are skipped so they never hide the real
+				// Entities with the None surface are skipped so they never hide the real
 				// surface below.
-				if (hitEntity != null && hitEntity.SurfaceType != SurfaceMaterial.Default) {
+				if (hitEntity != null && hitEntity.SurfaceType != SurfaceMaterial.None) {
 					entity = hitEntity;
 					distance = hit.distance - 0.1f;
 					break;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using TerrainTextures;
+using static IXNOREN.World.TerrainTextures;
 using UnityEngine;
 using IXNOREN.Entities;
 

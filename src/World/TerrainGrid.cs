@@ -133,8 +133,8 @@ namespace IXNOREN.World
                         dimensions: TerrainSegmentDimensions,
                         minHeight: MinHeight,
                         maxHeight: MaxHeight,
-                        terrainGridIndexX: x,
-                        terrainGridIndexZ: y
+                        gridIndexX: x,
+                        gridIndexZ: y
                     );
                 }
             }

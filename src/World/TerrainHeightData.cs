@@ -1,5 +1,6 @@
 using UnityEngine;
 using IXNOREN.SaveLoad;
+using IXNOREN.SaveLoad.SaveObjects;
 using IXNOREN.Utils;
 
 namespace IXNOREN.World
@@ -242,7 +243,7 @@ namespace IXNOREN.World
                 saveSection.SegmentIndexZ = SegmentIndexZ;
                 // The data id is built from the tile indices, so each tile in a scene writes its
                 // own entry.
-                saveSection.LocalHeightmap = new SaveableFloatArray(data: LocalHeightMap, slot: slot, ownerId: sceneId, dataId: $"TerrainHeightData_{SegmentIndexX}_{SegmentIndexZ}");
+                saveSection.LocalHeightmap = new SaveableFloatArray(data: LocalHeightMap, slot: slot, sceneId: sceneId, name: $"TerrainHeightData_{SegmentIndexX}_{SegmentIndexZ}");
                 saveSection.LocalHeightmap.OnSave();
                 WasUpdated = false;
             }

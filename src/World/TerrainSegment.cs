@@ -127,7 +127,7 @@ namespace IXNOREN.World
             // The vertical position is MinHeight because mesh vertices span 0..MaxHeight above it.
             // New tiles start inactive.
             TerrainGameObject.transform.SetPosition(Dimensions * TerrainGridIndexX, MinHeight, Dimensions * TerrainGridIndexZ);
-            TerrainGameObject.layer = (int)UnityLayers.Ground;
+            TerrainGameObject.layer = (int)LayerMasks.Terrain;
             TerrainGameObject.SetActive(false);
 
             TerrainMesh.transform.parent = TerrainGameObject.transform;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using UnityEngine;
 using IXNOREN.Utils;
-using Logger = IXNOREN.Utils.Logger;
+using Logger = IXNOREN.Logger;
 
 namespace IXNOREN.World
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using IXNOREN.Core;
 using IXNOREN.Graphics;
-using IXNOREN.Scene;
 using IXNOREN.Utils;
 
 using Sirenix.Serialization;

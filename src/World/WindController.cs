@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using IXNOREN.Scene;
 using IXNOREN.Utils;
 using IXNOREN.General.Rendering;
 

@@ -8,7 +8,7 @@ namespace IXNOREN.World
     /// </summary>
     public sealed class WorldGenerationState
     {
-        public WorldGenerationStatus Status { get; set; } = WorldGenerationStatus.Idle;
+        public WorldGenerationStatus Status { get; set; } = WorldGenerationStatus.NotStarted;
         public DateTime GenerationStartTime { get; set; } = DateTime.MinValue;
         public List<WorldGenerationScope> GenerationScopes { get; set; }
         /// <summary>

@@ -115,7 +115,7 @@ namespace IXNOREN.Entities.Vehicles
 				EmissionPoints.Clear();
 			}
 
-			var loopCut = new MeshTools.LoopCut();
+			var loopCut = new Utils.MeshTools.LoopCut();
 			// The mesh is sliced horizontally at SliceHeight. The forward sign sets which way the
 			// points are ordered.
 			bool success = loopCut.Cut(SliceMesh, new Vector3(0f, SliceHeight, 0f), Vector3.up, Vector3.forward * (FlipPointSorting ? -1 : 1));

@@ -15,7 +15,7 @@ namespace IXNOREN.General.Rendering
         /// </summary>
         public GameObject InstantiateEffectPrefab(EffectPrefabType effectType, Transform parent = null)
         {
-            if (effectType == EffectPrefabType.NoEffect) return null;
+            if (effectType == EffectPrefabType.None) return null;
             if(this.PrefabMap.TryGetValue(effectType, out var prefab))
             {
                 if (parent == null) return Instantiate(prefab);

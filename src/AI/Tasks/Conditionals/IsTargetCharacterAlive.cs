@@ -23,7 +23,7 @@ namespace IXNOREN.AI.Tasks.Conditionals
                 return TaskStatus.Failure;
             }
 
-            if (TargetCharacter.Stats.LifeState == PersistentLifeState.Alive)
+            if (TargetCharacter.Stats.LifeState == EntityLifeState.Alive)
             {
                 return ResultIfAlive;
             }

@@ -29,7 +29,7 @@ namespace IXNOREN.AI.Tasks.Conditionals
                 if (character != null && character.Group == TargetGroup)
                 {
                     // With TargetMustBeAlive off, any life state matches.
-                    if (character.Stats.LifeState == PersistentLifeState.Alive || !TargetMustBeAlive)
+                    if (character.Stats.LifeState == EntityLifeState.Alive || !TargetMustBeAlive)
                     {
                         if (SetNearestEntityAsTarget)
                         {

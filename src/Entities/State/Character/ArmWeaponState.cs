@@ -32,7 +32,7 @@ namespace IXNOREN.Entities.State.Character
 
         public override void OnStateEnter(int previousState)
         {
-            GameManager.Instance.Entities.Events.TriggerEntityArmedEvent(Entity.InstanceGuid, trueIfArmed: true);
+            GameManager.Instance.Entities.Events.TriggerEntityArmedEvent(Entity.InstanceGuid, isArmed: true);
         }
 
         /// <summary>
