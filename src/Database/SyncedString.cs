@@ -1,5 +1,4 @@
 using System;
-using IXNOREN.Json;
 using Newtonsoft.Json;
 
 namespace IXNOREN.Database

@@ -331,9 +331,9 @@ namespace IXNOREN.Items
             // Queues the write rather than persisting it immediately; only the stack count and
             // scene are sent.
             Systems.Database.CommandPool.EnqueueCommand(new Database.UpdateItemInstanceCommand(
-                instanceGuid: InstanceGuid,
+                itemInstanceGuid: InstanceGuid,
                 scene: Scene,
-                stackCount: Count));
+                updatedStacksCount: Count));
         }
 
         #region INTERACTABLE

@@ -139,7 +139,7 @@ namespace IXNOREN.Items
 
             // The insert is queued before the inventory add, so the row is written with slot 0 and
             // no equip slot even when the add later fails and the item drops.
-            Systems.Database.CommandPool.EnqueueCommand(new InsertItemInstanceCommand(itemId, scene, itemInstance.InstanceGuid, ownerInstanceId, 0, PaperDollSlotType.None, itemInstance.StackCount, position, rotation));
+            Systems.Database.CommandPool.EnqueueCommand(new InsertItemInstanceCommand(itemId, scene, itemInstance.InstanceGuid, ownerInstanceId, 0, PaperDollSlotType.None, itemInstance.StackCount, position, rotation, false));
 
             // If the inventory rejects the item (for example, when full), it falls to the world
             // and keeps the owner id for the leave-inventory handling.
@@ -218,8 +218,8 @@ namespace IXNOREN.Items
             {
                 // The count update is always tagged with the main scene, whatever scene the item
                 // is actually in.
-                Systems.Database.CommandPool.EnqueueCommand(new UpdateItemInstanceCommand(item.InstanceGuid,   Scene: Systems.Scenes.Main,
-                                                                                          Count: item.Count));
+                Systems.Database.CommandPool.EnqueueCommand(new UpdateItemInstanceCommand(item.InstanceGuid,   scene: Systems.Scenes.Main,
+                                                                                          updatedStacksCount: item.Count));
             }
 
             return true;

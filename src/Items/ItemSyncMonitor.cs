@@ -76,8 +76,8 @@ namespace IXNOREN.Items
                 // The write uses the proxy's transform, not the item's own transform, because the
                 // proxy is the in-world body.
                 MonitoredItem.Systems.Database.CommandPool.EnqueueCommand(new UpdateItemInstanceCommand(MonitoredItem.InstanceGuid, MonitoredItem.Scene,
-                                                                                                      Position: LastPosition, Rotation: LastRotation,
-                                                                                                      ShouldSparkle: MonitoredItem.Proxy.ShouldSparkle));
+                                                                                                      updatedPosition: LastPosition, updatedRotation: LastRotation,
+                                                                                                      shouldSparkle: MonitoredItem.Proxy.ShouldSparkle));
             }
         }
 
@@ -93,13 +93,13 @@ namespace IXNOREN.Items
         {
             MonitoredItem.Systems.Database.CommandPool.EnqueueCommand(new UpdateItemInstanceCommand( MonitoredItem.InstanceGuid,
                                                                                                     MonitoredItem.Scene,
-                                                                                                    OwnerInstanceGuid: ownerInstanceGuid, 
-                                                                                                    EquipSlotIndex: inventorySlotIndex));
+                                                                                                    updatedEntityGuid: ownerInstanceGuid, 
+                                                                                                    updatedInventorySlot: inventorySlotIndex));
         }
 
         public void OnEquipped(PaperDollBase paperDoll, PaperDollSlotType slotType)
         {
-            MonitoredItem.Systems.Database.CommandPool.EnqueueCommand(new UpdateItemInstanceCommand(MonitoredItem.InstanceGuid, MonitoredItem.Scene, EquipSlot: slotType));
+            MonitoredItem.Systems.Database.CommandPool.EnqueueCommand(new UpdateItemInstanceCommand(MonitoredItem.InstanceGuid, MonitoredItem.Scene, updatedEquipmentSlot: slotType));
         }
 
         public void OnLeaveInventory(Guid inventoryOwner)
@@ -108,15 +108,15 @@ namespace IXNOREN.Items
             // same value.
             MonitoredItem.Systems.Database.CommandPool.EnqueueCommand(new UpdateItemInstanceCommand(MonitoredItem.InstanceGuid,
                                                                                                     MonitoredItem.Scene,
-                                                                                                    OwnerInstanceGuid: Guid.Empty,
-                                                                                                    EquipSlotIndex: 0));
+                                                                                                    updatedEntityGuid: Guid.Empty,
+                                                                                                    updatedInventorySlot: 0));
         }
 
         public void OnUnequipped()
         {
             MonitoredItem.Systems.Database.CommandPool.EnqueueCommand(new UpdateItemInstanceCommand(MonitoredItem.InstanceGuid, 
                                                                                                     MonitoredItem.Scene,
-                                                                                                    EquipSlot: PaperDollSlotType.None));
+                                                                                                    updatedEquipmentSlot: PaperDollSlotType.None));
         }
 
         public void OnUsed()
@@ -145,8 +145,8 @@ namespace IXNOREN.Items
 
                     MonitoredItem.Systems.Database.CommandPool.EnqueueCommand(new UpdateItemInstanceCommand(MonitoredItem.InstanceGuid,
                                                                                                             MonitoredItem.Scene,
-                                                                                                            EquipSlotIndex: slot.SlotIndex,
-                                                                                                            Count: MonitoredItem.StackCount));
+                                                                                                            updatedInventorySlot: slot.SlotIndex,
+                                                                                                            updatedStacksCount: MonitoredItem.StackCount));
                     break;
             }
         }
