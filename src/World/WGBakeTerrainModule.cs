@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using IXNOREN.Utils;
 
 namespace IXNOREN.World
@@ -40,12 +41,11 @@ namespace IXNOREN.World
             {
                 for (int x = 0; x < this.Zone.ZoneSegmentDimensions; x++)
                 {
-                    // createNew asks for missing segments to be created. Results that are not
-                    // TerrainSegment are skipped.
+                    // Results that are not TerrainSegment are skipped.
                     TerrainSegment terrain = Systems.World.Terrain.GetTerrainByIndex(
                         x + this.Zone.OriginSegmentOffsetX,
                         z + this.Zone.OriginSegmentOffsetZ,
-                        createNew: true
+                        clamp: false
                     ) as TerrainSegment;
 
                     if (terrain != null)
@@ -54,7 +54,7 @@ namespace IXNOREN.World
                         this.BuildTerrainLayers(terrain);
 
                         if (this.Context.GenerateDegubOutputTextures)
-                            this.SaveTerrainDebugTexture(terrain);
+                            TextureUtils.DebugSaveHeightmapToPng(terrain.GetHeights(), $"Terrain_{terrain.TerrainGridIndexX}_{terrain.TerrainGridIndexZ}_Heightmap");
                     }
                 }
             }
@@ -78,22 +78,13 @@ namespace IXNOREN.World
             }
 
             if (this.Context.GenerateDegubOutputTextures)
-                this.SaveTerrainDebugTexture(terrain.TerrainMaterial.ControlTextureR, "Splat_R");
-
-            if (this.Context.GenerateDegubOutputTextures)
-                this.SaveTerrainDebugTexture(terrain.TerrainMaterial.ControlTextureG, "Splat_G");
-
-            if (this.Context.GenerateDegubOutputTextures)
-                this.SaveTerrainDebugTexture(terrain.TerrainMaterial.ControlTextureB, "Splat_B");
-
-            if (this.Context.GenerateDegubOutputTextures)
-                this.SaveTerrainDebugTexture(terrain.TerrainMaterial.ControlTextureA, "Splat_A");
+                TextureUtils.DebugSavePng(terrain.TerrainMaterial.SplatMap, "Splat");
         }
 
         private void BuildTerrainLayers(TerrainSegment terrain)
         {
             // Null layer maps are skipped, so a layer can be absent for a segment.
-            TerrainLayerMap[] layerMaps = Systems.World.RegionMap.BuildTerrainLayerMaps(terrain.TerrainGridIndexX, terrain.TerrainGridIndexZ, Systems.Layers);
+            List<TerrainLayerMap> layerMaps = Systems.World.RegionMap.BuildTerrainLayerMaps(terrain.TerrainGridIndexX, terrain.TerrainGridIndexZ, Systems.Layers);
 
             foreach (TerrainLayerMap layerMap in layerMaps)
             {
@@ -103,7 +94,7 @@ namespace IXNOREN.World
                 terrain.TerrainLayers.SetTerrainLayerMap(layerMap);
 
                 if (this.Context.GenerateDegubOutputTextures)
-                    this.SaveTerrainDebugTexture(layerMap.LayerTexture, $"Data_{layerMap.LayerItem.Id}");
+                    TextureUtils.DebugSavePng(TextureUtils.ColorArrayToTexture(layerMap.Pixels), $"Data_{layerMap.LayerDescriptor.Id}");
             }
         }
     }
