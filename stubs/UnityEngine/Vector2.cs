@@ -1,7 +1,64 @@
-// Stand-in for UnityEngine's Vector2 (skeleton: its owner fills in the members the game calls).
+// Stand-in for UnityEngine's Vector2: a 2D vector with its arithmetic and conversions.
+using System;
+using System.Globalization;
+
 namespace UnityEngine
 {
-    public struct Vector2
+    /// <summary>
+    /// Two float components; == compares within 1e-5 of the difference's length, as Unity documents.
+    /// </summary>
+    public struct Vector2 : IEquatable<Vector2>
     {
+        public float x;
+        public float y;
+
+        public Vector2(float x, float y)
+        {
+            this.x = x;
+            this.y = y;
+        }
+
+        public static Vector2 zero => new Vector2(0f, 0f);
+        public static Vector2 one => new Vector2(1f, 1f);
+
+        public float magnitude => MathF.Sqrt(x * x + y * y);
+        public float sqrMagnitude => x * x + y * y;
+
+        /// <summary>The vector scaled to length 1; zero when it is too short to normalize.</summary>
+        public Vector2 normalized
+        {
+            get
+            {
+                float length = magnitude;
+                return length > 1e-5f ? this / length : zero;
+            }
+        }
+
+        public void Normalize()
+        {
+            this = normalized;
+        }
+
+        public static float Dot(Vector2 lhs, Vector2 rhs) => lhs.x * rhs.x + lhs.y * rhs.y;
+        public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
+
+        public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
+        public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
+        public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
+        public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
+        public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
+        public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
+
+        public static bool operator ==(Vector2 lhs, Vector2 rhs) => (lhs - rhs).sqrMagnitude < 1e-5f * 1e-5f;
+        public static bool operator !=(Vector2 lhs, Vector2 rhs) => !(lhs == rhs);
+
+        public bool Equals(Vector2 other) => x.Equals(other.x) && y.Equals(other.y);
+        public override bool Equals(object other) => other is Vector2 v && Equals(v);
+        public override int GetHashCode() => HashCode.Combine(x, y);
+
+        public override string ToString()
+        {
+            return "(" + x.ToString("F2", CultureInfo.InvariantCulture) + ", " + y.ToString("F2", CultureInfo.InvariantCulture) + ")";
+        }
     }
 }

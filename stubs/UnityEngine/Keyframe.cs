@@ -1,0 +1,30 @@
+// Stand-in for UnityEngine's Keyframe: one key of an AnimationCurve (time, value and the tangents either side).
+namespace UnityEngine
+{
+    /// <summary>
+    /// A value at a time, with the slopes the curve arrives (inTangent) and leaves (outTangent) with; 0 unless given.
+    /// </summary>
+    public struct Keyframe
+    {
+        public Keyframe(float time, float value)
+        {
+            this.time = time;
+            this.value = value;
+            inTangent = 0f;
+            outTangent = 0f;
+        }
+
+        public Keyframe(float time, float value, float inTangent, float outTangent)
+        {
+            this.time = time;
+            this.value = value;
+            this.inTangent = inTangent;
+            this.outTangent = outTangent;
+        }
+
+        public float time { get; set; }
+        public float value { get; set; }
+        public float inTangent { get; set; }
+        public float outTangent { get; set; }
+    }
+}
