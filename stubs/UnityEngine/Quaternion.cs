@@ -81,8 +81,12 @@ namespace UnityEngine
             Vector3 xAxis = Vector3.Cross(upwards, zAxis);
             if (xAxis.sqrMagnitude < 1e-12f)
             {
-                // Forward is parallel to upwards: any right axis perpendicular to forward will do.
-                xAxis = Vector3.Cross(MathF.Abs(zAxis.y) < 0.9f ? Vector3.up : Vector3.right, zAxis);
+                // Forward is parallel to upwards: take the world right axis, made perpendicular to forward.
+                xAxis = Vector3.right - zAxis * Vector3.Dot(Vector3.right, zAxis);
+                if (xAxis.sqrMagnitude < 1e-12f)
+                {
+                    xAxis = Vector3.Cross(Vector3.up, zAxis);
+                }
             }
             xAxis = xAxis.normalized;
             Vector3 yAxis = Vector3.Cross(zAxis, xAxis);
@@ -240,7 +244,8 @@ namespace UnityEngine
 
         private static float WrapDegrees(float angle)
         {
-            angle %= 360f;
+            // Adding 0 turns -0 into 0.
+            angle = angle % 360f + 0f;
             if (angle < 0f)
             {
                 angle += 360f;
