@@ -33,8 +33,6 @@ namespace UnityEngine
             set => this = Euler(value);
         }
 
-        public Quaternion normalized => Normalize(this);
-
         public static Quaternion Normalize(Quaternion q)
         {
             float length = MathF.Sqrt(Dot(q, q));
@@ -138,13 +136,6 @@ namespace UnityEngine
             float wa = MathF.Sin((1f - t) * theta) / sin;
             float wb = MathF.Sin(t * theta) / sin;
             return new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb);
-        }
-
-        /// <summary>The angle in degrees between two rotations.</summary>
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float dot = MathF.Min(MathF.Abs(Dot(Normalize(a), Normalize(b))), 1f);
-            return dot > 1f - 1e-6f ? 0f : MathF.Acos(dot) * 2f * Mathf.Rad2Deg;
         }
 
         /// <summary>lhs applied after rhs.</summary>
