@@ -1,7 +1,164 @@
-// Stand-in for UnityEngine's MonoBehaviour (skeleton: its owner fills in the members the game calls).
+// Stand-in for UnityEngine's MonoBehaviour: the base of the game's scripts. Its messages (Awake,
+// OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy) are found by reflection as
+// Unity finds them: instance methods of that name without parameters, public or not, declared on the
+// script's class or inherited. Coroutines: StartCoroutine/StopCoroutine/StopAllCoroutines.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
 namespace UnityEngine
 {
+    /// <summary>
+    /// Base class for scripts; the frame loop sends it the engine's messages.
+    /// </summary>
     public class MonoBehaviour : Behaviour
     {
+        internal enum Message
+        {
+            Awake,
+            OnEnable,
+            Start,
+            FixedUpdate,
+            Update,
+            LateUpdate,
+            OnDisable,
+            OnDestroy
+        }
+
+        private static readonly int MessageCount = Enum.GetValues(typeof(Message)).Length;
+        private static readonly Dictionary<Type, MethodInfo[]> MessageMethods = new Dictionary<Type, MethodInfo[]>();
+
+        internal bool Awoken;
+        internal bool Started;
+        internal bool EnabledSent;
+        internal bool DestroySent;
+        internal bool InLiveList;
+        private Delegate[] Handlers;
+
+        /// <summary>
+        /// Calls the message's method if the script has one; an exception is logged, as Unity does.
+        /// </summary>
+        internal void SendMessageNow(Message message)
+        {
+            if (Handlers == null)
+            {
+                Handlers = CreateHandlers();
+            }
+            Delegate handler = Handlers[(int)message];
+            if (handler == null)
+            {
+                return;
+            }
+            try
+            {
+                if (handler is Func<IEnumerator> routine)
+                {
+                    IEnumerator enumerator = routine();
+                    if (enumerator != null)
+                    {
+                        StartCoroutine(enumerator);
+                    }
+                }
+                else
+                {
+                    ((Action)handler)();
+                }
+            }
+            catch (Exception exception)
+            {
+                Debug.LogException(exception);
+            }
+        }
+
+        private Delegate[] CreateHandlers()
+        {
+            MethodInfo[] methods = FindMessageMethods(GetType());
+            var handlers = new Delegate[MessageCount];
+            for (int i = 0; i < MessageCount; ++i)
+            {
+                MethodInfo method = methods[i];
+                if (method == null)
+                {
+                    continue;
+                }
+                if (method.ReturnType == typeof(void))
+                {
+                    handlers[i] = method.CreateDelegate(typeof(Action), this);
+                }
+                else if ((Message)i == Message.Start && method.ReturnType == typeof(IEnumerator))
+                {
+                    handlers[i] = method.CreateDelegate(typeof(Func<IEnumerator>), this);
+                }
+            }
+            return handlers;
+        }
+
+        /// <summary>
+        /// For each message, the parameterless instance method of that name on the most derived class
+        /// that declares one, below MonoBehaviour.
+        /// </summary>
+        private static MethodInfo[] FindMessageMethods(Type type)
+        {
+            lock (MessageMethods)
+            {
+                if (MessageMethods.TryGetValue(type, out MethodInfo[] methods))
+                {
+                    return methods;
+                }
+                methods = new MethodInfo[MessageCount];
+                const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+                for (int i = 0; i < MessageCount; ++i)
+                {
+                    string name = ((Message)i).ToString();
+                    for (Type current = type; current != null && current != typeof(MonoBehaviour); current = current.BaseType)
+                    {
+                        MethodInfo method = current.GetMethod(name, flags, null, Type.EmptyTypes, null);
+                        if (method != null && !method.IsGenericMethodDefinition)
+                        {
+                            methods[i] = method;
+                            break;
+                        }
+                    }
+                }
+                MessageMethods[type] = methods;
+                return methods;
+            }
+        }
+
+        #region Coroutines
+        /// <summary>
+        /// Runs the routine up to its first yield now, then on from the frame loop. Returns null
+        /// when the GameObject is inactive, as Unity does.
+        /// </summary>
+        public Coroutine StartCoroutine(IEnumerator routine)
+        {
+            if (routine == null)
+            {
+                throw new NullReferenceException("routine is null");
+            }
+            if (!gameObject.activeInHierarchy)
+            {
+                Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
+                return null;
+            }
+            return CoroutineScheduler.Start(this, routine);
+        }
+
+        public void StopCoroutine(Coroutine routine)
+        {
+            CoroutineScheduler.Stop(this, routine);
+        }
+
+        public void StopCoroutine(IEnumerator routine)
+        {
+            CoroutineScheduler.Stop(this, routine);
+        }
+
+        public void StopAllCoroutines()
+        {
+            CoroutineScheduler.StopAll(this);
+        }
+        #endregion
     }
 }
