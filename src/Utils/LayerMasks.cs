@@ -47,7 +47,7 @@ namespace IXNOREN.Utils
         /// </summary>
         public static int Except(params int[] layers) => ~Only(layers);
 
-        public static LayerMask ToLayerMask(int mask) => new LayerMask() { value = mask };
+        public static LayerMask ToLayerMask(this int mask) => new LayerMask() { value = mask };
 
         public static readonly int ExceptPlayerVolumeRaycast = Except(Player, Volume, IgnoreRaycast);
         public static readonly int ExceptPlayerVolumeRaycastTerrain = Except(Player, Volume, IgnoreRaycast, Terrain);

@@ -487,7 +487,7 @@ namespace IXNOREN.Utils
         /// Returns local-space bounds from the collider's own shape parameters, ignoring transform
         /// scale and rotation. Unknown collider types fall back to world bounds with a warning.
         /// </summary>
-        public static Bounds GetIdentityBounds(Collider collider)
+        public static Bounds GetIdentityBounds(this Collider collider)
         {
             if (collider is BoxCollider box)
             {

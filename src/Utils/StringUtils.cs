@@ -93,7 +93,7 @@ namespace IXNOREN.Utils
         /// <summary>
         /// A null or empty input is returned as it is.
         /// </summary>
-        public static string ReplaceSlashWithUnderscores(string s)
+        public static string ReplaceSlashWithUnderscores(this string s)
         {
             return string.IsNullOrEmpty(s) ? s : s.Replace('\\', '_').Replace('/', '_');
         }

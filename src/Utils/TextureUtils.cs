@@ -153,7 +153,7 @@ namespace IXNOREN.Utils
          return result;
       }
 
-      public static Texture2D Copy(RenderTexture source, TextureFormat format)
+      public static Texture2D Copy(this RenderTexture source, TextureFormat format)
       {
          var result = new Texture2D(source.width, source.height, format, false);
          Copy(source, result);
@@ -224,7 +224,7 @@ namespace IXNOREN.Utils
       /// When the size already matches this returns the source itself rather than a copy, so
       /// callers must not destroy the result blindly.
       /// </summary>
-      public static Texture2D CopyAndResize(Texture2D source, int newWidth, int newHeight, bool mips = false)
+      public static Texture2D CopyAndResize(this Texture2D source, int newWidth, int newHeight, bool mips = false)
       {
          if (source.width == newWidth && source.height == newHeight)
          {
@@ -237,7 +237,7 @@ namespace IXNOREN.Utils
       #endregion
 
       #region PNG Operations
-      public static void SavePng(Texture2D source, string directory, string filename)
+      public static void SavePng(this Texture2D source, string directory, string filename)
       {
          filename = filename.ReplaceSlashWithUnderscores();
          SavePng(source, directory + "/" + filename);
@@ -304,7 +304,7 @@ namespace IXNOREN.Utils
       /// <summary>
       /// Writes to the "Debug" folder only when forced; otherwise nothing happens.
       /// </summary>
-      public static void DebugSavePng(Texture2D source, string filename, bool forceOutputOnReleaseBuild = false)
+      public static void DebugSavePng(this Texture2D source, string filename, bool forceOutputOnReleaseBuild = false)
       {
          if (forceOutputOnReleaseBuild)
          {
@@ -351,7 +351,7 @@ namespace IXNOREN.Utils
          return texture;
       }
 
-      public static Texture2D FloatArrayToTexture(float[,] image, TextureFormat format = TextureFormat.RGBA32, bool mipmaps = false)
+      public static Texture2D FloatArrayToTexture(this float[,] image, TextureFormat format = TextureFormat.RGBA32, bool mipmaps = false)
       {
          int width = image.GetLength(0);
          int height = image.GetLength(1);
@@ -575,7 +575,7 @@ namespace IXNOREN.Utils
       }
       #endregion
 
-      public static Texture2D PadTransparentEdges(Texture2D source, int padding = -1, bool forBillboards = false)
+      public static Texture2D PadTransparentEdges(this Texture2D source, int padding = -1, bool forBillboards = false)
       {
          // A padding of 0 returns null, not the source; a negative value pads by the larger
          // dimension.
@@ -651,7 +651,7 @@ namespace IXNOREN.Utils
          public NativeArray<float> Data;
       }
 
-      public static Texture2D FloatArrayToRFloatTexture(float[,] data)
+      public static Texture2D FloatArrayToRFloatTexture(this float[,] data)
       {
          int width = data.GetLength(0);
          int height = data.GetLength(1);
@@ -703,7 +703,7 @@ namespace IXNOREN.Utils
          }
       }
 
-      public static void FillFloatArrayFromRFloatTexture(Texture2D source, float[,] destination, ThreadPool threads)
+      public static void FillFloatArrayFromRFloatTexture(this Texture2D source, float[,] destination, ThreadPool threads)
       {
          var sourceArrayRef = new NativeArrayFloatRef() { Width = source.width, Height = source.height, Data = source.GetRawTextureData<float>() };
          // Splits into an 8x8 grid of tiles; sizes not divisible by 8 leave the trailing rows and
