@@ -184,7 +184,7 @@ namespace IXNOREN.Utils
         /// </summary>
         public static int GetCell(float position, int cellSize, int cellCount)
         {
-            int cell = Mathf.FloorToInt(position / cellSize);
+            int cell = (int)MathF.Floor(position / cellSize);
             return Math.Clamp(cell, 0, cellCount - 1);
         }
 
@@ -314,7 +314,7 @@ namespace IXNOREN.Utils
         public static float AngleBetween(Vector3 a, Vector3 b)
         {
             float dot = Vector3.Dot(a.normalized, b.normalized);
-            return Mathf.Acos(Mathf.Clamp(dot, -1f, 1f));
+            return MathF.Acos(Mathf.Clamp(dot, -1f, 1f));
         }
 
         /// <summary>

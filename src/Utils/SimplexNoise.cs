@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 
 namespace IXNOREN.Utils
@@ -93,8 +94,8 @@ namespace IXNOREN.Utils
 
             // The simplex cell holding the point, and the point's offset from its first corner.
             float s = (x + y) * Skew2;
-            int i = Mathf.FloorToInt(x + s);
-            int j = Mathf.FloorToInt(y + s);
+            int i = (int)MathF.Floor(x + s);
+            int j = (int)MathF.Floor(y + s);
             float t = (i + j) * Unskew2;
             float x0 = x - (i - t);
             float y0 = y - (j - t);
@@ -128,9 +129,9 @@ namespace IXNOREN.Utils
             int[] perm = Permutation;
 
             float s = (x + y + z) * Skew3;
-            int i = Mathf.FloorToInt(x + s);
-            int j = Mathf.FloorToInt(y + s);
-            int k = Mathf.FloorToInt(z + s);
+            int i = (int)MathF.Floor(x + s);
+            int j = (int)MathF.Floor(y + s);
+            int k = (int)MathF.Floor(z + s);
             float t = (i + j + k) * Unskew3;
             float x0 = x - (i - t);
             float y0 = y - (j - t);
