@@ -47,7 +47,7 @@ namespace IXNOREN.Utils
             Mesh.indexFormat = Format;
             Mesh.SetVertices(Vertices);
             Mesh.SetUVs(0, UVs);
-            Mesh.SetTriangles(Indices, 0);
+            Mesh.SetIndices(Indices.ToArray(), MeshTopology.Triangles, 0);
             Mesh.RecalculateNormals();
             Mesh.RecalculateBounds();
             Mesh.UploadMeshData(!Readable);

@@ -155,23 +155,16 @@ namespace IXNOREN.Utils
         }
 
         /// <summary>
-        /// The object itself or the first of its descendants, depth first, whose tag is tag; null
-        /// when there is none.
+        /// The object itself or the first of its descendants (inactive ones included, depth
+        /// first) whose tag is tag; null when there is none.
         /// </summary>
         public static GameObject GetTag(this GameObject gameObject, string tag)
         {
-            if (gameObject.CompareTag(tag))
+            foreach (Transform candidate in gameObject.GetComponentsInChildren<Transform>(true))
             {
-                return gameObject;
-            }
-
-            foreach (Transform child in gameObject.transform)
-            {
-                GameObject tagged = child.gameObject.GetTag(tag);
-
-                if (tagged != null)
+                if (string.Equals(candidate.gameObject.tag, tag))
                 {
-                    return tagged;
+                    return candidate.gameObject;
                 }
             }
 
@@ -234,23 +227,23 @@ namespace IXNOREN.Utils
         /// </summary>
         public static Bounds? GetEntireRenderBounds(this GameObject gameObject)
         {
-            Bounds? result = null;
+            Renderer[] renderers = gameObject.GetComponentsInChildren<Renderer>();
 
-            foreach (Renderer renderer in gameObject.GetComponentsInChildren<Renderer>())
+            if (renderers.Length == 0)
             {
-                if (result.HasValue)
-                {
-                    Bounds bounds = result.Value;
-                    bounds.Encapsulate(renderer.bounds);
-                    result = bounds;
-                }
-                else
-                {
-                    result = renderer.bounds;
-                }
+                return null;
             }
 
-            return result;
+            Vector3 min = renderers[0].bounds.min;
+            Vector3 max = renderers[0].bounds.max;
+
+            foreach (Renderer renderer in renderers)
+            {
+                min = MathUtils.Min(min, renderer.bounds.min);
+                max = MathUtils.Max(max, renderer.bounds.max);
+            }
+
+            return new Bounds(MathUtils.MidPoint(min, max), max - min);
         }
 
         #endregion

@@ -69,7 +69,7 @@ namespace IXNOREN.Utils
             mesh.SetVertices(vertices);
             mesh.SetNormals(normals);
             mesh.SetUVs(0, uvs);
-            mesh.SetTriangles(indices, 0);
+            mesh.SetIndices(indices.ToArray(), MeshTopology.Triangles, 0);
             mesh.RecalculateBounds();
             return mesh;
         }

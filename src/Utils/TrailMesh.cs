@@ -110,7 +110,7 @@ namespace IXNOREN.Utils
             Mesh.SetNormals(normals);
             Mesh.SetTangents(tangents);
             Mesh.SetUVs(0, uvs);
-            Mesh.SetTriangles(indices, 0);
+            Mesh.SetIndices(indices.ToArray(), MeshTopology.Triangles, 0);
             Mesh.RecalculateBounds();
         }
 
