@@ -14,7 +14,7 @@ namespace IXNOREN.Utils
         /// </summary>
         public static void FitEmissionToBounds(this ParticleSystem particleSystem, Bounds bounds, Quaternion rotation, Vector3? limit)
         {
-            Vector3 size = limit.HasValue ? Vector3.Min(bounds.size, limit.Value) : bounds.size;
+            Vector3 size = limit.HasValue ? MathUtils.Min(bounds.size, limit.Value) : bounds.size;
             Transform transform = particleSystem.transform;
 
             ParticleSystem.ShapeModule shape = particleSystem.shape;
