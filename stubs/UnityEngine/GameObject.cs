@@ -76,6 +76,11 @@ namespace UnityEngine
 
         public int layer { get; set; }
 
+        /// <summary>
+        /// The active scene; for a prefab (not part of any scene) an invalid one.
+        /// </summary>
+        public SceneManagement.Scene scene => IsAsset ? default : SceneManagement.SceneManager.GetActiveScene();
+
         public bool isStatic { get; set; }
 
         public bool activeSelf => ActiveSelf;

@@ -49,8 +49,14 @@ namespace UnityEngine
         public override int mipmapCount => Store.MipCount;
 
         /// <summary>
-        /// Replaces the pixel memory with a new, cleared one of that size and format.
+        /// Gives the texture a new size, keeping its format and mip setting; the pixels are cleared.
         /// </summary>
+        public bool Reinitialize(int width, int height)
+        {
+            Reinitialize(width, height, Store.Format, Store.MipCount > 1);
+            return true;
+        }
+
         internal void Reinitialize(int width, int height, TextureFormat format, bool hasMipMap)
         {
             Store = new PixelStore(format, width, height, 1, hasMipMap ? -1 : 1, false);

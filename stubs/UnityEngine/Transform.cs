@@ -320,6 +320,15 @@ namespace UnityEngine
         }
 
         /// <summary>
+        /// Turns about an axis in the Transform's own space by an angle in radians (the form of the
+        /// old API that Rotate(axis, degrees) replaced).
+        /// </summary>
+        public void RotateAroundLocal(Vector3 axis, float angle)
+        {
+            Rotate(axis, angle * Mathf.Rad2Deg, Space.Self);
+        }
+
+        /// <summary>
         /// Turns about the world axis through point, moving the position along.
         /// </summary>
         public void RotateAround(Vector3 point, Vector3 axis, float angle)

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.SceneManagement's Scene: names the scene loaded last.
+// Stand-in for UnityEngine.SceneManagement's Scene: names a loaded scene; the default value (what a
+// prefab's GameObject.scene gives) is not valid.
 namespace UnityEngine.SceneManagement
 {
     /// <summary>
@@ -6,11 +7,19 @@ namespace UnityEngine.SceneManagement
     /// </summary>
     public struct Scene
     {
+        private readonly bool Loaded;
+
         internal Scene(string name)
         {
             this.name = name;
+            Loaded = true;
         }
 
         public string name { get; }
+
+        public bool IsValid()
+        {
+            return Loaded;
+        }
     }
 }

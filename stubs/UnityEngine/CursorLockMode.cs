@@ -1,0 +1,13 @@
+// Stand-in for UnityEngine's CursorLockMode.
+namespace UnityEngine
+{
+    /// <summary>
+    /// How the mouse cursor is held.
+    /// </summary>
+    public enum CursorLockMode
+    {
+        None = 0,
+        Locked = 1,
+        Confined = 2
+    }
+}
