@@ -1,7 +1,8 @@
 // Not part of Unity's API: runs the stand-in's coroutines from the frame loop. A routine runs to its
-// first yield when started; then yield null, WaitForSeconds, a yielded Coroutine or IEnumerator
-// (started as a nested coroutine) and CustomYieldInstructions resume after Update (from the next
-// frame on), WaitForFixedUpdate after each fixed step, WaitForEndOfFrame at the end of the frame.
+// first yield when started; then yield null, WaitForSeconds and CustomYieldInstructions resume
+// after Update (from the next frame on), WaitForFixedUpdate after each fixed step,
+// WaitForEndOfFrame at the end of the frame; a yielded Coroutine or IEnumerator (started as a
+// nested coroutine) resumes its caller as soon as it ends.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -46,6 +47,7 @@ namespace UnityEngine
             if (!more || coroutine.Finished)
             {
                 Finish(coroutine);
+                ResumeWaitingOn(coroutine);
                 return;
             }
             object current = coroutine.Routine.Current;
@@ -61,6 +63,18 @@ namespace UnityEngine
                 default:
                     coroutine.Waiting = current;
                     break;
+            }
+        }
+
+        /// <summary>
+        /// A coroutine that yielded the one that just ended goes on at once, as in Unity.
+        /// </summary>
+        private static void ResumeWaitingOn(Coroutine ended)
+        {
+            Coroutine waiting = Running.Find(coroutine => !coroutine.Finished && coroutine.Waiting == ended);
+            if (waiting != null && waiting.Owner != null)
+            {
+                Step(waiting);
             }
         }
 
