@@ -220,9 +220,46 @@ namespace UnityEngine
             set => rotation = Quaternion.LookRotation(value);
         }
 
-        public Vector3 right => rotation * Vector3.right;
+        /// <summary>
+        /// Setting it turns the Transform the shortest way that brings its right axis onto the value.
+        /// </summary>
+        public Vector3 right
+        {
+            get => rotation * Vector3.right;
+            set => rotation = FromTo(Vector3.right, value);
+        }
 
-        public Vector3 up => rotation * Vector3.up;
+        /// <summary>
+        /// Setting it turns the Transform the shortest way that brings its up axis onto the value.
+        /// </summary>
+        public Vector3 up
+        {
+            get => rotation * Vector3.up;
+            set => rotation = FromTo(Vector3.up, value);
+        }
+
+        /// <summary>
+        /// The rotation about the axis perpendicular to both that turns from onto to.
+        /// </summary>
+        private static Quaternion FromTo(Vector3 from, Vector3 to)
+        {
+            Vector3 target = to.normalized;
+            if (target.sqrMagnitude < 1e-12f)
+            {
+                return Quaternion.identity;
+            }
+            float cos = Mathf.Clamp(Vector3.Dot(from, target), -1f, 1f);
+            Vector3 axis = Vector3.Cross(from, target);
+            if (axis.sqrMagnitude < 1e-12f)
+            {
+                if (cos > 0f)
+                {
+                    return Quaternion.identity;
+                }
+                axis = Vector3.Cross(from, Mathf.Abs(from.x) < 0.9f ? Vector3.right : Vector3.up);
+            }
+            return Quaternion.AngleAxis(MathF.Acos(cos) * Mathf.Rad2Deg, axis.normalized);
+        }
         #endregion
 
         #region Space conversions
