@@ -184,12 +184,11 @@ namespace IXNOREN.World
             // Get bounds
             var _bounds = MathUtils.CreateBounds(MinMaxX.x + Zone.OriginOffsetX, MinMaxX.y + Zone.OriginOffsetX, MinMaxY.x, MinMaxY.y, MinMaxZ.x + Zone.OriginOffsetZ, MinMaxZ.y + Zone.OriginOffsetZ);
 
-            // Create Terraformer for current zone
-            Terraformer _terraformer = new Terraformer(Systems.World, _bounds, true);
             // Only round shapes are flattened; cubes never change the heightmap here.
             if (FlattenHeights && (Shape == RegionShape.Sphere || Shape == RegionShape.Circle))
             {
-                _terraformer.FlattenCircle((int)(Origin.x + Zone.OriginOffsetX), (int)(Origin.z + Zone.OriginOffsetZ), Size, Vector3.zero);
+                // Flattens the circle within the zone's bounds to the height at its center.
+                new FlattenOperation(FlattenType.Origin, 1f, 1f, 0, 0).Execute(Systems.World, new Circle(_bounds, (int)(Origin.x + Zone.OriginOffsetX), (int)(Origin.z + Zone.OriginOffsetZ), Size, 1));
             }
         }
 
