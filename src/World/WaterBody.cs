@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using IXNOREN.Game;
 using IXNOREN.General.Rendering;
+using RenderFeature = IXNOREN.General.Rendering.RenderFeature;
 
 namespace IXNOREN.World
 {

@@ -1,5 +1,6 @@
 using UnityEngine;
 using IXNOREN.General.Rendering;
+using RenderFeature = IXNOREN.General.Rendering.RenderFeature;
 using IXNOREN.Utils;
 
 namespace IXNOREN.World

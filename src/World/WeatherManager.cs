@@ -6,6 +6,7 @@ using IXNOREN.Utils;
 using Sirenix.Serialization;
 using UnityEngine;
 using IXNOREN.General.Rendering;
+using RenderFeature = IXNOREN.General.Rendering.RenderFeature;
 
 namespace IXNOREN.World
 {
