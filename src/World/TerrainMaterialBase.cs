@@ -99,7 +99,7 @@ namespace IXNOREN.World {
 
             MaterialInstance.SetTexture(ShaderIds.SplatMap, SplatMap);
             MaterialInstance.SetTexture(ShaderIds.RegrowthMap, RegrowthMap);
-            MaterialInstance.SetTexture(ShaderIds.AlbeodMaps, AlbedoMaps);
+            MaterialInstance.SetTexture(ShaderIds.AlbedoMaps, AlbedoMaps);
             MaterialInstance.SetTexture(ShaderIds.NormalMaps, NormalMaps);
             MaterialInstance.SetTexture(ShaderIds.RoughnessMaps, RoughnessMaps);
             MaterialInstance.SetTexture(ShaderIds.OcclusionMaps, OcclusionMaps);
