@@ -14,7 +14,7 @@ using IXNOREN.Entities;
 
 namespace IXNOREN.Build
 {
-    [UsedImplicitly(UsedImplicitlyFlags.Constructor)]
+    [JetBrains.Annotations.UsedImplicitly(JetBrains.Annotations.ImplicitUseKindFlags.InstantiatedWithFixedConstructorSignature)]
     public sealed class BuildEvents
     {
         /// <summary>
