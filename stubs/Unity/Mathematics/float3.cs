@@ -1,0 +1,24 @@
+// Stand-in for Unity.Mathematics' float3: three float components, converting to and from Vector3.
+namespace Unity.Mathematics
+{
+    /// <summary>
+    /// A three-component float vector; converts implicitly to and from UnityEngine.Vector3.
+    /// </summary>
+    public struct float3
+    {
+        public float x;
+        public float y;
+        public float z;
+
+        public float3(float x, float y, float z)
+        {
+            this.x = x;
+            this.y = y;
+            this.z = z;
+        }
+
+        public static implicit operator float3(UnityEngine.Vector3 v) => new float3(v.x, v.y, v.z);
+
+        public static implicit operator UnityEngine.Vector3(float3 v) => new UnityEngine.Vector3(v.x, v.y, v.z);
+    }
+}
