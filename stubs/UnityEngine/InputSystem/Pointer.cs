@@ -1,0 +1,18 @@
+// Stand-in for the Input System's Pointer: a device with a screen position.
+using UnityEngine.InputSystem.Controls;
+
+namespace UnityEngine.InputSystem
+{
+    /// <summary>
+    /// A device with a position in screen pixels.
+    /// </summary>
+    public class Pointer : InputDevice
+    {
+        public Pointer()
+        {
+            position = new Vector2Control { name = "position", device = this };
+        }
+
+        public Vector2Control position { get; }
+    }
+}
