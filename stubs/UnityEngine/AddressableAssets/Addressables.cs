@@ -5,7 +5,7 @@
 // when they are made, so IsDone is true at once, WaitForCompletion returns at once, and a Completed
 // handler runs as soon as it is added. As in Unity, locations for an unknown key or label come back
 // Succeeded with an empty list, and loading an asset under an unknown key fails with an
-// InvalidKeyException.
+// InvalidKeyException, which is also logged.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -49,7 +49,9 @@ namespace UnityEngine.AddressableAssets
             var entry = Catalog.Find(key, typeof(TObject)).FirstOrDefault();
             if (entry == null)
             {
-                operation.Complete(AsyncOperationStatus.Failed, null, new InvalidKeyException(key, typeof(TObject)));
+                var exception = new InvalidKeyException(key, typeof(TObject));
+                Debug.LogException(exception);
+                operation.Complete(AsyncOperationStatus.Failed, null, exception);
             }
             else
             {

@@ -9,7 +9,8 @@
 // started and performed when pressed past 0.5 and canceled when let go below 0.375; a Value raises
 // started and performed when it leaves its default, performed on each change, canceled when it
 // returns to default; a PassThrough raises performed on every change. Only enabled actions raise;
-// a disabled action ignores them. Disabling an action in progress cancels it.
+// a disabled action ignores them. Disabling an action in progress cancels it. A callback that throws
+// is logged and the other callbacks still run.
 // Find an action by name with InputActionAsset.FindAction, e.g. on the PlayerInput's actions.
 using System;
 using System.Collections.Generic;
@@ -205,17 +206,41 @@ namespace UnityEngine.InputSystem
             switch (newPhase)
             {
                 case InputActionPhase.Started:
-                    started?.Invoke(context);
+                    InvokeSafely(started, context, "started");
                     break;
                 case InputActionPhase.Performed:
-                    performed?.Invoke(context);
+                    InvokeSafely(performed, context, "performed");
                     break;
                 case InputActionPhase.Canceled:
-                    canceled?.Invoke(context);
+                    InvokeSafely(canceled, context, "canceled");
                     break;
             }
 
             actionMap?.RaiseActionTriggered(context);
+        }
+
+        /// <summary>
+        /// Calls each callback in turn; one that throws is logged and the rest still run.
+        /// </summary>
+        internal static void InvokeSafely(Action<CallbackContext> callbacks, CallbackContext context, string callbackName)
+        {
+            if (callbacks == null)
+            {
+                return;
+            }
+
+            foreach (Action<CallbackContext> callback in callbacks.GetInvocationList())
+            {
+                try
+                {
+                    callback(context);
+                }
+                catch (Exception exception)
+                {
+                    Debug.LogError($"{exception.GetType().Name} while executing '{callbackName}' callbacks of '{context.action?.name}'");
+                    Debug.LogException(exception);
+                }
+            }
         }
 
         /// <summary>

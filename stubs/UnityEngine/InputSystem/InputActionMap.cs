@@ -62,7 +62,7 @@ namespace UnityEngine.InputSystem
 
         internal void RaiseActionTriggered(InputAction.CallbackContext context)
         {
-            actionTriggered?.Invoke(context);
+            InputAction.InvokeSafely(actionTriggered, context, "actionTriggered");
             asset?.RaiseActionTriggered(context);
         }
     }

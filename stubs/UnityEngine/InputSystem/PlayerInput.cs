@@ -130,7 +130,7 @@ namespace UnityEngine.InputSystem
 
         private void OnActionTriggered(InputAction.CallbackContext context)
         {
-            onActionTriggered?.Invoke(context);
+            InputAction.InvokeSafely(onActionTriggered, context, "onActionTriggered");
         }
     }
 }
