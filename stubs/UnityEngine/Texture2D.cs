@@ -4,6 +4,7 @@
 // pixels, so it leaves the texture as it is). PNG encoding and decoding are in ImageConversion.
 using System;
 using System.Runtime.InteropServices;
+using Unity.Collections;
 
 namespace UnityEngine
 {
@@ -174,6 +175,15 @@ namespace UnityEngine
         public byte[] GetRawTextureData()
         {
             return (byte[])Store.Data.Clone();
+        }
+
+        /// <summary>
+        /// The raw data read as T (float for RFloat, Color for RGBAFloat, Color32 for RGBA32), as a
+        /// copy: writing to it does not change the texture.
+        /// </summary>
+        public NativeArray<T> GetRawTextureData<T>() where T : struct
+        {
+            return new NativeArray<T>(MemoryMarshal.Cast<byte, T>(Store.Data).ToArray(), Allocator.None);
         }
 
         /// <summary>
