@@ -3,5 +3,6 @@ namespace UnityEngine
 {
     public sealed class Mesh : Object
     {
+        public Bounds bounds { get; set; }
     }
 }
