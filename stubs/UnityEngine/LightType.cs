@@ -1,0 +1,10 @@
+// Stand-in for UnityEngine's LightType.
+namespace UnityEngine
+{
+    public enum LightType
+    {
+        Spot = 0,
+        Directional = 1,
+        Point = 2
+    }
+}
