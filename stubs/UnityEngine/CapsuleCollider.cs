@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine's CapsuleCollider: keeps its center, radius and height, and gives its bounds (the
-// capsule lying along its Y axis, the engine's default direction). Collides with nothing.
+// Stand-in for UnityEngine's CapsuleCollider: keeps its center, radius, height and direction, and gives its
+// bounds. Collides with nothing.
 namespace UnityEngine
 {
     public class CapsuleCollider : Collider
@@ -10,10 +10,14 @@ namespace UnityEngine
         /// <summary>The whole height, end caps included.</summary>
         public float height { get; set; } = 2f;
 
+        /// <summary>The axis the capsule lies along: 0 for X, 1 for Y, 2 for Z.</summary>
+        public int direction { get; set; } = 1;
+
         protected override Bounds LocalBounds()
         {
             float width = 2f * radius;
-            return new Bounds(center, new Vector3(width, Mathf.Max(height, width), width));
+            float length = Mathf.Max(height, width);
+            return new Bounds(center, new Vector3(direction == 0 ? length : width, direction == 1 ? length : width, direction == 2 ? length : width));
         }
     }
 }

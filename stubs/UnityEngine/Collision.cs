@@ -9,6 +9,9 @@ namespace UnityEngine
         /// <summary>The object collided with.</summary>
         public GameObject gameObject { get; }
 
+        /// <summary>The linear velocity of the two bodies relative to each other.</summary>
+        public Vector3 relativeVelocity { get; }
+
         public int contactCount => Contacts.Length;
 
         public ContactPoint GetContact(int index) => Contacts[index];
