@@ -19,8 +19,6 @@ namespace UnityEngine
         /// <summary>The render texture that reads of pixels (Texture2D.ReadPixels) take from; null for the screen.</summary>
         public static RenderTexture active { get; set; }
 
-        public new int width { get; set; }
-        public new int height { get; set; }
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
 
