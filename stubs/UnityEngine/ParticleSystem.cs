@@ -12,6 +12,9 @@ namespace UnityEngine
         private float StartSizeMultiplier = 1f;
         private int MaxParticles = 1000;
         private MinMaxCurve RateOverTime = new MinMaxCurve(10f);
+        private ParticleSystemShapeType ShapeType = ParticleSystemShapeType.Cone;
+        private Vector3 ShapePosition = Vector3.zero;
+        private Vector3 ShapeRotation = Vector3.zero;
         private Vector3 ShapeScale = Vector3.one;
 
         public bool isPlaying => false;
@@ -71,6 +74,26 @@ namespace UnityEngine
             internal ShapeModule(ParticleSystem system)
             {
                 System = system;
+            }
+
+            public ParticleSystemShapeType shapeType
+            {
+                get => System.ShapeType;
+                set => System.ShapeType = value;
+            }
+
+            /// <summary>The shape's offset in the system's local space.</summary>
+            public Vector3 position
+            {
+                get => System.ShapePosition;
+                set => System.ShapePosition = value;
+            }
+
+            /// <summary>The shape's turn in the system's local space, as Euler angles in degrees.</summary>
+            public Vector3 rotation
+            {
+                get => System.ShapeRotation;
+                set => System.ShapeRotation = value;
             }
 
             public Vector3 scale
