@@ -1,0 +1,14 @@
+// Stand-in for Behavior Designer's TaskStatus: what a task's OnUpdate reports.
+namespace BehaviorDesigner.Runtime.Tasks
+{
+    /// <summary>
+    /// The state of a task after an update.
+    /// </summary>
+    public enum TaskStatus
+    {
+        Inactive,
+        Failure,
+        Success,
+        Running
+    }
+}
