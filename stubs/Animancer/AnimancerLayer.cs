@@ -12,11 +12,9 @@ namespace Animancer
     {
         private readonly List<AnimancerState> States = new List<AnimancerState>();
 
-        public float Weight { get; set; }
+        private float Weight;
 
-        public AvatarMask Mask { get; private set; }
-
-        public AnimancerState CurrentState { get; private set; }
+        private AvatarMask Mask;
 
         public void SetMask(AvatarMask mask)
         {
@@ -48,7 +46,6 @@ namespace Animancer
             }
 
             state.Play();
-            CurrentState = state;
             return state;
         }
 

@@ -32,15 +32,11 @@ namespace KinematicCharacterController
         public Vector3 TransientPosition { get; private set; }
 
         /// <summary>
-        /// The rotation during and after the motor's update.
-        /// </summary>
-        public Quaternion TransientRotation { get; private set; }
-
-        /// <summary>
         /// The character's up direction.
         /// </summary>
         public Vector3 CharacterUp => TransientRotation * Vector3.up;
 
+        private Quaternion TransientRotation;
         private Vector3 BaseVelocity;
         private bool GroundSolvingActive = true;
         private float MustUngroundTime;
