@@ -1,10 +1,8 @@
-using Core;
 using Pathfinding;
 using System;
 using Unity.Profiling;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using IXNOREN.Dev;
 using IXNOREN.Input;
 using IXNOREN.SaveLoad;
 using IXNOREN.Utils;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Core;
 using Pathfinding;
 using Sirenix.Serialization;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Core;
 using Sirenix.OdinInspector;
 using System;
 using System.Collections.Concurrent;

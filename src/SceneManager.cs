@@ -1,4 +1,3 @@
-using Core;
 using Newtonsoft.Json;
 using Sirenix.OdinInspector;
 using System;

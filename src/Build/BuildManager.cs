@@ -1,15 +1,11 @@
 using UnityEngine;
 using System.Linq;
 using System.Diagnostics;
-using IXNOREN.Build.Recipes;
 using System;
 using IXNOREN.General.Rendering;
 using Stopwatch = System.Diagnostics.Stopwatch;
 using IXNOREN.Utils;
 using IXNOREN.Input;
-using IXNOREN.Utils.Attributes;
-using IXNOREN.Integrations.AlineGizmos;
-using IXNOREN.Integrations.OdinInspector;
 using IXNOREN.Entities;
 
 namespace IXNOREN.Build

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using IXNOREN.Entities;
-using IXNOREN.Systems;
 using IXNOREN.Utils;
 
 namespace IXNOREN.Build

@@ -3,7 +3,6 @@ using UnityEngine;
 using IXNOREN.General.Rendering;
 using IXNOREN.Input;
 using IXNOREN.Utils;
-using IXNOREN.Utils.Attributes;
 
 namespace IXNOREN.Build
 {

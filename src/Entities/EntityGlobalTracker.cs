@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-using IXNOREN.Scenes;
 using IXNOREN.Utils;
 using IXNOREN.World;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using IXNOREN.Build;
-using IXNOREN.Build.Decor;
 using IXNOREN.Database;
 using IXNOREN.Database.Models;
 using IXNOREN.Utils;

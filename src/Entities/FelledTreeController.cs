@@ -4,7 +4,6 @@ using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using UnityEngine;
 using IXNOREN.Entities;
-using IXNOREN.Entities.Rendering;
 using IXNOREN.General.Behaviors;
 using IXNOREN.Utils;
 

@@ -1,9 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using IXNOREN.Animation;
-using IXNOREN.Entities.Caveman;
 using IXNOREN.Entities.State.Character;
-using IXNOREN.Environment;
 using IXNOREN.Items;
 
 namespace IXNOREN.Entities

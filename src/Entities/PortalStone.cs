@@ -3,7 +3,6 @@ using Sirenix.Serialization;
 using UnityEngine;
 using IXNOREN.Database;
 using IXNOREN.Database.Models;
-using IXNOREN.DependencyInjection;
 using IXNOREN.Interactables;
 using IXNOREN.Utils;
 using IXNOREN.World;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Sirenix.Serialization;
 using UnityEngine;
 using IXNOREN.Audio;
-using IXNOREN.Spawns;
 using IXNOREN.Utils;
 
 namespace IXNOREN.Entities {

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.InputSystem;
 using IXNOREN.Build;
 using IXNOREN.Entities;
-using IXNOREN.Inventory;
 using IXNOREN.Utils;
 
 namespace IXNOREN.Input

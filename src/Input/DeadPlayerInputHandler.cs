@@ -1,9 +1,7 @@
 using UnityEngine;
 using UnityEngine.InputSystem;
-using IXNOREN.Action;
 using IXNOREN.Entities;
 using IXNOREN.Interactables;
-using IXNOREN.SceneManagement;
 using IXNOREN.Utils;
 
 namespace IXNOREN.Input

@@ -3,10 +3,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using IXNOREN.Build;
-using IXNOREN.Cooking.Cookware;
-using IXNOREN.Devices;
 using IXNOREN.Entities;
-using IXNOREN.Managers;
 using IXNOREN.UI;
 using IXNOREN.Utils;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using IXNOREN.Collections;
 using IXNOREN.Entities;
 using IXNOREN.Utils;
 

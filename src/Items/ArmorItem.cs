@@ -1,8 +1,6 @@
 using UnityEngine;
 using IXNOREN.Database;
 using IXNOREN.Entities;
-using IXNOREN.Systems;
-using IXNOREN.Tags;
 using IXNOREN.UI;
 
 namespace IXNOREN.Items

@@ -8,7 +8,6 @@ using IXNOREN.UI;
 using IXNOREN.Database.Models;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
-using IXNOREN.Database.Configurations;
 using IXNOREN.Utils;
 using Animancer;
 using static IXNOREN.Items.Inventory;

@@ -1,5 +1,4 @@
 using System;
-using IXNOREN.Database.Models.Serializables;
 using IXNOREN.General;
 
 namespace IXNOREN.Items

@@ -3,7 +3,6 @@ using UnityEngine;
 using IXNOREN.Entities;
 using IXNOREN.General.Behaviors;
 using IXNOREN.General.Rendering;
-using IXNOREN.Systems;
 using IXNOREN.Utils;
 
 namespace IXNOREN.Items

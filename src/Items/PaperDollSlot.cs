@@ -1,5 +1,4 @@
 using System;
-using IXNOREN.Events;
 
 namespace IXNOREN.Items {
     /// <summary>

@@ -5,7 +5,6 @@ using IXNOREN.Animation;
 using IXNOREN.Audio;
 using IXNOREN.Database.Models;
 using IXNOREN.Entities;
-using IXNOREN.Management;
 using IXNOREN.Utils;
 
 namespace IXNOREN.Items

@@ -7,8 +7,6 @@ using IXNOREN.Database;
 using IXNOREN.Database.Models;
 using IXNOREN.Entities;
 using IXNOREN.Items;
-using IXNOREN.Systems;
-using IXNOREN.UI.Binding;
 using IXNOREN.World.Terraform;
 
 namespace IXNOREN.UI

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using IXNOREN.SaveLoad;
-using IXNOREN.SceneHelpers;
 using IXNOREN.World;
 using IXNOREN.General.Rendering;
 

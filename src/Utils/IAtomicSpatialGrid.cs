@@ -84,6 +84,6 @@ namespace IXNOREN.Utils
         /// <summary>
         /// Gets the cell position of a given world space position.
         /// </summary>
-        public (int, int) GetCellIndex(float x, float z);
+        public (int x, int z) GetCellIndex(float x, float z);
     }
 }

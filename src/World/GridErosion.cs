@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 
 using IXNOREN.Utils;
-using IXNOREN.General.Debugging;
 
 namespace IXNOREN.World
 {

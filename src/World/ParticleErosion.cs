@@ -5,7 +5,6 @@ using System.Threading;
 using System.Collections.Generic;
 
 using IXNOREN.Utils;
-using IXNOREN.General.Debugging;
 
 namespace IXNOREN.World
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using IXNOREN.Systems;
 using IXNOREN.Utils;
 using IXNOREN.SaveLoad;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using IXNOREN.Entities;
-using IXNOREN.Terrain;
 using System;
 using IXNOREN.Build;
 using IXNOREN.World.Navigation;

@@ -3,7 +3,6 @@ using System;
 using IXNOREN.Utils;
 using IXNOREN.Entities;
 using System.Collections.Generic;
-using IXNOREN.Terrain;
 
 namespace IXNOREN.World
 {

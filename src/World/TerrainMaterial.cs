@@ -1,5 +1,4 @@
 using UnityEngine;
-using IXNOREN.EnhancedUI.WorldTools;
 using IXNOREN.General;
 using IXNOREN.General.Rendering;
 using IXNOREN.SaveLoad;

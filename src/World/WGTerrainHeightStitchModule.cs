@@ -1,4 +1,3 @@
-using IXNOREN.Terrains;
 
 namespace IXNOREN.World {
     /// <summary>

@@ -1,4 +1,3 @@
-using Game;
 using IXNOREN.Utils;
 using UnityEngine;
 

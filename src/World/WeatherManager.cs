@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using IXNOREN.Core;
-using IXNOREN.Graphics;
 using IXNOREN.Utils;
 
 using Sirenix.Serialization;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using UnityEngine;
 using IXNOREN.Utils;
-using IXNOREN.World.Modules.Generation.ZoneModules;
 
 namespace IXNOREN.World
 {
