@@ -161,7 +161,7 @@ namespace IXNOREN.Build
 
             try
             {
-                Entity entity = GameManager.Instance.Entities.SpawnEntity(buildableId, Position, Rotation);
+                Entity entity = GameManager.Instance.Entities.SpawnEntity(buildableId, Position, Rotation, Vector3.one);
                 entityInstanceGuid = entity.InstanceGuid; 
                 // Added right after spawning so destroying the piece can return its cost.
                 entity.gameObject.AddComponent<RefundRecipeOnDestruction>();

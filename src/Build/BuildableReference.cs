@@ -209,7 +209,7 @@ namespace IXNOREN.Build
 				{
 					foreach (SpawnDescriptor spawn in descriptor.SpawnsOnDestruction)
 					{
-						Systems.Spawns.SpawnIndividual(spawn, Systems.Random, gameObject, null, null, null, descriptor.SpawnDelayTicks);
+						Systems.Spawns.SpawnIndividual(spawn, Systems.Random, gameObject, null, null, null, descriptor.SpawnDelayTicks, null, null, null);
 					}
 				}
 			}

@@ -176,6 +176,7 @@ namespace IXNOREN.Entities
                 AudioStruckBlocked,
                 AudioCategory.Effect,
                 point,
+                minDistance: GlobalEntityEffects.MinWeaponAudioDistance,
                 maxDistance: GlobalEntityEffects.MaxWeaponAudioDistance
             );
         }
@@ -277,6 +278,7 @@ namespace IXNOREN.Entities
                 sound,
                 AudioCategory.Effect,
                 point,
+                minDistance: GlobalEntityEffects.MinWeaponAudioDistance,
                 maxDistance: GlobalEntityEffects.MaxWeaponAudioDistance
             );
         }

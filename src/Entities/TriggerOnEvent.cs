@@ -273,7 +273,7 @@ namespace IXNOREN.Entities {
             private void TriggerAudio() {
                 if (string.IsNullOrEmpty(Audio)) return;
                 AudioResource aud = Parent.Systems.Audio.AudioDictionary.GetAudioResource(Audio);
-                Parent.Systems.Audio.PlayAudio(aud, AudioType, worldPos:Parent.transform.position, minDist:MinDistance, maxDist:MaxDistance, volume:VolumeModifier);
+                Parent.Systems.Audio.PlayAudio(aud, AudioType, positionWS:Parent.transform.position, minDistance:MinDistance, maxDistance:MaxDistance, volume:VolumeModifier);
             }
 
             private void TriggerSpawns() {
@@ -287,8 +287,8 @@ namespace IXNOREN.Entities {
                 // weighted pools below pass it.
                 Parent.Systems.Spawns.SpawnFromPool(PredefinedSpawnPool, Parent.gameObject, shell, PointOfContact?.Point, PointOfContact?.Normal, Parent.OnEntitySpawned, Parent.OnItemSpawned, Parent.OnPrefabSpawned);
                 // A null PointOfContact passes null point and normal to the spawner.
-                Parent.Systems.Spawns.SpawnFromPool(ChanceSpawns, Parent.gameObject, shell, PointOfContact?.Point, PointOfContact?.Normal, delay:Parent.SpawnDelay, Parent.OnEntitySpawned, Parent.OnItemSpawned, Parent.OnPrefabSpawned);
-                Parent.Systems.Spawns.SpawnFromPool(WeightedSpawns, Parent.gameObject, shell, PointOfContact?.Point, PointOfContact?.Normal, delay: Parent.SpawnDelay, Parent.OnEntitySpawned, Parent.OnItemSpawned, Parent.OnPrefabSpawned);
+                Parent.Systems.Spawns.SpawnFromPool(ChanceSpawns, Parent.gameObject, shell, PointOfContact?.Point, PointOfContact?.Normal, spawnDelay:Parent.SpawnDelay, Parent.OnEntitySpawned, Parent.OnItemSpawned, Parent.OnPrefabSpawned);
+                Parent.Systems.Spawns.SpawnFromPool(WeightedSpawns, Parent.gameObject, shell, PointOfContact?.Point, PointOfContact?.Normal, spawnDelay: Parent.SpawnDelay, Parent.OnEntitySpawned, Parent.OnItemSpawned, Parent.OnPrefabSpawned);
             }
 
             private void TriggerActivations() {

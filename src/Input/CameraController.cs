@@ -209,7 +209,7 @@ namespace IXNOREN.Input {
                 BoundsRadius,
                 offsetVec.magnitude,
                 LayerMasks.Except(8, 6),
-                includeTriggers: true
+                trimTriggers: false
             );
             // Water is the only trigger layer kept, so the camera stops at the water surface but
             // passes through other triggers.

@@ -68,7 +68,7 @@ namespace IXNOREN.Input
             }
 
             // update player look
-            Controller.SetLookDirection(lookDirection);
+            Controller.SetLookDirection(lookDirection, Vector3.up);
         }
 
         /// <summary>

@@ -19,7 +19,7 @@ namespace IXNOREN.Input
             var cameraPosition = GameManager.Instance.PlayerData.PlayerCameraGo.transform.position;
             var cameraForward = GameManager.Instance.PlayerData.PlayerCameraGo.transform.forward;
             // Sphere of radius 5 cast forward from the camera for TargetLockDistance.
-            var hits = PhysicsUtils.SphereCastAllOrdered(cameraPosition, cameraForward, 5, TargetLockDistance);
+            var hits = PhysicsUtils.SphereCastAllOrdered(cameraPosition, cameraForward, 5, TargetLockDistance, LayerMasks.All);
             if (hits.Count > 0)
             {
                 CharacterEntity closestEntity = null;

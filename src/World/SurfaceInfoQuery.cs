@@ -71,7 +71,7 @@ namespace IXNOREN.World
 			Ray ray = new Ray (PositionWS.AddY (0.1f), Vector3.down);
 			List<Entity> ignoredEntities = GameManager.Instance.Entities.GlobalEntityTracker.GetMany (IgnoredEntities);
 
-			RaycastHit[] hits = PhysicsUtils.RaycastAllExclude (
+			List<RaycastHit> hits = PhysicsUtils.RaycastAllExclude (
 				ray, 
 				Range + 0.1f,
 				LayerMasks.ExceptPlayerVolumeRaycast,

@@ -358,8 +358,8 @@ namespace IXNOREN.World
 
                     meshes[x, z].RebuildPartC
                     (
-                        highResolutionMesh: meshParts[x, z].Item1,
-                        lowResolutionMesh: meshParts[x, z].Item2
+                        high: meshParts[x, z].Item1,
+                        low: meshParts[x, z].Item2
                     );
 
                     // The flag is cleared only after part C, so a tile stays dirty, and is rebuilt
@@ -1005,8 +1005,8 @@ namespace IXNOREN.World
 
                 Segment.TerrainMesh.RebuildPartB
                 (
-                    highResolutionMesh: HighResolutionMesh,
-                    lowResolutionMesh: LowResolutionMesh,
+                    high: HighResolutionMesh,
+                    low: LowResolutionMesh,
                     segment: Segment,
                     maxHeight: Segment.MaxHeight
                 );

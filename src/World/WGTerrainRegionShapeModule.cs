@@ -131,7 +131,7 @@ namespace IXNOREN.World
 
             // Samples are local to the MinMaxX/MinMaxZ rectangle, with a minimum spacing of 10
             // units.
-            var sampler = new UniformPoissonSampler2D(Systems.Random, 10f, MinMaxX.y - MinMaxX.x, MinMaxZ.y - MinMaxZ.x, MinMaxX.x, MinMaxZ.x);
+            var sampler = new UniformPoissonSampler2D(Systems.Random, 10f, MinMaxX.y - MinMaxX.x, MinMaxZ.y - MinMaxZ.x, offsetX: MinMaxX.x, offsetY: MinMaxZ.x);
             Vector3? alternateOrigin = null;
             if (!sampler.Generate()) return;
             // A key of -1 means that no parent region is required.

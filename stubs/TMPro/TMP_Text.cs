@@ -18,5 +18,10 @@ namespace TMPro
         public float fontSize { get; set; } = 36f;
 
         public virtual Material fontMaterial { get; set; }
+
+        /// <summary>
+        /// Nothing is laid out or drawn here, so the rendered text has no width.
+        /// </summary>
+        public float renderedWidth => 0f;
     }
 }

@@ -71,7 +71,7 @@ namespace IXNOREN.General.Behaviors
 
 		private bool ResetPositionOfCharacterController()
 		{
-			KinematicCharacterController controller = gameObject.GetComponent<KinematicCharacterController>();
+			Input.KinematicCharacterController controller = gameObject.GetComponent<Input.KinematicCharacterController>();
 			if (controller == null) return false;
 
 			controller.SetPositionOverride(LastStationaryPosition.AddY(ResetOffset));

@@ -15,11 +15,11 @@ namespace IXNOREN.General.Behaviors
 		{
 			// Renders the material into a square target of Dimensions pixels and then writes it
 			// out as a PNG.
-			RenderTexture rt = RenderScreenQuad.Blit(
+			Texture2D rt = RenderScreenQuad.Blit(
 				material: Material,
 				width: Dimensions,
 				height: Dimensions,
-				pass: 0,
+				depth: 0,
 				textureFormat: UnityEngine.TextureFormat.RGBA32,
 				renderTextureFormat: RenderTextureFormat.ARGB32
 			);

@@ -97,8 +97,8 @@ namespace IXNOREN.General.DevTools
 				seed: this.Seed,
 				mix: this.Mix,
 				distortion: this.Distortion,
-				tilePeriod: this.TilePeriod,
-				normalize: this.Normalize
+				simplexPeriod: this.TilePeriod,
+				normalized: this.Normalize
 			);
 
 			timer.Stop();
@@ -179,8 +179,8 @@ namespace IXNOREN.General.DevTools
 					seed: this.Seed,
 					mix: this.Mix,
 					distortion: this.Distortion,
-					tilePeriod: this.TilePeriod,
-					normalize: this.Normalize);
+					simplexPeriod: this.TilePeriod,
+					normalized: this.Normalize);
 			}
 			else
 			{
@@ -199,9 +199,9 @@ namespace IXNOREN.General.DevTools
 					seed: this.Seed,
 					mix: this.Mix,
 					distortion: this.Distortion,
-					tilePeriod: this.TilePeriod,
-					normalize: this.Normalize,
-					threadPool: pool);
+					simplexPeriod: this.TilePeriod,
+					normalized: this.Normalize,
+					threads: pool);
 			}
 
 			timer.Stop();

@@ -175,12 +175,12 @@ namespace IXNOREN.General.Behaviors.Buoyancy
 
             if (DebugDrawAboveWaterTriangles)
             {
-                BuoyantMesh.DebugDrawAboveWaterTriangles(AboveWaterTriangleColor, AboveWaterTriangleNormalColor, debugDrawShadedTriangleNormals: DebugDrawAboveWaterTriangleNormals);
+                BuoyantMesh.DebugDrawAboveWaterTriangles(AboveWaterTriangleColor, AboveWaterTriangleNormalColor, drawNormals: DebugDrawAboveWaterTriangleNormals);
             }
 
             if (DebugDrawUnderWaterTriangles)
             {
-                BuoyantMesh.DebugDrawUnderWaterTriangles(UnderWaterTriangleColor, UnderWaterTriangleNormalColor, debugDrawShadedTriangleNormals: DebugDrawUnderWaterTriangleNormals);
+                BuoyantMesh.DebugDrawUnderWaterTriangles(UnderWaterTriangleColor, UnderWaterTriangleNormalColor, drawNormals: DebugDrawUnderWaterTriangleNormals);
             }
             
             if (DebugDrawWaterLine)
