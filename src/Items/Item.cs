@@ -4,7 +4,6 @@ using UnityEngine;
 using IXNOREN.Entities;
 using IXNOREN.Interactables;
 using IXNOREN.Utils;
-using Gizmos = Drawing.Gizmos;
 
 namespace IXNOREN.Items
 {
