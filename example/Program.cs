@@ -25,23 +25,7 @@ namespace Example
 
         public static int Main(string[] args)
         {
-            GameObject prefab = BuildGameManagerPrefab();
-
-            // The scene: the bootstrap, with its fields set as the scene would, and the event system.
-            new GameObject("EventSystem", typeof(EventSystem));
-            var bootstrapObject = new GameObject("Bootstrap");
-            bootstrapObject.SetActive(false);
-            if (args.Length > 0)
-            {
-                var bootstrap = bootstrapObject.AddComponent<TestGameBootstrap>();
-                bootstrap.GameManagerPrefab = prefab;
-                bootstrap.StartScene = args[0];
-            }
-            else
-            {
-                bootstrapObject.AddComponent<MainMenuGameBootstrap>().GameManagerPrefab = prefab;
-            }
-            bootstrapObject.SetActive(true);
+            StartBootstrap(BuildGameManagerPrefab(), args.Length > 0 ? args[0] : null);
 
             for (int i = 0; i < MaxStartFrames && EngineLoop.IsRunning && !(GameManager.Instance?.Ready ?? false); i++)
             {
@@ -67,10 +51,36 @@ namespace Example
         }
 
         /// <summary>
+        /// The scene: the event system and the bootstrap, with its fields set as the scene would. With a
+        /// scene id, TestGameBootstrap starts play in that scene; without, MainMenuGameBootstrap.
+        /// </summary>
+        public static GameBootstrapBase StartBootstrap(GameObject prefab, string sceneId)
+        {
+            new GameObject("EventSystem", typeof(EventSystem));
+            new GameObject("AstarPath", typeof(AstarPath));
+            var bootstrapObject = new GameObject("Bootstrap");
+            bootstrapObject.SetActive(false);
+            GameBootstrapBase bootstrap;
+            if (sceneId != null)
+            {
+                var testBootstrap = bootstrapObject.AddComponent<TestGameBootstrap>();
+                testBootstrap.StartScene = sceneId;
+                bootstrap = testBootstrap;
+            }
+            else
+            {
+                bootstrap = bootstrapObject.AddComponent<MainMenuGameBootstrap>();
+            }
+            bootstrap.GameManagerPrefab = prefab;
+            bootstrapObject.SetActive(true);
+            return bootstrap;
+        }
+
+        /// <summary>
         /// The GameManager prefab: the GameManager (it adds the managers it requires), the managers it
         /// looks up in its children, and the PlayerInput holding the game's input actions.
         /// </summary>
-        private static GameObject BuildGameManagerPrefab()
+        public static GameObject BuildGameManagerPrefab()
         {
             GameObject prefab = EngineLoop.CreatePrefab("GameManager");
 
@@ -110,7 +120,7 @@ namespace Example
             return asset;
         }
 
-        private static void RunCommand(string line)
+        public static void RunCommand(string line)
         {
             string[] parts = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length == 0)

@@ -1,0 +1,43 @@
+using System;
+using System.IO;
+using System.Linq;
+using IXNOREN.Game;
+using UnityEngine;
+using Xunit;
+
+namespace IXNOREN.Tests
+{
+    public sealed class StartTests : EngineTest
+    {
+        [Fact]
+        public void BootstrapStartsTheGameManagerAndItBecomesReadyWithAllSystems()
+        {
+            GameManager manager = StartGame();
+
+            Assert.True(manager.Ready);
+            Assert.Equal(15, Log.Messages.Count(m => m.StartsWith("Info: Initializing core system ")));
+            Assert.Contains(Log.Messages, m => m.Contains("... Initialized core system DatabaseManager. (15 / 15)"));
+        }
+
+        [Fact]
+        public void MissingGameManagerPrefabLogsItsErrorAndStartsNothing()
+        {
+            var output = new StringWriter();
+            TextWriter console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                Example.Program.StartBootstrap(null, null);
+                EngineLoop.RunFrames(10);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+
+            Assert.Contains("No GameManager prefab was provided to the bootstrap!", output.ToString());
+            Assert.Null(GameManager.Instance);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<GameManager>());
+        }
+    }
+}
