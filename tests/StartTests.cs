@@ -23,8 +23,8 @@ namespace IXNOREN.Tests
         public void MissingGameManagerPrefabLogsItsErrorAndStartsNothing()
         {
             var output = new StringWriter();
-            TextWriter console = Console.Out;
-            Console.SetOut(output);
+            TextWriter console = Console.Error;
+            Console.SetError(output);
             try
             {
                 Example.Program.StartBootstrap(null, null);
@@ -32,7 +32,7 @@ namespace IXNOREN.Tests
             }
             finally
             {
-                Console.SetOut(console);
+                Console.SetError(console);
             }
 
             Assert.Contains("No GameManager prefab was provided to the bootstrap!", output.ToString());
