@@ -29,9 +29,9 @@ namespace UnityEngine
                 return;
             }
             bool active = behaviour.gameObject.activeInHierarchy;
-            if (active && !behaviour.Awoken)
+            if (active && !behaviour.AwakeSent)
             {
-                behaviour.Awoken = true;
+                behaviour.AwakeSent = true;
                 behaviour.SendMessageNow(MonoBehaviour.Message.Awake);
                 if (behaviour.IsDestroyed)
                 {
@@ -96,7 +96,7 @@ namespace UnityEngine
         /// </summary>
         internal static void SendDestroy(Component component)
         {
-            if (component is MonoBehaviour behaviour && behaviour.Awoken && !behaviour.DestroySent)
+            if (component is MonoBehaviour behaviour && behaviour.AwakeSent && !behaviour.DestroySent)
             {
                 behaviour.DestroySent = true;
                 behaviour.StopAllCoroutines();
@@ -112,9 +112,9 @@ namespace UnityEngine
             for (int i = 0; i < Live.Count; ++i)
             {
                 MonoBehaviour behaviour = Live[i];
-                if (behaviour.EnabledSent && !behaviour.Started && !behaviour.IsDestroyed)
+                if (behaviour.EnabledSent && !behaviour.StartSent && !behaviour.IsDestroyed)
                 {
-                    behaviour.Started = true;
+                    behaviour.StartSent = true;
                     behaviour.SendMessageNow(MonoBehaviour.Message.Start);
                 }
             }
@@ -130,7 +130,7 @@ namespace UnityEngine
             for (int i = 0; i < count; ++i)
             {
                 MonoBehaviour behaviour = Live[i];
-                if (behaviour.EnabledSent && behaviour.Started && !behaviour.IsDestroyed)
+                if (behaviour.EnabledSent && behaviour.StartSent && !behaviour.IsDestroyed)
                 {
                     behaviour.SendMessageNow(message);
                 }

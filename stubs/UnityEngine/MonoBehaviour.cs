@@ -29,8 +29,8 @@ namespace UnityEngine
         private static readonly int MessageCount = Enum.GetValues(typeof(Message)).Length;
         private static readonly Dictionary<Type, MethodInfo[]> MessageMethods = new Dictionary<Type, MethodInfo[]>();
 
-        internal bool Awoken;
-        internal bool Started;
+        internal bool AwakeSent;
+        internal bool StartSent;
         internal bool EnabledSent;
         internal bool DestroySent;
         internal bool InLiveList;

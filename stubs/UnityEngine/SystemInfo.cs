@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine's SystemInfo: what the game checks of the machine. Texture formats are
-// supported when the stand-in's textures can hold them (all the formats TextureFormat lists).
+// supported when the stand-in's textures can hold them (all the formats TextureFormat lists); render
+// texture formats all are, as RenderTexture keeps its format and holds no pixels.
 // There is no graphics device: the stand-in takes any shader and runs none, and reports shader
 // model 5.0 (50), the level of the desktop graphics APIs the game is made for.
 using System;
@@ -16,6 +17,11 @@ namespace UnityEngine
         public static bool SupportsTextureFormat(TextureFormat format)
         {
             return Enum.IsDefined(typeof(TextureFormat), format);
+        }
+
+        public static bool SupportsRenderTextureFormat(RenderTextureFormat format)
+        {
+            return Enum.IsDefined(typeof(RenderTextureFormat), format);
         }
     }
 }
