@@ -1,5 +1,6 @@
 using System;
 using IXNOREN.Entities;
+using IXNOREN.Utils;
 using UnityEngine;
 
 namespace IXNOREN.UI

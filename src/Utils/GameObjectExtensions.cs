@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 
@@ -68,7 +69,7 @@ namespace IXNOREN.Utils
 
             foreach (Component component in components)
             {
-                if (component == null || component is Transform || IsKept(component.GetType(), keep))
+                if (component == null || component is Transform || IsAssignableToAny(component.GetType(), keep))
                 {
                     continue;
                 }
@@ -95,7 +96,26 @@ namespace IXNOREN.Utils
             }
         }
 
-        private static bool IsKept(Type type, Type[] keep)
+        /// <summary>
+        /// Every component of the object and its children (inactive ones when asked) that is
+        /// assignable to one of the types, each once, in hierarchy order.
+        /// </summary>
+        public static List<Component> GetComponentsInChildren(this GameObject gameObject, bool includeInactive, params Type[] types)
+        {
+            List<Component> result = new List<Component>();
+
+            foreach (Component component in gameObject.GetComponentsInChildren<Component>(includeInactive))
+            {
+                if (component != null && IsAssignableToAny(component.GetType(), types))
+                {
+                    result.Add(component);
+                }
+            }
+
+            return result;
+        }
+
+        private static bool IsAssignableToAny(Type type, Type[] keep)
         {
             if (keep == null)
             {
@@ -205,12 +225,12 @@ namespace IXNOREN.Utils
         #region Bounds
 
         /// <summary>
-        /// The world bounds enclosing every non-trigger collider of the object and its active
-        /// children (PhysicsUtils.CalculateEnvelopingBox).
+        /// The world bounds enclosing every non-trigger collider of the object and its children,
+        /// inactive ones only when asked (PhysicsUtils.CalculateEnvelopingBox).
         /// </summary>
-        public static Bounds? GetEntireColliderBounds(this GameObject gameObject)
+        public static Bounds? GetEntireColliderBounds(this GameObject gameObject, bool includeInactive = false)
         {
-            return PhysicsUtils.CalculateEnvelopingBox(gameObject, out Bounds box) ? box : null;
+            return PhysicsUtils.CalculateEnvelopingBox(gameObject, out Bounds box, includeInactive) ? box : null;
         }
 
         /// <summary>

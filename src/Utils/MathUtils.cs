@@ -53,7 +53,7 @@ namespace IXNOREN.Utils
         /// <summary>
         /// Compares component by component.
         /// </summary>
-        public static bool VectorEquals(Vector3 a, Vector3 b, float epsilon = DefaultEpsilon)
+        public static bool VectorEquals(this Vector3 a, Vector3 b, float epsilon = DefaultEpsilon)
         {
             return FloatEquals(a.x, b.x, epsilon) && FloatEquals(a.y, b.y, epsilon) && FloatEquals(a.z, b.z, epsilon);
         }
@@ -61,7 +61,7 @@ namespace IXNOREN.Utils
         /// <summary>
         /// Compares component by component, so q and -q, the same rotation, count as different.
         /// </summary>
-        public static bool QuaternionEquals(Quaternion a, Quaternion b, float epsilon = DefaultEpsilon)
+        public static bool QuaternionEquals(this Quaternion a, Quaternion b, float epsilon = DefaultEpsilon)
         {
             return FloatEquals(a.x, b.x, epsilon) && FloatEquals(a.y, b.y, epsilon) && FloatEquals(a.z, b.z, epsilon) && FloatEquals(a.w, b.w, epsilon);
         }
@@ -213,7 +213,7 @@ namespace IXNOREN.Utils
         /// <summary>
         /// Wraps an angle in degrees into -180..180; 270 gives -90.
         /// </summary>
-        public static float WrapAngle(float degrees)
+        public static float WrapAngle(this float degrees)
         {
             degrees %= 360f;
 
@@ -341,7 +341,7 @@ namespace IXNOREN.Utils
         /// <summary>
         /// The largest component.
         /// </summary>
-        public static float Max(Vector3 value)
+        public static float Max(this Vector3 value)
         {
             return Mathf.Max(value.x, Mathf.Max(value.y, value.z));
         }

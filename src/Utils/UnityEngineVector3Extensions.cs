@@ -3,7 +3,7 @@ using UnityEngine;
 namespace IXNOREN.Utils
 {
     /// <summary>
-    /// Swizzles and single-axis edits of Vector3; a swizzle names the components to keep, n
+    /// Swizzles and component edits of Vector3; a swizzle names the components to keep, n
     /// standing for zero: (1, 2, 3).xnz() is (1, 0, 3).
     /// </summary>
     public static class UnityEngineVector3Extensions
@@ -26,6 +26,14 @@ namespace IXNOREN.Utils
         public static Vector2 xz(this Vector3 v)
         {
             return new Vector2(v.x, v.z);
+        }
+
+        /// <summary>
+        /// Adds value to every component.
+        /// </summary>
+        public static Vector3 Add(this Vector3 v, float value)
+        {
+            return new Vector3(v.x + value, v.y + value, v.z + value);
         }
 
         public static Vector3 AddY(this Vector3 v, float y)

@@ -19,7 +19,10 @@ namespace IXNOREN.Utils
         /// </summary>
         private readonly List<int> CumulativeWeights = new List<int>();
 
-        private readonly int TotalWeight;
+        /// <summary>
+        /// The sum of the item weights and the zero weight.
+        /// </summary>
+        public int TotalWeight { get; }
 
         public WeightedArray(IEnumerable<T> items, Func<T, int> weight, int zeroWeight = 0)
         {

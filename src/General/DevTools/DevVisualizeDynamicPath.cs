@@ -1,4 +1,5 @@
 using UnityEngine;
+using IXNOREN.Utils;
 
 namespace IXNOREN.General.DevTools {
     /// <summary>
