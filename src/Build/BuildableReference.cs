@@ -49,7 +49,7 @@ namespace IXNOREN.Build
 			}
 
 			// Really small margin with regard to checking more overlaps than actually necessary so that it actually should overlap with the minimal precision checks.
-			Collider[] overlaps = PhysicsUtils.BoxOverlapOrdered(new Bounds(colliderBounds.Value.center, colliderBounds.Value.size.Add(0.001f)), Quaternion.identity, LayerMasks.OnlyDefaultBuildableNavigation, true, true);
+			List<Collider> overlaps = PhysicsUtils.BoxOverlapOrdered(new Bounds(colliderBounds.Value.center, colliderBounds.Value.size.Add(0.001f)), Quaternion.identity, LayerMasks.OnlyDefaultBuildableNavigation, true, true);
 
 			foreach (Collider overlap in overlaps)
 			{
