@@ -298,8 +298,8 @@ namespace IXNOREN.General.Rendering
             
             //The atlases must be padded with transparency to avoid discontinuity lines when
             //mip textures are enabled (which is by default anyway)
-            InternalAlbedoAtlas = AlbedoAtlas.PadTransparentEdges(thickness: -1, setRGBToZero: true);
-            InternalNormalAtlas = NormalAtlas.PadTransparentEdges(thickness: -1, setRGBToZero: true);
+            InternalAlbedoAtlas = AlbedoAtlas.PadTransparentEdges(padding: -1, forBillboards: true);
+            InternalNormalAtlas = NormalAtlas.PadTransparentEdges(padding: -1, forBillboards: true);
             
             InternalClipAtlas = ClipAtlas;
             
