@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine's ScriptableObject: the base of data assets; the game calls none of its
-// members, Instantiate copies one as it does any other object.
+// Stand-in for UnityEngine's ScriptableObject: the base of data assets; CreateInstance (used by the
+// start to make the input asset) makes a new one, Instantiate copies one as it does any other object.
 namespace UnityEngine
 {
     /// <summary>
@@ -7,5 +7,9 @@ namespace UnityEngine
     /// </summary>
     public class ScriptableObject : Object
     {
+        public static T CreateInstance<T>() where T : ScriptableObject, new()
+        {
+            return new T();
+        }
     }
 }
