@@ -1,16 +1,20 @@
 // Stand-in for UnityEngine's Vector2: a 2D vector with its arithmetic and conversions.
+// The DataContract marks let MessagePack (the save files) write it as the array of its components,
+// the form MessagePack's Unity formatters give the vector types.
 using System;
 using System.Globalization;
+using System.Runtime.Serialization;
 
 namespace UnityEngine
 {
     /// <summary>
     /// Two float components; == compares within 1e-5 of the difference's length, as Unity documents.
     /// </summary>
+    [DataContract]
     public struct Vector2 : IEquatable<Vector2>
     {
-        public float x;
-        public float y;
+        [DataMember(Order = 0)] public float x;
+        [DataMember(Order = 1)] public float y;
 
         public Vector2(float x, float y)
         {

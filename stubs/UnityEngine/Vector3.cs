@@ -1,17 +1,21 @@
 // Stand-in for UnityEngine's Vector3: a 3D vector (left-handed, Y up) with its arithmetic, products and interpolation.
+// The DataContract marks let MessagePack (the save files) write it as the array of its components,
+// the form MessagePack's Unity formatters give the vector types.
 using System;
 using System.Globalization;
+using System.Runtime.Serialization;
 
 namespace UnityEngine
 {
     /// <summary>
     /// Three float components; == compares within 1e-5 of the difference's length, as Unity documents.
     /// </summary>
+    [DataContract]
     public struct Vector3 : IEquatable<Vector3>
     {
-        public float x;
-        public float y;
-        public float z;
+        [DataMember(Order = 0)] public float x;
+        [DataMember(Order = 1)] public float y;
+        [DataMember(Order = 2)] public float z;
 
         public Vector3(float x, float y, float z)
         {

@@ -1,18 +1,22 @@
 // Stand-in for UnityEngine's Vector4: a 4D vector with its arithmetic and conversions to and from Vector2/Vector3.
+// The DataContract marks let MessagePack (the save files) write it as the array of its components,
+// the form MessagePack's Unity formatters give the vector types.
 using System;
 using System.Globalization;
+using System.Runtime.Serialization;
 
 namespace UnityEngine
 {
     /// <summary>
     /// Four float components; a Vector3 widens with w = 0, a Vector2 with z = w = 0.
     /// </summary>
+    [DataContract]
     public struct Vector4 : IEquatable<Vector4>
     {
-        public float x;
-        public float y;
-        public float z;
-        public float w;
+        [DataMember(Order = 0)] public float x;
+        [DataMember(Order = 1)] public float y;
+        [DataMember(Order = 2)] public float z;
+        [DataMember(Order = 3)] public float w;
 
         public Vector4(float x, float y, float z, float w)
         {

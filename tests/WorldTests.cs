@@ -1,0 +1,70 @@
+using System;
+using System.IO;
+using IXNOREN.SaveLoad;
+using IXNOREN.World;
+using UnityEngine;
+using UnityEngine.AddressableAssets;
+using Xunit;
+
+namespace IXNOREN.Tests
+{
+    /// <summary>
+    /// Starting play in a scene: the scene loads through its stages, its world generates and the game
+    /// saves it; an unknown scene loads nothing.
+    /// </summary>
+    public sealed class WorldTests : EngineTest, IDisposable
+    {
+        [Fact]
+        public void StartSceneLoadsGeneratesTheWorldAndSavesIt()
+        {
+            WorldContent.AddScene("Meadow");
+            GameManager manager = StartGame("Meadow");
+            string loadedId = null;
+            LoadStageType stageAtLoad = LoadStageType.NotStarted;
+            manager.Scenes.Events.SceneLoadedEvent += (id, isMain) =>
+            {
+                loadedId = isMain ? id : null;
+                stageAtLoad = manager.SceneLoader.CurrentStage;
+            };
+
+            RunFramesUntil(() => loadedId != null, 3000);
+
+            Assert.Equal("Meadow", loadedId);
+            Assert.Equal(LoadStageType.Finished, stageAtLoad);
+            Assert.True(manager.Scenes.Main.Ready);
+            Assert.Same(manager.Scenes.Main, manager.Scenes.GetOrCreateScene("MEADOW"));
+
+            TerrainGrid terrain = manager.World.Terrain;
+            Assert.Equal(WorldContent.WorldDimensions, terrain.WorldDimensions);
+            Assert.Equal(2, terrain.TerrainsPerDimension);
+            Assert.Equal(4, terrain.ActiveTerrainCount());
+            Assert.All(terrain.GetTerrains(), segment => Assert.IsType<TerrainSegment>(segment));
+            Assert.Equal(25f, terrain.GetHeight(0, 0), 3);
+            Assert.Equal(25f, terrain.GetHeight(63, 40), 3);
+
+            SceneSection saved = SaveFile.Load(manager.Saves.GetSaveFilePath(0)).GetSceneSection("Meadow");
+            Assert.Equal(WorldContent.WorldDimensions, saved.Arda.WorldDimensions);
+            string sceneFolder = manager.Saves.GetSceneDirectory(0, "Meadow");
+            Assert.Equal(4, Directory.GetFiles(sceneFolder, "TerrainHeightData_*.raw").Length);
+            Assert.Equal(8, Directory.GetFiles(sceneFolder, "TerrainMesh_*.bin").Length);
+        }
+
+        [Fact]
+        public void UnknownSceneIdLogsTheFailureAndLoadsNoWorld()
+        {
+            GameManager manager = StartGame("Nowhere");
+            EngineLoop.RunFrames(120);
+
+            Assert.Contains("Error: Failed to load scene 'Nowhere': no scene prefab found.", Log.Messages);
+            Assert.Null(manager.Scenes.Main);
+            Assert.Null(manager.World);
+            Assert.False(manager.Saves.DoesSceneDirectoryExist(0, "Nowhere"));
+        }
+
+        void IDisposable.Dispose()
+        {
+            Addressables.Catalog.Clear();
+            Dispose();
+        }
+    }
+}
