@@ -1,3 +1,6 @@
+using System;
+using System.Diagnostics;
+using System.Threading;
 using IXNOREN.Entities;
 using IXNOREN.Entities.State.Character;
 using IXNOREN.Input;
@@ -9,8 +12,9 @@ namespace IXNOREN.Tests
 {
     /// <summary>
     /// The least content a scene needs to load as the game loads it: a scene prefab labelled "Scene"
-    /// whose world generator makes one flat zone, the terrain mesh template and material the terrain
-    /// segments load, the player entity the loader spawns and the camera it follows.
+    /// whose world generator makes one flat zone and bakes it, one region with its terrain layer and
+    /// texture, the terrain mesh template and material the segments load, the player entity the
+    /// loader spawns and the camera that follows it.
     /// </summary>
     internal static class WorldContent
     {
@@ -19,7 +23,11 @@ namespace IXNOREN.Tests
         public const float MaxHeight = 100f;
         public const float FlatHeight01 = 0.25f;
 
-        public static void AddScene(string id)
+        /// <summary>
+        /// Adds the scene's content to the catalog and resources; returns the GameManager prefab to
+        /// start it with (the start's, its layer manager holding the terrain textures).
+        /// </summary>
+        public static GameObject AddScene(string id)
         {
             GameObject generatorPrefab = EngineLoop.CreatePrefab("WorldGenerator");
             var generator = generatorPrefab.AddComponent<WorldGenerator>();
@@ -29,6 +37,7 @@ namespace IXNOREN.Tests
             generator.Context.TerrainResolution = 1;
             generator.Context.MinimumTerrainHeight = 0f;
             generator.Context.MaximumTerrainHeight = MaxHeight;
+            generator.Context.DefaultRegion = "Grassland";
 
             var zoneObject = new GameObject("Zone");
             zoneObject.transform.SetParent(generatorPrefab.transform);
@@ -45,6 +54,18 @@ namespace IXNOREN.Tests
             var sync = zoneObject.AddComponent<WGSyncHeightmaps>();
             sync.UpdateTerrainHeights = true;
             sync.UpdateTerrainMeshes = true;
+            zoneObject.AddComponent<WGBakeTerrainModule>();
+
+            GameObject region = EngineLoop.CreatePrefab("Grassland");
+            var regionDescriptor = region.AddComponent<RegionDescriptor>();
+            regionDescriptor.Id = "Grassland";
+            regionDescriptor.BaseLayerId = regionDescriptor.LowSteepnessLayerId = regionDescriptor.HighSteepnessLayerId = "Grass";
+            Addressables.Catalog.Add("Regions/Grassland", region, "Regions");
+            GameObject layer = EngineLoop.CreatePrefab("Grass");
+            var layerView = layer.AddComponent<TerrainLayerView>();
+            layerView.Descriptor.Id = "Grass";
+            layerView.Descriptor.SurfaceDescriptor.TerrainTextureId = "Grass";
+            Addressables.Catalog.Add("TerrainLayers/Grass", layer, "TerrainLayers");
 
             GameObject meshTemplate = EngineLoop.CreatePrefab("TerrainMeshTemplate");
             var mesh = meshTemplate.AddComponent<TerrainMesh>();
@@ -76,6 +97,31 @@ namespace IXNOREN.Tests
             scene.Id = id;
             scene.WorldGeneratorPrefab = generatorPrefab;
             Addressables.Catalog.Add("Scenes/" + id, scenePrefab, "Scene");
+
+            GameObject gameManager = Example.Program.BuildGameManagerPrefab();
+            var textures = gameManager.AddComponent<TerrainTextures>();
+            var texture = new Texture2D(4, 4);
+            textures.Textures.Add(new TerrainTexture { Id = "Grass", Albedo = texture, Normal = texture, Roughness = texture, Occlusion = texture, SlopeAdjustment = texture });
+            gameManager.GetComponent<TerrainLayerManager>().TerrainTextures = textures;
+            return gameManager;
+        }
+
+        /// <summary>
+        /// Runs frames until done, for at most 20 s. The loader waits on the game's worker threads
+        /// (saving, the database), and frames here take far less than a real frame's time, so a
+        /// frame that finds them busy gives them a millisecond.
+        /// </summary>
+        public static void RunFramesUntil(Func<bool> done)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!done() && clock.Elapsed < TimeSpan.FromSeconds(20))
+            {
+                EngineLoop.RunFrame();
+                if (GameManager.Instance?.Threads?.IsEmpty() == false)
+                {
+                    Thread.Sleep(1);
+                }
+            }
         }
     }
 }

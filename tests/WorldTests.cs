@@ -17,8 +17,9 @@ namespace IXNOREN.Tests
         [Fact]
         public void StartSceneLoadsGeneratesTheWorldAndSavesIt()
         {
-            WorldContent.AddScene("Meadow");
-            GameManager manager = StartGame("Meadow");
+            Example.Program.StartBootstrap(WorldContent.AddScene("Meadow"), "Meadow");
+            RunFramesUntil(() => GameManager.Instance.Ready, 600);
+            GameManager manager = GameManager.Instance;
             string loadedId = null;
             LoadStageType stageAtLoad = LoadStageType.NotStarted;
             manager.Scenes.Events.SceneLoadedEvent += (id, isMain) =>
@@ -27,7 +28,7 @@ namespace IXNOREN.Tests
                 stageAtLoad = manager.SceneLoader.CurrentStage;
             };
 
-            RunFramesUntil(() => loadedId != null, 3000);
+            WorldContent.RunFramesUntil(() => loadedId != null);
 
             Assert.Equal("Meadow", loadedId);
             Assert.Equal(LoadStageType.Finished, stageAtLoad);

@@ -48,15 +48,11 @@ namespace IXNOREN.World.Terraform
             //set it to the centerHeight
             shape.ForEach((x, z) =>
             {
-                float startHeight01 = world.Terrain.GetHeight(x, z);
+                float startHeight01 = world.Terrain.GetHeight01(x, z);
                 float flattenedHeight01 = centerHeight01;
-                // The height is read with GetHeight but the target is in 0 to 1 terms from
-                // GetHeight01, so the delta mixes the two.
                 float heightDelta = flattenedHeight01 - startHeight01;
 
-                // The test is on the target height, not the change. A cell already at the target
-                // still counts as modified, and a target near 0 writes nothing.
-                if (!Utils.MathUtils.IsZero(flattenedHeight01, 0.0001f))
+                if (!Utils.MathUtils.IsZero(heightDelta, 0.0001f))
                 {
                     world.Terrain.SetHeight(x, z, flattenedHeight01);
                     wasTerrainModified = true;

@@ -1,0 +1,200 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using IXNOREN.Utils;
+using IXNOREN.World;
+using IXNOREN.World.Terraform;
+using UnityEngine;
+using UnityEngine.AddressableAssets;
+using Xunit;
+
+namespace IXNOREN.Tests
+{
+    /// <summary>
+    /// Terraforming the loaded scene's world (flat at 25 of 0..100, 64 cells in 2 x 2 segments): the
+    /// action on the aimed ground, its operations and shape, and the terrain heights they rest on.
+    /// </summary>
+    public sealed class TerraformTests : EngineTest, IDisposable
+    {
+        [Fact]
+        public void TerraformActionRaisesLowersAndFlattensTheAimedGroundAndRaisesItsEvents()
+        {
+            GameManager manager = LoadWorld();
+            TerrainGrid terrain = manager.World.Terrain;
+            var done = new List<(TerraformMode, int)>();
+            var failed = new List<(TerraformMode, bool)>();
+            manager.World.Events.TerraformEvent += (mode, changes) => done.Add((mode, changes.Count));
+            manager.World.Events.TerraformFailedEvent += (mode, outOfRange, steep, blocked, source) => failed.Add((mode, outOfRange));
+            TerraformTarget target = manager.Terraform.PlayerTarget;
+            target.SetContraints(flattenMaxDelta: 20f, raiseMaxDelta: 20f, raiseLowerAmount: 10f);
+
+            Act(manager, TerraformMode.Raise, 20, 20);
+            Assert.Equal(35f, terrain.GetHeight(20, 20), 3);
+            Assert.Equal(35f, terrain.GetHeight(21, 19), 3);
+            Assert.Equal(25f, terrain.GetHeight(22, 20), 3);
+            Assert.Equal(25f, terrain.GetHeight(18, 20), 3);
+
+            Act(manager, TerraformMode.Lower, 20, 20);
+            Assert.Equal(25f, terrain.GetHeight(20, 20), 3);
+            Assert.Equal(25f, terrain.GetHeight(21, 19), 3);
+
+            Act(manager, TerraformMode.Raise, 20, 20);
+            Act(manager, TerraformMode.Flatten, 22, 20);
+            Assert.Equal(25f, terrain.GetHeight(21, 20), 3);
+            Assert.Equal(35f, terrain.GetHeight(20, 20), 3);
+
+            target.ClearPosition();
+            manager.Terraform.OnTerraformAction(target);
+
+            Assert.Equal(new[] { (TerraformMode.Raise, 9), (TerraformMode.Lower, 9), (TerraformMode.Raise, 9), (TerraformMode.Flatten, 9) }, done);
+            Assert.Equal(new[] { (TerraformMode.Flatten, true) }, failed);
+        }
+
+        [Fact]
+        public void SteepGroundFailsTheActionAndLeavesTheTerrain()
+        {
+            GameManager manager = LoadWorld();
+            TerrainGrid terrain = manager.World.Terrain;
+            var steep = new List<TerraformMode>();
+            manager.World.Events.TerraformFailedEvent += (mode, outOfRange, tooSteep, blocked, source) =>
+            {
+                if (tooSteep && !outOfRange)
+                {
+                    steep.Add(mode);
+                }
+            };
+            manager.Terraform.PlayerTarget.SetContraints(flattenMaxDelta: 5f, raiseMaxDelta: 5f, raiseLowerAmount: 10f);
+            terrain.SetWorldHeight(21, 20, 35f);
+
+            Act(manager, TerraformMode.Raise, 20, 20);
+            Act(manager, TerraformMode.Flatten, 20, 20);
+
+            Assert.Equal(new[] { TerraformMode.Raise, TerraformMode.Flatten }, steep);
+            Assert.Equal(35f, terrain.GetHeight(21, 20), 3);
+            Assert.Equal(25f, terrain.GetHeight(20, 20), 3);
+        }
+
+        [Fact]
+        public void RaiseFillsUpFromTheLowestCellAndLowerCutsDownFromTheHighest()
+        {
+            Arda world = LoadWorld().World;
+            TerrainGrid terrain = world.Terrain;
+            var circle = new Circle(WorldBounds(terrain), 20, 20, 2f, 1);
+            terrain.SetHeight(20, 20, 0.5f);
+
+            var (raised, raises) = new RaiseOperation(10f).Execute(world, circle);
+            Assert.True(raised);
+            Assert.Equal(0.5f, terrain.GetHeight01(20, 20));
+            Assert.Equal(0.35f, terrain.GetHeight01(21, 20), 4);
+            Assert.Equal(0f, DeltaAt(raises, 20, 20));
+            Assert.Equal(0.1f, DeltaAt(raises, 21, 20), 4);
+
+            var (lowered, lowers) = new LowerOperation(10f).Execute(world, circle);
+            Assert.True(lowered);
+            Assert.Equal(0.4f, terrain.GetHeight01(20, 20), 4);
+            Assert.Equal(0.35f, terrain.GetHeight01(21, 20), 4);
+            Assert.Equal(-0.1f, DeltaAt(lowers, 20, 20), 4);
+            Assert.Equal(0f, DeltaAt(lowers, 21, 20));
+
+            Assert.False(new RaiseOperation(0f).Execute(world, circle).wasTerrainModified);
+        }
+
+        [Fact]
+        public void FlattenLevelsEveryCellToTheCenterHeightAndReportsEachChange()
+        {
+            Arda world = LoadWorld().World;
+            TerrainGrid terrain = world.Terrain;
+            var circle = new Circle(WorldBounds(terrain), 20, 20, 2f, 1);
+            var flatten = new FlattenOperation(FlattenType.Origin, 1f, 1f, 0, 0);
+            terrain.SetHeight(21, 20, 0.5f);
+            terrain.SetHeight(19, 20, 0f);
+
+            var (flattened, changes) = flatten.Execute(world, circle);
+            Assert.True(flattened);
+            circle.ForEach((x, z) => Assert.Equal(0.25f, terrain.GetHeight01(x, z)));
+            Assert.Equal(-0.25f, DeltaAt(changes, 21, 20), 4);
+            Assert.Equal(0.25f, DeltaAt(changes, 19, 20), 4);
+            Assert.Equal(0f, DeltaAt(changes, 20, 20));
+            Assert.False(flatten.Execute(world, circle).wasTerrainModified);
+
+            // Ground at the bottom of the range levels as well.
+            terrain.SetHeight(20, 20, 0f);
+            Assert.True(flatten.Execute(world, circle).wasTerrainModified);
+            Assert.Equal(0f, terrain.GetHeight01(21, 20));
+        }
+
+        [Fact]
+        public void CircleCoversTheCellsStrictlyInsideItsRadiusWithinTheWorld()
+        {
+            Bounds bounds = MathUtils.CreateBounds(0, 63, 0, 100, 0, 63);
+            var inside = new List<(int, int)>();
+            new Circle(bounds, 20, 20, 2f, 1).ForEach((x, z) => inside.Add((x, z)));
+            var atCorner = new List<(int, int)>();
+            new Circle(bounds, -5, 0, 2f, 1).ForEach((x, z) => atCorner.Add((x, z)));
+
+            Assert.Equal(9, inside.Count);
+            Assert.All(inside, cell => Assert.True(Math.Abs(cell.Item1 - 20) <= 1 && Math.Abs(cell.Item2 - 20) <= 1));
+            Assert.Equal(new[] { (0, 0), (1, 0), (0, 1), (1, 1) }, atCorner);
+        }
+
+        [Fact]
+        public void TerrainHeightsLandInTheSegmentHoldingTheCellAndClampToTheWorld()
+        {
+            TerrainGrid terrain = LoadWorld().World.Terrain;
+
+            terrain.SetHeight(31, 5, 0.5f);
+            terrain.SetHeight(32, 5, 0.75f);
+            Assert.Equal(0.5f, terrain.GetTerrainByIndex(0, 0).GetHeight(31, 5));
+            Assert.Equal(0.75f, terrain.GetTerrainByIndex(1, 0).GetHeight(0, 5));
+            Assert.Equal(0.5f, terrain.GetHeight01(31, 5));
+            Assert.Equal(0.75f, terrain.GetHeight01(32, 5));
+            Assert.Same(terrain.GetTerrainByIndex(1, 0), terrain.GetTerrainByPosition(32f, 5f));
+
+            // Out of the grid: clamped to the edge segment, or none when clamping is off.
+            Assert.Same(terrain.GetTerrainByIndex(1, 0), terrain.GetTerrainByIndex(5, -1));
+            Assert.Same(terrain.GetTerrainByIndex(1, 1), terrain.GetTerrainByPosition(80f, 70f));
+            Assert.Null(terrain.GetTerrainByIndex(2, 0, false));
+            Assert.Null(terrain.GetTerrainByPosition(64f, 5f, false));
+            terrain.SetHeight(0, 5, 0.6f);
+            Assert.Equal(0.6f, terrain.GetHeight01(-3, 5));
+
+            // World heights are held within the terrain's range.
+            terrain.SetWorldHeight(10, 10, 500f);
+            terrain.SetWorldHeight(11, 10, -50f);
+            Assert.Equal(100f, terrain.GetHeight(10, 10));
+            Assert.Equal(0f, terrain.GetHeight(11, 10));
+        }
+
+        private GameManager LoadWorld()
+        {
+            Example.Program.StartBootstrap(WorldContent.AddScene("Meadow"), "Meadow");
+            WorldContent.RunFramesUntil(() => GameManager.Instance.Scenes.Main?.Ready == true);
+            Assert.True(GameManager.Instance.Scenes.Main?.Ready);
+            return GameManager.Instance;
+        }
+
+        private static void Act(GameManager manager, TerraformMode mode, int x, int z)
+        {
+            TerraformTarget target = manager.Terraform.PlayerTarget;
+            target.SetMode(mode);
+            target.SetPosition(new Vector3(x, manager.World.Terrain.GetHeight(x, z), z));
+            manager.Terraform.OnTerraformAction(target);
+        }
+
+        private static Bounds WorldBounds(TerrainGrid terrain)
+        {
+            return MathUtils.CreateBounds(0, terrain.WorldDimensions - 1, terrain.MinHeight, terrain.MaxHeight, 0, terrain.WorldDimensions - 1);
+        }
+
+        private static float DeltaAt(List<TerraformAdjustment> adjustments, int x, int z)
+        {
+            return adjustments.Single(adjustment => adjustment.X == x && adjustment.Z == z).Delta;
+        }
+
+        void IDisposable.Dispose()
+        {
+            Addressables.Catalog.Clear();
+            Dispose();
+        }
+    }
+}
