@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using IXNOREN.Combat;
+using IXNOREN.Entities;
+using IXNOREN.Items;
+using UnityEngine;
+using Xunit;
+
+namespace IXNOREN.Tests
+{
+    /// <summary>
+    /// Blocking and the combats that hits between characters start and deaths end.
+    /// </summary>
+    public sealed class CombatTests : EntityWorldTest
+    {
+        private void Hit(Entity target, Entity source, float amount)
+        {
+            World.EntityStats.EnqueueModification(new StatModificationDescriptor(StatType.Health, amount, target.InstanceGuid, source.InstanceGuid));
+            EngineLoop.RunFrame();
+        }
+
+        [Fact]
+        public void ABlockingCharacterWithAShieldFacingTheSourceTakesNoDamage()
+        {
+            AddCharacter<CharacterEntity>("Guard");
+            AddCharacter<CharacterEntity>("Raider");
+            AddItem<ShieldItem>("Shield", 1, PaperDollSlotType.HeldLeft);
+            Scene scene = StartInScene();
+            var guard = (CharacterEntity)Spawn("Guard", 10f, 10f);
+            Entity raider = Spawn("Raider", 10f, 12f);
+            guard.Inventory.PaperDoll.Equip(Game.Items.SpawnItem("Shield", guard.InstanceGuid, scene));
+            guard.Context.IsBlocking = true;
+            var blocked = new List<bool>();
+            Game.Entities.Events.EntityHealthModifiedEvent += (guid, amount, modifier) => blocked.Add(modifier.WasBlocked);
+
+            Hit(guard, raider, -30f);
+
+            Assert.Equal(100f, guard.Stats.GetStatValue(StatType.Health).Current);
+
+            // With its back to the source the shield does not help.
+            guard.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+            Hit(guard, raider, -30f);
+
+            Assert.Equal(70f, guard.Stats.GetStatValue(StatType.Health).Current);
+            Assert.Equal(new List<bool> { true, false }, blocked);
+        }
+
+        [Fact]
+        public void AHitBetweenCharactersStartsACombatAndTheTargetsDeathEndsIt()
+        {
+            AddCharacter<CharacterEntity>("Guard");
+            AddCharacter<CharacterEntity>("Raider");
+            StartInScene();
+            Entity guard = Spawn("Guard", 10f, 10f);
+            Entity raider = Spawn("Raider", 10f, 12f);
+            var ended = new List<CombatEndReason>();
+            Game.Combat.Events.CombatEndedEvent += (combat, a, b, initiator, reason) => ended.Add(reason);
+
+            Hit(guard, raider, -30f);
+
+            TrackedCombat combat = Game.Combat.Tracker.GetCombatBetween(guard.InstanceGuid, raider.InstanceGuid);
+            Assert.NotNull(combat);
+            Assert.Equal(raider.InstanceGuid, combat.Initiator);
+            Assert.True(Game.Combat.Tracker.IsEntityInCombat(raider.InstanceGuid));
+
+            Hit(guard, raider, -80f);
+
+            // Each hit starts a combat of its own; the death ends both.
+            Assert.Equal(new List<CombatEndReason> { CombatEndReason.Died, CombatEndReason.Died }, ended);
+            Assert.False(Game.Combat.Tracker.IsEntityInCombat(guard.InstanceGuid));
+            Assert.False(Game.Combat.Tracker.IsEntityInCombat(raider.InstanceGuid));
+        }
+    }
+}
