@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using IXNOREN.Entities;
 using UnityEngine;
 using Xunit;
@@ -69,6 +70,82 @@ namespace IXNOREN.Tests
             Assert.Equal(EntityLifeState.Dead, crate.Stats.LifeState);
             Assert.Null(scene.EntityTracker.Get(crate.InstanceGuid));
             Assert.True(crate == null);
+        }
+        [Fact]
+        public void HealthClampsToCapacityTakesPercentOfBaseAndDefensesAndNeedsATrackedSource()
+        {
+            var stats = AddEntity<Entity>("Crate", 50).GetComponent<EntityStats>();
+            var defenses = (Dictionary<DamageType, DamageAndDefense>)typeof(EntityStats).GetField("DamageDefense", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(stats);
+            defenses[DamageType.Fire] = new DamageAndDefense { DamageType = DamageType.Fire, DamageMultiplier = 0.5f };
+            defenses[DamageType.Fall] = new DamageAndDefense { DamageType = DamageType.Fall, DamageMultiplier = 0f };
+            AddEntity<Entity>("Rock", 0);
+            Scene scene = StartInScene();
+            Entity crate = Spawn("Crate");
+            Entity rock = Spawn("Rock", 1f);
+            var healthEvents = new List<(Guid, float)>();
+            Game.Entities.Events.EntityHealthModifiedEvent += (guid, amount, modifier) => healthEvents.Add((guid, amount));
+
+            foreach (var modification in new[]
+            {
+                new StatModificationDescriptor(StatType.Health, 100f, crate.InstanceGuid, rock.InstanceGuid),
+                new StatModificationDescriptor(StatType.Health, -20f, crate.InstanceGuid),
+                new StatModificationDescriptor { Stat = StatType.Health, AmountPercentBase = -0.1f, TargetEntity = crate.InstanceGuid, SourceEntity = rock.InstanceGuid },
+                new StatModificationDescriptor(StatType.Health, -20f, crate.InstanceGuid, rock.InstanceGuid) { DamageType = DamageType.Fire },
+                new StatModificationDescriptor(StatType.Health, -20f, crate.InstanceGuid, rock.InstanceGuid) { DamageType = DamageType.Fall },
+                new StatModificationDescriptor(StatType.Health, -20f, rock.InstanceGuid, crate.InstanceGuid),
+            })
+            {
+                scene.EntityStats.EnqueueModification(modification);
+            }
+            EngineLoop.RunFrame();
+
+            // Full health stays full, a hit with no source and a hit the entity is immune to change
+            // nothing, 10% of 50 takes 5, fire at half takes 10; the rock has no health at all.
+            Assert.Equal(35f, crate.Stats.GetStatValue(StatType.Health).Current);
+            Assert.Equal(new List<(Guid, float)> { (crate.InstanceGuid, 0f), (crate.InstanceGuid, 0f), (crate.InstanceGuid, -5f), (crate.InstanceGuid, -10f), (crate.InstanceGuid, 0f) }, healthEvents);
+        }
+
+        [Fact]
+        public void TheEntityDictionaryRejectsPrefabsWithoutEntityOrIdAndKeepsTheFirstOfADuplicateId()
+        {
+            AddPrefab("Blank", "Entities_General");
+            AddPrefab("NoId", "Entities_General").AddComponent<Entity>();
+            AddEntity<Entity>("Crate", 50);
+            AddEntity<Entity>("CRATE", 70);
+            StartInScene();
+
+            Assert.Equal(new List<string> { "crate" }, Game.Entities.EntityDictionary.GetAllIds());
+            Assert.Equal(50f, Spawn("CrAtE").Stats.HealthBase);
+            Assert.Contains("Error: EntityDictionary.AssignMappinFromResource resource labeled as entity missing Entity component.", Log.Messages);
+            Assert.Contains("Error: EntityDictionary.AssignMappinFromResource resource labeled as entity missing ID.", Log.Messages);
+            Assert.Contains("Error: Duplicate key 'crate' specified in Entity Dictionary.", Log.Messages);
+        }
+
+        [Fact]
+        public void SpawnPoolsPickByWeightAndChance()
+        {
+            var weighted = new WeightedSpawnPool();
+            weighted.Spawns.Add(new WeightedSpawnDescriptor { EntityId = "Never", SpawnWeight = 0 });
+            weighted.Spawns.Add(new WeightedSpawnDescriptor { EntityId = "Often", SpawnWeight = 3 });
+            weighted.Spawns.Add(new WeightedSpawnDescriptor { EntityId = "Rarely", SpawnWeight = 1 });
+            weighted.Prepare();
+            var rng = new System.Random(7);
+            var picks = new Dictionary<string, int> { ["Never"] = 0, ["Often"] = 0, ["Rarely"] = 0 };
+            for (int i = 0; i < 4000; i++)
+            {
+                picks[weighted.Select(rng).EntityId]++;
+            }
+
+            Assert.Equal(0, picks["Never"]);
+            Assert.InRange(picks["Often"] / (float)picks["Rarely"], 2.7f, 3.3f);
+
+            var chance = new ChanceSpawnPool();
+            chance.Spawns.Add(new ChanceSpawnDescriptor { EntityId = "Always", SpawnChance = 1f });
+            chance.Spawns.Add(new ChanceSpawnDescriptor { EntityId = "Never", SpawnChance = -1f });
+            for (int i = 0; i < 100; i++)
+            {
+                Assert.Equal("Always", Assert.Single(chance.Select(rng)).EntityId);
+            }
         }
     }
 }
