@@ -71,6 +71,7 @@ namespace IXNOREN.Tests
             Assert.Null(scene.EntityTracker.Get(crate.InstanceGuid));
             Assert.True(crate == null);
         }
+
         [Fact]
         public void HealthClampsToCapacityTakesPercentOfBaseAndDefensesAndNeedsATrackedSource()
         {

@@ -71,5 +71,75 @@ namespace IXNOREN.Tests
             Assert.Equal(new Vector3(5f, 0f, 7f), shield.transform.position);
             Assert.Equal(new List<Guid> { guard.InstanceGuid }, dropped);
         }
+
+        [Fact]
+        public void AFullInventoryLeavesTheItemOutsideAndInsertRefusesOccupiedOrMissingSlots()
+        {
+            AddCharacter<CharacterEntity>("Guard", 1);
+            AddItem<ShieldItem>("Shield", 1, PaperDollSlotType.HeldLeft);
+            Scene scene = StartInScene();
+            var guard = (CharacterEntity)Spawn("Guard");
+            Item first = Game.Items.SpawnItem("Shield", guard.InstanceGuid, scene);
+
+            Item second = Game.Items.SpawnItem("Shield", guard.InstanceGuid, scene);
+
+            Assert.Same(first, guard.Inventory.At(0).Item);
+            Assert.False(second.IsInInventory);
+            Assert.Null(second.EntityOwner);
+            Assert.Null(second.transform.parent);
+            Assert.False(guard.Inventory.Insert(0, second));
+            Assert.False(guard.Inventory.Insert(1, second));
+            second.Count = 99;
+            Assert.Equal(1, second.Count);
+        }
+
+        [Fact]
+        public void DestroyingItemsInAnInventoryTakesAllOrNothingAcrossStacks()
+        {
+            AddCharacter<CharacterEntity>("Guard");
+            AddItem<Item>("Stone", 5).StackCount = 4;
+            Scene scene = StartInScene();
+            var guard = (CharacterEntity)Spawn("Guard");
+            for (int i = 0; i < 3; i++)
+            {
+                Game.Items.SpawnItem("Stone", guard.InstanceGuid, scene);
+            }
+            Assert.Equal(new[] { 5, 5, 2 }, new[] { 0, 1, 2 }.Select(i => guard.Inventory.At(i).Item.Count));
+
+            Assert.False(Game.Items.TryDestroyItemsInInventory(guard.Inventory, new List<(string, int)> { ("Stone", 7), ("Plank", 1) }));
+            Assert.Equal(12, guard.Inventory.GetItemCount("Stone"));
+
+            Assert.True(Game.Items.TryDestroyItemsInInventory(guard.Inventory, new List<(string, int)> { ("Stone", 7) }));
+            Assert.Null(guard.Inventory.At(0).Item);
+            Assert.Equal(3, guard.Inventory.At(1).Item.Count);
+            Assert.Equal(5, guard.Inventory.GetItemCount("Stone"));
+        }
+
+        [Fact]
+        public void ThePaperDollTakesOnlyEquippableItemsForItsSlotsAndSwapsTheItemInASlot()
+        {
+            AddCharacter<CharacterEntity>("Guard");
+            AddItem<ShieldItem>("Shield", 1, PaperDollSlotType.HeldLeft);
+            AddItem<ShieldItem>("Buckler", 1, PaperDollSlotType.HeldLeft);
+            AddItem<Item>("Stone", 5);
+            AddItem<Item>("Tunic", 1, PaperDollSlotType.Chest);
+            Scene scene = StartInScene();
+            var guard = (CharacterEntity)Spawn("Guard");
+            PaperDollBase doll = guard.Inventory.PaperDoll;
+            var shield = (ShieldItem)Game.Items.SpawnItem("Shield", guard.InstanceGuid, scene);
+            var buckler = (ShieldItem)Game.Items.SpawnItem("Buckler", guard.InstanceGuid, scene);
+            var unequipped = new List<Item>();
+            Game.Items.Events.ItemUnequippedEvent += (item, paperDoll, slot) => unequipped.Add(item);
+
+            Assert.False(doll.Equip(Game.Items.SpawnItem("Stone", guard.InstanceGuid, scene)));
+            Assert.False(doll.Equip(Game.Items.SpawnItem("Tunic", guard.InstanceGuid, scene)));
+            Assert.True(doll.Equip(shield));
+            EngineLoop.RunFrames(3);
+            Assert.True(doll.Equip(buckler));
+
+            Assert.Same(buckler, doll.GetEquippedShield());
+            Assert.Equal(new List<Item> { shield }, unequipped);
+            Assert.False(shield.IsEquipped);
+        }
     }
 }
