@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using BehaviorDesigner.Runtime.Tasks;
+using IXNOREN.AI;
 using IXNOREN.AI.Tasks.Conditionals;
 using IXNOREN.Entities;
 using UnityEngine;
@@ -64,6 +65,36 @@ namespace IXNOREN.Tests
             EngineLoop.RunFrames(3);
 
             Assert.Equal(1, reached.Count);
+        }
+
+        [Fact]
+        public void AreEntitiesNearbyFailsAndClearsTheListWhenNoneOfTheTypeIsInRange()
+        {
+            var reached = new Reached();
+            AddCharacter<CharacterEntity>("Wolf", 0, new AreEntitiesNearby { EntityType = EntityType.Character, Distance = 5f }, reached);
+            AddCharacter<CharacterEntity>("Deer");
+            AddEntity<Entity>("Rock", 0);
+            StartInScene();
+            var wolf = (CharacterEntity)Game.Entities.SpawnEntity("Wolf", new Vector3(10f, 0f, 10f), Quaternion.identity, Vector3.one);
+            Game.Entities.SpawnEntity("Rock", new Vector3(11f, 0f, 10f), Quaternion.identity, Vector3.one);
+            Game.Entities.SpawnEntity("Deer", new Vector3(16f, 0f, 10f), Quaternion.identity, Vector3.one);
+            wolf.AI.Context.NearbyEntities = new List<Entity> { wolf };
+
+            EngineLoop.RunFrames(3);
+
+            Assert.Equal(0, reached.Count);
+            Assert.Null(wolf.AI.Context.NearbyEntities);
+        }
+
+        [Fact]
+        public void AnEntityAIWithoutATreeLogsItsEntity()
+        {
+            AddCharacter<CharacterEntity>("Wolf").gameObject.AddComponent<EntityAI>();
+            StartInScene();
+
+            Spawn("Wolf");
+
+            Assert.Contains("Error: Entity 'Wolf' is missing a behaviour tree.", Log.Messages);
         }
     }
 }

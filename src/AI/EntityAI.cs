@@ -28,10 +28,11 @@ namespace IXNOREN.AI
             // Ensures the context exists before any tree task reads it.
             Context = gameObject.GetOrAddComponent<EntityAIContext>();
 
-            // A missing tree is only logged; the component keeps running without it.
+            // A missing tree is only logged; the component keeps running without it. Entity is bound
+            // only in Start, so the entity is looked up here.
             if (BehaviourTree == null)
             {
-                Logger.Error("Entity '" + Entity.Id + "' is missing a behaviour tree.");
+                Logger.Error("Entity '" + gameObject.GetComponentInParent<Entity>()?.Id + "' is missing a behaviour tree.");
             }
         }
 
