@@ -70,5 +70,36 @@ namespace IXNOREN.Tests
             Assert.False(Game.Combat.Tracker.IsEntityInCombat(guard.InstanceGuid));
             Assert.False(Game.Combat.Tracker.IsEntityInCombat(raider.InstanceGuid));
         }
+
+        [Fact]
+        public void OnlyAHitFromAnotherCharacterStartsACombat()
+        {
+            AddCharacter<CharacterEntity>("Guard");
+            AddEntity<Entity>("Rock", 0);
+            StartInScene();
+            Entity guard = Spawn("Guard", 10f, 10f);
+            Entity rock = Spawn("Rock", 10f, 12f);
+
+            Hit(guard, guard, -10f);
+            Hit(guard, rock, -10f);
+
+            Assert.Equal(80f, guard.Stats.GetStatValue(StatType.Health).Current);
+            Assert.False(Game.Combat.Tracker.IsEntityInCombat(guard.InstanceGuid));
+        }
+
+        [Fact]
+        public void BluntStrikeSlashAndChopAreThePhysicalDamageTypes()
+        {
+            var physical = new List<DamageType>();
+            foreach (DamageType type in Enum.GetValues(typeof(DamageType)))
+            {
+                if (type.IsPhysicalDamage())
+                {
+                    physical.Add(type);
+                }
+            }
+
+            Assert.Equal(new List<DamageType> { DamageType.Blunt, DamageType.Slash, DamageType.Chop, DamageType.Strike }, physical);
+        }
     }
 }
