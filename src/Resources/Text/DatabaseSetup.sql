@@ -2,12 +2,14 @@
 -- columns that the commands of src/Database, its models, SqlTable and DatabaseSync read and write.
 -- A *_tid INTEGER PRIMARY KEY numbers its rows from 1 in the order they are inserted; an *_id is
 -- unique, so DatabaseSync's INSERT OR IGNORE adds each id once. BOOLEAN columns hold 0 or 1 and
--- read back as bool.
+-- read back as bool. The scene, entity and item ids compare without case (COLLATE NOCASE): the sync
+-- stores them lower-cased, as the dictionaries key them, and the get commands match them as the
+-- prefabs spell them (Scene.Id, Entity.Id).
 
 -- Lookup tables, one row per id the game knows (DatabaseSync).
 CREATE TABLE scene (
     scene_tid INTEGER PRIMARY KEY,
-    scene_id TEXT NOT NULL UNIQUE,
+    scene_id TEXT NOT NULL UNIQUE COLLATE NOCASE,
     clock_elapsed INTEGER,
     clock_rate REAL,
     wind_direction_x REAL,
@@ -23,12 +25,12 @@ CREATE TABLE world_segment_distance (
 
 CREATE TABLE entity (
     entity_tid INTEGER PRIMARY KEY,
-    entity_id TEXT NOT NULL UNIQUE
+    entity_id TEXT NOT NULL UNIQUE COLLATE NOCASE
 );
 
 CREATE TABLE item (
     item_tid INTEGER PRIMARY KEY,
-    item_id TEXT NOT NULL UNIQUE
+    item_id TEXT NOT NULL UNIQUE COLLATE NOCASE
 );
 
 CREATE TABLE equipment_slot (
