@@ -110,7 +110,7 @@ namespace IXNOREN.Tests
             database.TriggerDatabaseCreation();
 
             Assert.Single(Log.Messages, m => m == "Info: Beginning database creation ...");
-            Assert.Equal(new List<string> { "wolf" }, ReadColumn("SELECT entity_id FROM entity"));
+            Assert.Equal(new List<string> { "wolf" }, ReadIds("entity"));
         }
 
         [Fact]
@@ -133,8 +133,8 @@ namespace IXNOREN.Tests
 
             Assert.Equal(wolfTid, EntityLookup.GetTid(EntityId));
             Assert.True(EntityLookup.GetTid("Boar") > wolfTid);
-            Assert.Equal(new List<string> { "wolf", "boar" }, ReadColumn("SELECT entity_id FROM entity ORDER BY entity_tid"));
-            Assert.Single(ReadColumn("SELECT scene_id FROM scene"));
+            Assert.Equal(new List<string> { "wolf", "boar" }, ReadIds("entity"));
+            Assert.Single(ReadIds("scene"));
         }
 
         [Fact]
@@ -180,11 +180,14 @@ namespace IXNOREN.Tests
             return command.GetResults();
         }
 
-        private static List<string> ReadColumn(string sql)
+        /// <summary>
+        /// The ids of a lookup table, in the order of their tids.
+        /// </summary>
+        private static List<string> ReadIds(string table)
         {
             using (var context = new DatabaseContext())
             {
-                return context.ExecuteReader(sql).GetValues(sql.Split(' ')[1]);
+                return context.ExecuteReader($"SELECT {table}_id FROM {table} ORDER BY {table}_tid").GetValues(table + "_id");
             }
         }
 
