@@ -22,11 +22,12 @@ namespace IXNOREN.Utils
         }
 
         /// <summary>
-        /// Adds dot(p, p.yzx + Offset) to each component, then folds (x + y) * z.
+        /// Adds dot(p, p.zyx + Offset) to each component, then folds (x + y) * z. (With p.yzx the
+        /// dot is symmetric, so (a, b, c) and (b, a, c) would hash alike.)
         /// </summary>
         private static float Hash13Scaled(float x, float y, float z)
         {
-            float dot = x * (y + Offset) + y * (z + Offset) + z * (x + Offset);
+            float dot = x * (z + Offset) + y * (y + Offset) + z * (x + Offset);
             x += dot;
             y += dot;
             z += dot;

@@ -6,7 +6,7 @@ using UnityEngine;
 namespace IXNOREN.Utils
 {
     /// <summary>
-    /// Scatters points so that none lands within MinRadius of a grid-neighbouring sample. It grows
+    /// Scatters points so that none lands within MinRadius of another. It grows
     /// outward from one random point by trying candidates in a ring around active samples.
     /// </summary>
     public sealed class UniformPoissonSampler2D
@@ -236,8 +236,9 @@ namespace IXNOREN.Utils
             if(gridIndex == -1 || SpatialLookUp[gridIndex] != -1)
                 return true;
 
-            for(var y = -1; y <= 1; ++y) {
-                for(var x = -1; x <= 1; ++x) {
+            // A cell is MinRadius/√2 wide, so a sample within MinRadius can lie two cells away.
+            for(var y = -2; y <= 2; ++y) {
+                for(var x = -2; x <= 2; ++x) {
                     // Flat offset: ±1 moves one column and ±CellsPerX moves one row.
                     var lookupCell                              = (gridIndex + x) + (y * CellsPerX);
                     if(IsSampleNearSampleInCell(lookupCell, ref sample))
