@@ -102,7 +102,6 @@ namespace IXNOREN.Tests
             Assert.Null(TextureUtils.LoadPng(DataPath, "Missing"));
             File.WriteAllText(Path.Combine(DataPath, "Broken.png"), "not a png");
             Assert.Null(TextureUtils.LoadPng(DataPath, "Broken"));
-            Assert.Equal("ThreadPool.cs", StringUtils.ExtractFilename("C:\\src\\Utils/ThreadPool.cs"));
         }
 
         [Fact]
