@@ -132,7 +132,6 @@ namespace IXNOREN.Tests
             // Lets the game's jobs (the database's among them) finish before the engine and the save
             // folder go away.
             Game?.Threads.Sync();
-            foreach (var m in Log.Messages) if (!m.StartsWith("Info") && !m.StartsWith("Debug")) Console.WriteLine("DBG " + m);
             Addressables.Catalog.Clear();
             Dispose();
         }
