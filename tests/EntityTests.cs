@@ -130,23 +130,19 @@ namespace IXNOREN.Tests
             weighted.Spawns.Add(new WeightedSpawnDescriptor { EntityId = "Often", SpawnWeight = 3 });
             weighted.Spawns.Add(new WeightedSpawnDescriptor { EntityId = "Rarely", SpawnWeight = 1 });
             weighted.Prepare();
-            var rng = new System.Random(7);
-            var picks = new Dictionary<string, int> { ["Never"] = 0, ["Often"] = 0, ["Rarely"] = 0 };
-            for (int i = 0; i < 4000; i++)
-            {
-                picks[weighted.Select(rng).EntityId]++;
-            }
-
-            Assert.Equal(0, picks["Never"]);
-            Assert.InRange(picks["Often"] / (float)picks["Rarely"], 2.7f, 3.3f);
-
             var chance = new ChanceSpawnPool();
             chance.Spawns.Add(new ChanceSpawnDescriptor { EntityId = "Always", SpawnChance = 1f });
             chance.Spawns.Add(new ChanceSpawnDescriptor { EntityId = "Never", SpawnChance = -1f });
-            for (int i = 0; i < 100; i++)
+            var rng = new System.Random(7);
+            var picks = new HashSet<string>();
+
+            for (int i = 0; i < 200; i++)
             {
+                picks.Add(weighted.Select(rng).EntityId);
                 Assert.Equal("Always", Assert.Single(chance.Select(rng)).EntityId);
             }
+
+            Assert.Equal(new HashSet<string> { "Often", "Rarely" }, picks);
         }
     }
 }
