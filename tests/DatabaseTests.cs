@@ -21,7 +21,7 @@ namespace IXNOREN.Tests
     /// The commands write floats into their SQL with the current culture, so these tests run under
     /// the invariant culture, as a game with a '.' decimal separator does.
     /// </summary>
-    public sealed class DatabaseTests : EngineTest, IDisposable
+    public sealed class DatabaseTests : EngineTest
     {
         // Mixed case, as ids stand on the prefabs; the dictionaries and the sync lower-case them.
         private const string SceneId = "Isle";
@@ -33,19 +33,12 @@ namespace IXNOREN.Tests
         public DatabaseTests()
         {
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-            // The game reads its data folder once per process, so an earlier test's saves are there.
-            string saves = Path.Combine(SaveFileNames.PersistentDataPath, "Saves");
-            if (Directory.Exists(saves))
-            {
-                Directory.Delete(saves, true);
-            }
             ForgetSyncsOfThisRun();
             AddContent(EntityId);
         }
 
-        public new void Dispose()
+        public override void Dispose()
         {
-            Addressables.Catalog.Clear();
             CultureInfo.CurrentCulture = Culture;
             base.Dispose();
         }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using IXNOREN;
 using UnityEngine;
+using UnityEngine.AddressableAssets;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -9,18 +10,28 @@ using Xunit;
 namespace IXNOREN.Tests
 {
     /// <summary>
-    /// Base of the tests that run the game: each starts from an empty engine, with the game's data
-    /// folder in a fresh temporary folder and its log collected.
+    /// Base of the tests that run the game: each starts from an empty engine, an empty Addressables
+    /// catalog and an empty data folder, and collects the game's log.
     /// </summary>
     public abstract class EngineTest : IDisposable
     {
+        /// <summary>
+        /// The game reads its data folder once per process, so the whole run shares one folder,
+        /// emptied before each test.
+        /// </summary>
+        protected static readonly string DataPath = Path.Combine(Path.GetTempPath(), "ixnoren-tests-" + Guid.NewGuid().ToString("N"));
+
         protected readonly GameLog Log = new GameLog();
-        protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "ixnoren-tests-" + Guid.NewGuid().ToString("N"));
 
         protected EngineTest()
         {
             Environment.SetEnvironmentVariable("IXNOREN_DATA_PATH", DataPath);
+            if (Directory.Exists(DataPath))
+            {
+                Directory.Delete(DataPath, true);
+            }
             EngineLoop.Reset();
+            Addressables.Catalog.Clear();
             GameManager.Instance = null;
             Logger.AddListener(Log);
         }
@@ -43,18 +54,12 @@ namespace IXNOREN.Tests
             }
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             Logger.RemoveListener(Log);
             EngineLoop.Reset();
+            Addressables.Catalog.Clear();
             GameManager.Instance = null;
-            try
-            {
-                Directory.Delete(DataPath, true);
-            }
-            catch (IOException)
-            {
-            }
         }
     }
 }
