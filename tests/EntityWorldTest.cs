@@ -1,4 +1,3 @@
-using System;
 using IXNOREN.AI;
 using IXNOREN.Entities;
 using IXNOREN.Entities.State.Character;
@@ -14,7 +13,7 @@ namespace IXNOREN.Tests
     /// dictionaries load (prefabs in the Addressables catalog under their labels) and starts play in
     /// a scene made as the scene loader makes it, without terrain.
     /// </summary>
-    public abstract class EntityWorldTest : EngineTest, IDisposable
+    public abstract class EntityWorldTest : EngineTest
     {
         protected const string SceneId = "TestScene";
 
@@ -127,13 +126,12 @@ namespace IXNOREN.Tests
             return entity;
         }
 
-        void IDisposable.Dispose()
+        public override void Dispose()
         {
-            // Lets the game's jobs (the database's among them) finish before the engine and the save
-            // folder go away.
+            // Lets the game's jobs (the database's among them) finish before the engine goes and the
+            // data folder is emptied for the next test.
             Game?.Threads.Sync();
-            Addressables.Catalog.Clear();
-            Dispose();
+            base.Dispose();
         }
     }
 }
