@@ -5,7 +5,6 @@ using IXNOREN.Utils;
 using IXNOREN.World;
 using IXNOREN.World.Terraform;
 using UnityEngine;
-using UnityEngine.AddressableAssets;
 using Xunit;
 
 namespace IXNOREN.Tests
@@ -14,7 +13,7 @@ namespace IXNOREN.Tests
     /// Terraforming the loaded scene's world (flat at 25 of 0..100, 64 cells in 2 x 2 segments): the
     /// action on the aimed ground, its operations and shape, and the terrain heights they rest on.
     /// </summary>
-    public sealed class TerraformTests : EngineTest, IDisposable
+    public sealed class TerraformTests : EngineTest
     {
         [Fact]
         public void TerraformActionRaisesLowersAndFlattensTheAimedGroundAndRaisesItsEvents()
@@ -189,12 +188,6 @@ namespace IXNOREN.Tests
         private static float DeltaAt(List<TerraformAdjustment> adjustments, int x, int z)
         {
             return adjustments.Single(adjustment => adjustment.X == x && adjustment.Z == z).Delta;
-        }
-
-        void IDisposable.Dispose()
-        {
-            Addressables.Catalog.Clear();
-            Dispose();
         }
     }
 }

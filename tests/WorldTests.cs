@@ -1,9 +1,7 @@
-using System;
 using System.IO;
 using IXNOREN.SaveLoad;
 using IXNOREN.World;
 using UnityEngine;
-using UnityEngine.AddressableAssets;
 using Xunit;
 
 namespace IXNOREN.Tests
@@ -12,7 +10,7 @@ namespace IXNOREN.Tests
     /// Starting play in a scene: the scene loads through its stages, its world generates and the game
     /// saves it; an unknown scene loads nothing.
     /// </summary>
-    public sealed class WorldTests : EngineTest, IDisposable
+    public sealed class WorldTests : EngineTest
     {
         [Fact]
         public void StartSceneLoadsGeneratesTheWorldAndSavesIt()
@@ -60,12 +58,6 @@ namespace IXNOREN.Tests
             Assert.Null(manager.Scenes.Main);
             Assert.Null(manager.World);
             Assert.False(manager.Saves.DoesSceneDirectoryExist(0, "Nowhere"));
-        }
-
-        void IDisposable.Dispose()
-        {
-            Addressables.Catalog.Clear();
-            Dispose();
         }
     }
 }
