@@ -73,6 +73,31 @@ namespace IXNOREN.Tests
         }
 
         [Fact]
+        public void ALooseItemIsFoundInTheCellItHasMovedTo()
+        {
+            AddCharacter<CharacterEntity>("Guard");
+            Item prefab = AddItem<Item>("Stone", 5);
+            // The proxy prefab is content, set by the serializer as the asset is loaded.
+            typeof(Item).GetProperty(nameof(Item.ProxyPrefab)).SetValue(prefab, EngineLoop.CreatePrefab("StoneProxy"));
+            prefab.AddRigidbodyToProxy = false;
+            Scene scene = StartInScene();
+            var guard = (CharacterEntity)Spawn("Guard");
+            Item stone = Game.Items.SpawnItem("Stone", guard.InstanceGuid, scene);
+            Assert.True(Game.Items.RemoveFromInventory(stone, false));
+            EngineLoop.RunFrames(2);
+
+            // Two moves across cells: the second starts from the cell the first one ended in.
+            foreach (float x in new[] { 70f, 10f })
+            {
+                stone.Proxy.transform.position = new Vector3(x, 0f, 10f);
+                EngineLoop.RunFrames(90);
+
+                Assert.Contains(scene.ItemTracker.SpatialGrid.OverlapCircle(x, 10f, 1f), entry => entry.id == stone.InstanceGuid);
+            }
+            Assert.DoesNotContain(Log.Messages, m => m.Contains("Failed to remove"));
+        }
+
+        [Fact]
         public void AFullInventoryLeavesTheItemOutsideAndInsertRefusesOccupiedOrMissingSlots()
         {
             AddCharacter<CharacterEntity>("Guard", 1);

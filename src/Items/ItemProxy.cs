@@ -111,7 +111,7 @@ namespace IXNOREN.Items
             if (MathUtils.VectorEquals(LastPosition, transform.position)) return;
             
             // update
-            Scene.ItemTracker.SpatialGrid.Update(ItemGuid, GridX, GridZ, transform.position.x, transform.position.z);
+            (_, GridX, GridZ) = Scene.ItemTracker.SpatialGrid.Update(ItemGuid, GridX, GridZ, transform.position.x, transform.position.z);
             LastPosition = transform.position;
         }
 
