@@ -40,18 +40,8 @@ namespace UnityEngine.InputSystem
                     DeactivateInput();
                 }
 
-                if (Actions != null)
-                {
-                    Actions.ActionTriggered -= OnActionTriggered;
-                }
-
                 Actions = value;
                 CurrentActionMap = null;
-
-                if (Actions != null)
-                {
-                    Actions.ActionTriggered += OnActionTriggered;
-                }
 
                 if (wasActive)
                 {
@@ -100,11 +90,22 @@ namespace UnityEngine.InputSystem
             }
 
             CurrentActionMap?.Enable();
+
+            // Hooked while active, so a copy made by Instantiate that shares the asset hears it too.
+            if (Actions != null)
+            {
+                Actions.ActionTriggered -= OnActionTriggered;
+                Actions.ActionTriggered += OnActionTriggered;
+            }
         }
 
         public void DeactivateInput()
         {
             CurrentActionMap?.Disable();
+            if (Actions != null)
+            {
+                Actions.ActionTriggered -= OnActionTriggered;
+            }
             inputIsActive = false;
         }
 

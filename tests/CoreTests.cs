@@ -1,0 +1,147 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using IXNOREN.SaveLoad;
+using IXNOREN.UI;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace IXNOREN.Tests
+{
+    /// <summary>
+    /// The GameManager's jobs: pause and resume, quitting, the start-up chain, delayed actions and
+    /// the options file.
+    /// </summary>
+    public sealed class CoreTests : CoreGameTest
+    {
+        [Fact]
+        public void PauseMenuPausesInTheNextUpdateAndItsResumeButtonResumes()
+        {
+            GameManager game = StartGame();
+            AddScreen<PauseMenuScreen>();
+            AddButton<PauseResumeButton>("Resume");
+            var events = new List<string>();
+            game.PauseEvent += () => events.Add("pause");
+            game.ResumeEvent += () => events.Add("resume");
+
+            Command("press Pause");
+            Action("Pause").Release();
+            Assert.True(GuiManager.Instance.Screens.IsOpen("PauseMenu"));
+            Assert.False(game.Paused);
+            EngineLoop.RunFrame();
+            Assert.True(game.Paused);
+
+            Command("click Resume");
+            Assert.False(game.Paused);
+            Assert.Equal(new[] { "pause", "resume" }, events);
+
+            // Requests within one frame collapse into the last, which here changes nothing.
+            game.RequestPause(true);
+            game.RequestPause(false);
+            EngineLoop.RunFrame();
+            Assert.False(game.Paused);
+            Assert.Equal(2, events.Count);
+        }
+
+        [Fact]
+        public void SystemMenuQuitSavesShutsTheSystemsDownInReverseAndEndsTheLoop()
+        {
+            GameManager game = StartInScene();
+            AddButton<SystemMenuQuitButtonController>("Quit");
+            var saves = new List<SaveAction>();
+            game.Saves.Events.SaveTriggeredEvent += saves.Add;
+            EngineLoop.RunFrame();
+            int logStart = Log.Messages.Count;
+
+            Command("click Quit");
+            // Shutting down waits for the database commands, which run on the game's threads.
+            for (int i = 0; i < 100 && EngineLoop.IsRunning; i++)
+            {
+                game.Threads.Sync();
+                EngineLoop.RunFrame();
+            }
+
+            Assert.True(game.IsQuitting);
+            Assert.False(EngineLoop.IsRunning);
+            Assert.Equal(new[] { SaveAction.Runtime }, saves);
+            Assert.True(game.Database.CommandPool.IsEmpty);
+            string[] unloaded;
+            lock (Log.Messages)
+            {
+                unloaded = Log.Messages.Skip(logStart).Where(m => m.Contains("ResourceMapBase.UnloadAll"))
+                    .Select(m => m.Split('.').Last().TrimEnd(')')).ToArray();
+            }
+            Assert.Equal(9, unloaded.Length);
+            Assert.Equal(new[] { "WeatherProfileDictionary", "TerrainLayerDictionary", "RegionDictionary" }, unloaded.Take(3));
+            Assert.Equal(new[] { "ItemDictionary", "AbilityDictionary", "AudioDictionary", "SceneDictionary" }, unloaded.Skip(5));
+        }
+
+        [Fact]
+        public void NullSystemStallsTheChainLoggingOnEveryTickAndNeverBecomesReady()
+        {
+            GameObject prefab = Example.Program.BuildGameManagerPrefab();
+            Object.DestroyImmediate(prefab.GetComponent<Audio.AudioManager>());
+            Example.Program.StartBootstrap(prefab, null);
+            bool readyEvent = false;
+            GameManager.Instance.GameManagerReadyEvent += () => readyEvent = true;
+
+            EngineLoop.RunFrames(60);
+
+            Assert.False(GameManager.Instance.Ready);
+            Assert.False(readyEvent);
+            Assert.Contains("Info: ... Initialized core system InputManager. (2 / 15)", Log.Messages);
+            Assert.DoesNotContain(Log.Messages, m => m.Contains("Initializing core system BuildManager"));
+            Assert.True(Log.Messages.Count(m => m == "Error: System at index 2 in initialization chain is null!") > 10);
+        }
+
+        [Fact]
+        public void DelayedActionsCountFixedStepsAndWaitForReadiness()
+        {
+            EngineLoop.FrameTime = Time.fixedDeltaTime;
+            Example.Program.StartBootstrap(Example.Program.BuildGameManagerPrefab(), null);
+            GameManager game = GameManager.Instance;
+            int early = 0, counted = 0, atOnce = 0, forScene = 0;
+            game.DelayedActions.Enqueue(() => early++, 1);
+
+            RunFramesUntil(() => game.Ready, 600);
+            Assert.Equal(0, early);
+            EngineLoop.RunFrame();
+            Assert.Equal(1, early);
+
+            game.DelayedActions.Enqueue(() => counted++, 3);
+            game.DelayedActions.Enqueue(() => atOnce++, 0);
+            game.DelayedActions.Enqueue(() => forScene++, 1, DelayedActionQueue.DelayedActionEvent.SceneReady);
+            Assert.Equal(1, atOnce);
+            EngineLoop.RunFrames(2);
+            Assert.Equal(0, counted);
+            EngineLoop.RunFrame();
+            Assert.Equal(1, counted);
+            EngineLoop.RunFrames(10);
+            Assert.Equal(0, forScene);
+        }
+
+        [Fact]
+        public void OptionsFileIsReadAtStartAndWrittenBackWhole()
+        {
+            Directory.CreateDirectory(SaveFileNames.PersistentDataPath);
+            string path = Path.Combine(SaveFileNames.PersistentDataPath, "Options.json");
+            File.WriteAllText(path, "{ \"Audio\": { \"MasterVolume\": 0.25 } }");
+            try
+            {
+                StartGame();
+
+                Assert.Equal(0.25f, GameOptions.Audio.MasterVolume);
+                Assert.Equal(0.7f, GameOptions.Audio.MusicVolume);
+                JObject written = JObject.Parse(File.ReadAllText(path));
+                Assert.NotNull(written["Graphics"]);
+                Assert.Equal(0.25f, (float)written["Audio"]["MasterVolume"]);
+            }
+            finally
+            {
+                GameOptions.Audio.CopyFrom(new AudioOptions());
+                File.Delete(path);
+            }
+        }
+    }
+}
