@@ -96,6 +96,20 @@ namespace IXNOREN.Tests
         }
 
         [Fact]
+        public void ALaterBootstrapReusesTheReadyGameManagerWithoutRestartingIt()
+        {
+            GameManager game = StartGame();
+            SaveManager saves = game.Saves;
+
+            Example.Program.StartBootstrap(Example.Program.BuildGameManagerPrefab(), null);
+            EngineLoop.RunFrames(10);
+
+            Assert.Same(game, GameManager.Instance);
+            Assert.Same(saves, game.Saves);
+            Assert.True(game.Ready);
+        }
+
+        [Fact]
         public void DelayedActionsCountFixedStepsAndWaitForReadiness()
         {
             EngineLoop.FrameTime = Time.fixedDeltaTime;
