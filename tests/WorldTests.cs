@@ -46,6 +46,7 @@ namespace IXNOREN.Tests
             string sceneFolder = manager.Saves.GetSceneDirectory(0, "Meadow");
             Assert.Equal(4, Directory.GetFiles(sceneFolder, "TerrainHeightData_*.raw").Length);
             Assert.Equal(8, Directory.GetFiles(sceneFolder, "TerrainMesh_*.bin").Length);
+            Assert.DoesNotContain(Log.Messages, m => m.Contains("SQLite") || m.Contains("database command"));
         }
 
         [Fact]
