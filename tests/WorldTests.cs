@@ -50,11 +50,13 @@ namespace IXNOREN.Tests
         }
 
         [Fact]
-        public void UnknownSceneIdLogsTheFailureAndLoadsNoWorld()
+        public void UnknownSceneIdLogsTheFailureFallsBackToTheTitleScreenAndLoadsNoWorld()
         {
             GameManager manager = StartGame("Nowhere");
             EngineLoop.RunFrames(120);
 
+            Assert.Equal("TitleScreen", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.Equal(LoadStageType.NotStarted, manager.SceneLoader.CurrentStage);
             Assert.Contains("Error: Failed to load scene 'Nowhere': no scene prefab found.", Log.Messages);
             Assert.Null(manager.Scenes.Main);
             Assert.Null(manager.World);

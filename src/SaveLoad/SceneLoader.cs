@@ -65,7 +65,19 @@ namespace IXNOREN.SaveLoad
             // Must come after LoadTimer is started, because SetProgress reads ElapsedMilliseconds.
             SetProgress(LoadStageType.LoadContentsFromDisk, 0F);
 
-            PrepareSceneLoad();
+            try
+            {
+                PrepareSceneLoad();
+            }
+            catch (System.InvalidOperationException exception)
+            {
+                // A scene that can't be made ends the load here, so a new StartLoad is accepted,
+                // and the failure is announced to the GameManager.
+                SceneProcessor = null;
+                SetProgress(LoadStageType.NotStarted, 0F);
+                Systems.Scenes.Events.TriggerSceneLoadFailed(sceneId, exception.Message);
+                return false;
+            }
 
             return true;
         }
