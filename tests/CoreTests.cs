@@ -133,6 +133,15 @@ namespace IXNOREN.Tests
             Assert.Equal(1, counted);
             EngineLoop.RunFrames(10);
             Assert.Equal(0, forScene);
+
+            // Actions for the GUI wait until the HUD has started.
+            int forHud = 0;
+            game.DelayedActions.Enqueue(() => forHud++, 1, DelayedActionQueue.DelayedActionEvent.GuiReady);
+            EngineLoop.RunFrames(10);
+            Assert.Equal(0, forHud);
+            new GameObject("Hud", typeof(IXNOREN.UI.HudController));
+            EngineLoop.RunFrames(2);
+            Assert.Equal(1, forHud);
         }
 
         [Fact]

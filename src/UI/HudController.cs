@@ -7,11 +7,13 @@ namespace IXNOREN.UI
         private void Start()
         {
             GuiManager.Instance.Hud = this;
+            GuiManager.Instance.IsHudReady = true;
             Systems.Input.MenuVisibilityEvent += OnMenuVisibility;
         }
 
         private void OnDestroy()
         {
+            GuiManager.Instance.IsHudReady = false;
             Systems.Input.MenuVisibilityEvent -= OnMenuVisibility;
         }
 
