@@ -72,6 +72,27 @@ namespace IXNOREN.Tests
         }
 
         [Fact]
+        public void DestroyingOrUnloadingACharacterEndsItsCombats()
+        {
+            AddCharacter<CharacterEntity>("Guard");
+            AddCharacter<CharacterEntity>("Raider");
+            Scene scene = StartInScene();
+            Entity guard = Spawn("Guard", 10f, 10f);
+            Entity raider = Spawn("Raider", 10f, 12f);
+            Entity scout = Spawn("Raider", 10f, 14f);
+            var ended = new List<CombatEndReason>();
+            Game.Combat.Events.CombatEndedEvent += (combat, a, b, initiator, reason) => ended.Add(reason);
+            Hit(guard, raider, -10f);
+            Hit(guard, scout, -10f);
+
+            Assert.True(Game.Entities.DestroyEntity(raider.InstanceGuid, scene));
+            Game.Entities.UnloadEntity(scout);
+
+            Assert.Equal(new List<CombatEndReason> { CombatEndReason.Destroyed, CombatEndReason.Unloaded }, ended);
+            Assert.False(Game.Combat.Tracker.IsEntityInCombat(guard.InstanceGuid));
+        }
+
+        [Fact]
         public void OnlyAHitFromAnotherCharacterStartsACombat()
         {
             AddCharacter<CharacterEntity>("Guard");

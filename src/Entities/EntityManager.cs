@@ -224,6 +224,8 @@ namespace IXNOREN.Entities
 
             entity.OnDestroyEntity();
             Events.TriggerEntityDestroyedEvent(entity, scene.Id);
+            if (entity is CharacterEntity character)
+                Events.TriggerCharacterDestroyedEvent(character, scene.Id);
             // The database row is deleted at once even when the GameObject itself is destroyed
             // later.
             Systems.Database.CommandPool.EnqueueCommand(new DeleteEntityInstanceCommand(entity.InstanceGuid));
@@ -325,6 +327,8 @@ namespace IXNOREN.Entities
 
             // Unloading raises its own event rather than the destroyed event.
             Events.TriggerEntityUnloadedEvent(entity.InstanceGuid, entity.Scene.Id);
+            if (entity is CharacterEntity)
+                Events.TriggerCharacterUnloadedEvent(entity.InstanceGuid, entity.Scene.Id);
             Destroy(entity.gameObject);
         }
 
