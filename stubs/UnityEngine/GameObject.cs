@@ -221,12 +221,6 @@ namespace UnityEngine
             return null;
         }
 
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T[] GetComponents<T>()
         {
             var result = new List<T>();
@@ -244,19 +238,6 @@ namespace UnityEngine
                     results.Add(found);
                 }
             }
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            var result = new List<Component>();
-            foreach (Component component in ComponentList)
-            {
-                if (type.IsInstanceOfType(component))
-                {
-                    result.Add(component);
-                }
-            }
-            return result.ToArray();
         }
 
         /// <summary>
@@ -278,23 +259,6 @@ namespace UnityEngine
             return default;
         }
 
-        public Component GetComponentInChildren(Type type, bool includeInactive = false)
-        {
-            foreach (GameObject gameObject in DepthFirst(this))
-            {
-                if (!includeInactive && !gameObject.activeInHierarchy)
-                {
-                    continue;
-                }
-                Component found = gameObject.GetComponent(type);
-                if (found != null)
-                {
-                    return found;
-                }
-            }
-            return null;
-        }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var result = new List<T>();
@@ -302,41 +266,16 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        public void GetComponentsInChildren<T>(List<T> results)
-        {
-            GetComponentsInChildren(false, results);
-        }
-
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
         {
             results.Clear();
             foreach (GameObject gameObject in DepthFirst(this))
             {
-                if (!includeInactive && !gameObject.activeInHierarchy)
-                {
-                    continue;
-                }
-                foreach (Component component in gameObject.ComponentList)
-                {
-                    if (component is T found)
-                    {
-                        results.Add(found);
-                    }
-                }
-            }
-        }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            var result = new List<Component>();
-            foreach (GameObject gameObject in DepthFirst(this))
-            {
                 if (includeInactive || gameObject.activeInHierarchy)
                 {
-                    result.AddRange(gameObject.GetComponents(type));
+                    results.AddRange(gameObject.GetComponents<T>());
                 }
             }
-            return result.ToArray();
         }
 
         /// <summary>
@@ -357,45 +296,6 @@ namespace UnityEngine
                 }
             }
             return default;
-        }
-
-        public Component GetComponentInParent(Type type, bool includeInactive = false)
-        {
-            for (Transform current = TransformComponent; current != null; current = current.parent)
-            {
-                GameObject gameObject = current.gameObject;
-                if (!includeInactive && !gameObject.activeInHierarchy)
-                {
-                    continue;
-                }
-                Component found = gameObject.GetComponent(type);
-                if (found != null)
-                {
-                    return found;
-                }
-            }
-            return null;
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var result = new List<T>();
-            for (Transform current = TransformComponent; current != null; current = current.parent)
-            {
-                GameObject gameObject = current.gameObject;
-                if (!includeInactive && !gameObject.activeInHierarchy)
-                {
-                    continue;
-                }
-                foreach (Component component in gameObject.ComponentList)
-                {
-                    if (component is T found)
-                    {
-                        result.Add(found);
-                    }
-                }
-            }
-            return result.ToArray();
         }
 
         /// <summary>
@@ -449,35 +349,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            foreach (GameObject gameObject in SceneObjects.ToArray())
-            {
-                if (gameObject.activeInHierarchy && !gameObject.IsAsset && gameObject.Tag == tag)
-                {
-                    return gameObject;
-                }
-            }
-            return null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var result = new List<GameObject>();
-            foreach (GameObject gameObject in SceneObjects.ToArray())
-            {
-                if (gameObject.activeInHierarchy && !gameObject.IsAsset && gameObject.Tag == tag)
-                {
-                    result.Add(gameObject);
-                }
-            }
-            return result.ToArray();
-        }
         #endregion
 
         #region Destruction
@@ -506,7 +377,7 @@ namespace UnityEngine
                     Lifecycle.SendDestroy(component);
                 }
             }
-            TransformComponent.DetachFromParent();
+            TransformComponent.AttachSilently(null);
             foreach (GameObject gameObject in all)
             {
                 foreach (Component component in gameObject.ComponentList)

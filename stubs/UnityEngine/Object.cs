@@ -93,54 +93,19 @@ namespace UnityEngine
         }
 
         #region Instantiate
-        public static Object Instantiate(Object original)
-        {
-            return ObjectCloner.Clone(original, null, false, null, null);
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return ObjectCloner.Clone(original, parent, false, null, null);
-        }
-
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-        {
-            return ObjectCloner.Clone(original, parent, instantiateInWorldSpace, null, null);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return ObjectCloner.Clone(original, null, true, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            return ObjectCloner.Clone(original, parent, true, position, rotation);
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)ObjectCloner.Clone(original, null, false, null, null);
+            return (T)ObjectCloner.Clone(original, null, null, Quaternion.identity);
         }
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
-            return (T)ObjectCloner.Clone(original, parent, false, null, null);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)ObjectCloner.Clone(original, parent, worldPositionStays, null, null);
+            return (T)ObjectCloner.Clone(original, parent, null, Quaternion.identity);
         }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            return (T)ObjectCloner.Clone(original, null, true, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)ObjectCloner.Clone(original, parent, true, position, rotation);
+            return (T)ObjectCloner.Clone(original, null, position, rotation);
         }
         #endregion
 
@@ -211,49 +176,19 @@ namespace UnityEngine
         /// </summary>
         public static T FindObjectOfType<T>() where T : Object
         {
-            return (T)FindObjectOfType(typeof(T), false);
-        }
-
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object
-        {
-            return (T)FindObjectOfType(typeof(T), includeInactive);
-        }
-
-        public static Object FindObjectOfType(Type type)
-        {
-            return FindObjectOfType(type, false);
-        }
-
-        public static Object FindObjectOfType(Type type, bool includeInactive)
-        {
-            foreach (Object found in FindAll(type, includeInactive))
-            {
-                return found;
-            }
-            return null;
-        }
-
-        private static IEnumerable<Object> FindAll(Type type, bool includeInactive)
-        {
             foreach (GameObject gameObject in GameObject.SceneObjects.ToArray())
             {
-                if (IsNull(gameObject) || gameObject.IsAsset || (!includeInactive && !gameObject.activeInHierarchy))
+                if (IsNull(gameObject) || gameObject.IsAsset || !gameObject.activeInHierarchy)
                 {
                     continue;
                 }
-                if (type.IsInstanceOfType(gameObject))
+                T found = gameObject.GetComponent<T>();
+                if (found != null)
                 {
-                    yield return gameObject;
-                    continue;
-                }
-                foreach (Component component in gameObject.ComponentList)
-                {
-                    if (type.IsInstanceOfType(component))
-                    {
-                        yield return component;
-                    }
+                    return found;
                 }
             }
+            return null;
         }
         #endregion
     }

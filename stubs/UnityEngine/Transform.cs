@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's Transform: the hierarchy (parent, children, root, Find, SetParent),
-// local and world position, rotation and scale, directions, and the point, direction and vector
+// local and world position, rotation and scale, directions, and the point and direction
 // transforms between local and world space. Each Transform keeps its local values; the world ones
 // are worked out through the parents (scale as a per-axis product, as lossyScale is).
 using System;
@@ -94,9 +94,7 @@ namespace UnityEngine
             Vector3 worldPosition = position;
             Quaternion worldRotation = rotation;
             Vector3 worldScale = lossyScale;
-            Parent?.ChildList.Remove(this);
-            Parent = parent;
-            parent?.ChildList.Add(this);
+            AttachSilently(parent);
             if (worldPositionStays)
             {
                 position = worldPosition;
@@ -114,12 +112,6 @@ namespace UnityEngine
             Parent?.ChildList.Remove(this);
             Parent = parent;
             parent?.ChildList.Add(this);
-        }
-
-        internal void DetachFromParent()
-        {
-            Parent?.ChildList.Remove(this);
-            Parent = null;
         }
 
         /// <summary>
@@ -176,12 +168,6 @@ namespace UnityEngine
             get => LocalScale;
             set => LocalScale = value;
         }
-
-        public Vector3 localEulerAngles
-        {
-            get => LocalRotation.eulerAngles;
-            set => LocalRotation = Quaternion.Euler(value);
-        }
         #endregion
 
         #region World values
@@ -195,12 +181,6 @@ namespace UnityEngine
         {
             get => Parent == null ? LocalRotation : Parent.rotation * LocalRotation;
             set => LocalRotation = Quaternion.Normalize(Parent == null ? value : Quaternion.Inverse(Parent.rotation) * value);
-        }
-
-        public Vector3 eulerAngles
-        {
-            get => rotation.eulerAngles;
-            set => rotation = Quaternion.Euler(value);
         }
 
         /// <summary>
@@ -272,11 +252,6 @@ namespace UnityEngine
             return Parent == null ? result : Parent.TransformPoint(result);
         }
 
-        public Vector3 TransformPoint(float x, float y, float z)
-        {
-            return TransformPoint(new Vector3(x, y, z));
-        }
-
         public Vector3 InverseTransformPoint(Vector3 position)
         {
             Vector3 local = Parent == null ? position : Parent.InverseTransformPoint(position);
@@ -289,26 +264,6 @@ namespace UnityEngine
         public Vector3 TransformDirection(Vector3 direction)
         {
             return rotation * direction;
-        }
-
-        public Vector3 InverseTransformDirection(Vector3 direction)
-        {
-            return Quaternion.Inverse(rotation) * direction;
-        }
-
-        /// <summary>
-        /// A vector from local to world space: scaled and rotated, not moved.
-        /// </summary>
-        public Vector3 TransformVector(Vector3 vector)
-        {
-            Vector3 result = LocalRotation * Vector3.Scale(LocalScale, vector);
-            return Parent == null ? result : Parent.TransformVector(result);
-        }
-
-        public Vector3 InverseTransformVector(Vector3 vector)
-        {
-            Vector3 local = Parent == null ? vector : Parent.InverseTransformVector(vector);
-            return Divide(Quaternion.Inverse(LocalRotation) * local, LocalScale);
         }
 
         private static Vector3 Divide(Vector3 value, Vector3 scale)
@@ -337,11 +292,6 @@ namespace UnityEngine
             {
                 rotation = rotationBy * rotation;
             }
-        }
-
-        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self)
-        {
-            Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
         }
 
         public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
@@ -378,11 +328,6 @@ namespace UnityEngine
         public void LookAt(Transform target)
         {
             LookAt(target.position, Vector3.up);
-        }
-
-        public void LookAt(Transform target, Vector3 worldUp)
-        {
-            LookAt(target.position, worldUp);
         }
 
         public void LookAt(Vector3 worldPosition)
