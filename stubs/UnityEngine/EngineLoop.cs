@@ -9,20 +9,17 @@
 //                                 2. Time advances by FrameTime;
 //                                 3. Start for the enabled MonoBehaviours that have not had it;
 //                                 4. as many fixed steps as the frame's time allows (fixedTime
-//                                    advancing by Time.fixedDeltaTime): FixedUpdate, then the
-//                                    coroutines waiting for WaitForFixedUpdate;
+//                                    advancing by Time.fixedDeltaTime): FixedUpdate;
 //                                 5. Start for the ones enabled during the fixed steps;
-//                                 6. Update; 7. coroutines (yield null, WaitForSeconds, nested,
-//                                    custom instructions); 8. LateUpdate; 9. coroutines waiting for
-//                                    WaitForEndOfFrame;
-//                                 10. the objects given to Object.Destroy whose time has come are
+//                                 6. Update; 7. LateUpdate;
+//                                 8. the objects given to Object.Destroy whose time has come are
 //                                    destroyed (OnDisable, OnDestroy);
-//                                 11. if Application.Quit was called: every GameObject is destroyed
+//                                 9. if Application.Quit was called: every GameObject is destroyed
 //                                    and IsRunning turns false.
 //                               After the quit, RunFrame does nothing.
 //   EngineLoop.RunFrames(n)     runs n frames, or fewer if the game quits.
 //   EngineLoop.Reset()          for tests: destroys every object now (OnDisable/OnDestroy), drops
-//                               coroutines, pending destructions and registered resources, resets
+//                               pending destructions and registered resources, resets
 //                               Time, FrameTime and the scene, and runs again.
 //   EngineLoop.CreatePrefab(n)  a GameObject that stands for a prefab asset: it and what is parented
 //                               under it are not part of the scene (no messages, not found by
@@ -83,14 +80,11 @@ namespace UnityEngine
                 Time.FixedTimeExact += Time.fixedDeltaTime;
                 Time.InFixedStep = true;
                 Lifecycle.Broadcast(MonoBehaviour.Message.FixedUpdate);
-                CoroutineScheduler.Run(CoroutineScheduler.Phase.FixedUpdate);
                 Time.InFixedStep = false;
             }
             Lifecycle.RunStarts();
             Lifecycle.Broadcast(MonoBehaviour.Message.Update);
-            CoroutineScheduler.Run(CoroutineScheduler.Phase.Update);
             Lifecycle.Broadcast(MonoBehaviour.Message.LateUpdate);
-            CoroutineScheduler.Run(CoroutineScheduler.Phase.EndOfFrame);
             DestroyDue();
             Lifecycle.Compact();
             InFrame = false;
@@ -113,10 +107,7 @@ namespace UnityEngine
         /// </summary>
         public static void Reset()
         {
-            DestroyAll();
-            PendingDestroys.Clear();
-            CoroutineScheduler.Clear();
-            Lifecycle.Live.Clear();
+            Shutdown();
             Resources.ClearRegistered();
             SceneManagement.SceneManager.Reset();
             Time.Reset();
@@ -188,7 +179,6 @@ namespace UnityEngine
         {
             DestroyAll();
             PendingDestroys.Clear();
-            CoroutineScheduler.Clear();
             Lifecycle.Live.Clear();
             IsRunning = false;
         }

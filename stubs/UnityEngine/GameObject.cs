@@ -367,7 +367,7 @@ namespace UnityEngine
             {
                 foreach (Component component in gameObject.ComponentList.ToArray())
                 {
-                    Lifecycle.Disable(component, true);
+                    Lifecycle.Disable(component);
                 }
             }
             foreach (GameObject gameObject in all)
@@ -395,7 +395,7 @@ namespace UnityEngine
             {
                 return;
             }
-            Lifecycle.Disable(component, true);
+            Lifecycle.Disable(component);
             Lifecycle.SendDestroy(component);
             ComponentList.Remove(component);
             component.IsDestroyed = true;

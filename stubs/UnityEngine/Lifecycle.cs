@@ -52,7 +52,7 @@ namespace UnityEngine
             }
             else if (!shouldBeEnabled && behaviour.EnabledSent)
             {
-                Disable(behaviour, !active);
+                Disable(behaviour);
             }
         }
 
@@ -71,23 +71,14 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Sends OnDisable if OnEnable was the last sent; a deactivated or destroyed GameObject also
-        /// stops the coroutines.
+        /// Sends OnDisable if OnEnable was the last sent.
         /// </summary>
-        internal static void Disable(Component component, bool stopCoroutines)
+        internal static void Disable(Component component)
         {
-            if (!(component is MonoBehaviour behaviour))
-            {
-                return;
-            }
-            if (behaviour.EnabledSent)
+            if (component is MonoBehaviour behaviour && behaviour.EnabledSent)
             {
                 behaviour.EnabledSent = false;
                 behaviour.SendMessageNow(MonoBehaviour.Message.OnDisable);
-            }
-            if (stopCoroutines)
-            {
-                behaviour.StopAllCoroutines();
             }
         }
 
@@ -99,7 +90,6 @@ namespace UnityEngine
             if (component is MonoBehaviour behaviour && behaviour.AwakeSent && !behaviour.DestroySent)
             {
                 behaviour.DestroySent = true;
-                behaviour.StopAllCoroutines();
                 behaviour.SendMessageNow(MonoBehaviour.Message.OnDestroy);
             }
         }

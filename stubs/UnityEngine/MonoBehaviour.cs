@@ -1,9 +1,8 @@
 // Stand-in for UnityEngine's MonoBehaviour: the base of the game's scripts. Its messages (Awake,
 // OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy) are found by reflection as
 // Unity finds them: instance methods of that name without parameters, public or not, declared on the
-// script's class or inherited. Coroutines: StartCoroutine/StopCoroutine/StopAllCoroutines.
+// script's class or inherited.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 
@@ -34,7 +33,7 @@ namespace UnityEngine
         internal bool EnabledSent;
         internal bool DestroySent;
         internal bool InLiveList;
-        private Delegate[] Handlers;
+        private Action[] Handlers;
 
         /// <summary>
         /// Calls the message's method if the script has one; an exception is logged, as Unity does.
@@ -45,25 +44,14 @@ namespace UnityEngine
             {
                 Handlers = CreateHandlers();
             }
-            Delegate handler = Handlers[(int)message];
+            Action handler = Handlers[(int)message];
             if (handler == null)
             {
                 return;
             }
             try
             {
-                if (handler is Func<IEnumerator> routine)
-                {
-                    IEnumerator enumerator = routine();
-                    if (enumerator != null)
-                    {
-                        StartCoroutine(enumerator);
-                    }
-                }
-                else
-                {
-                    ((Action)handler)();
-                }
+                handler();
             }
             catch (Exception exception)
             {
@@ -71,24 +59,16 @@ namespace UnityEngine
             }
         }
 
-        private Delegate[] CreateHandlers()
+        private Action[] CreateHandlers()
         {
             MethodInfo[] methods = FindMessageMethods(GetType());
-            var handlers = new Delegate[MessageCount];
+            var handlers = new Action[MessageCount];
             for (int i = 0; i < MessageCount; ++i)
             {
                 MethodInfo method = methods[i];
-                if (method == null)
+                if (method != null && method.ReturnType == typeof(void))
                 {
-                    continue;
-                }
-                if (method.ReturnType == typeof(void))
-                {
-                    handlers[i] = method.CreateDelegate(typeof(Action), this);
-                }
-                else if ((Message)i == Message.Start && method.ReturnType == typeof(IEnumerator))
-                {
-                    handlers[i] = method.CreateDelegate(typeof(Func<IEnumerator>), this);
+                    handlers[i] = method.CreateDelegate<Action>(this);
                 }
             }
             return handlers;
@@ -125,40 +105,5 @@ namespace UnityEngine
                 return methods;
             }
         }
-
-        #region Coroutines
-        /// <summary>
-        /// Runs the routine up to its first yield now, then on from the frame loop. Returns null
-        /// when the GameObject is inactive, as Unity does.
-        /// </summary>
-        public Coroutine StartCoroutine(IEnumerator routine)
-        {
-            if (routine == null)
-            {
-                throw new NullReferenceException("routine is null");
-            }
-            if (!gameObject.activeInHierarchy)
-            {
-                Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
-                return null;
-            }
-            return CoroutineScheduler.Start(this, routine);
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            CoroutineScheduler.Stop(this, routine);
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            CoroutineScheduler.Stop(this, routine);
-        }
-
-        public void StopAllCoroutines()
-        {
-            CoroutineScheduler.StopAll(this);
-        }
-        #endregion
     }
 }
