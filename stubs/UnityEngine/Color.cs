@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's Color: an RGBA colour of floats (0..1 for ordinary colours), its named colours,
-// arithmetic, interpolation and its conversion to and from Vector4.
+// arithmetic, interpolation and its conversion to Vector4.
 using System;
 using System.Globalization;
 
@@ -23,12 +23,8 @@ namespace UnityEngine
             this.a = a;
         }
 
-        public Color(float r, float g, float b)
+        public Color(float r, float g, float b) : this(r, g, b, 1f)
         {
-            this.r = r;
-            this.g = g;
-            this.b = b;
-            a = 1f;
         }
 
         public static Color white => new Color(1f, 1f, 1f, 1f);
@@ -49,7 +45,6 @@ namespace UnityEngine
 
         public static Color operator +(Color a, Color b) => new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a);
         public static Color operator -(Color a, Color b) => new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a);
-        public static Color operator *(Color a, Color b) => new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a);
         public static Color operator *(Color a, float b) => new Color(a.r * b, a.g * b, a.b * b, a.a * b);
         public static Color operator *(float b, Color a) => new Color(a.r * b, a.g * b, a.b * b, a.a * b);
         public static Color operator /(Color a, float b) => new Color(a.r / b, a.g / b, a.b / b, a.a / b);
@@ -59,7 +54,6 @@ namespace UnityEngine
         public static bool operator !=(Color lhs, Color rhs) => !(lhs == rhs);
 
         public static implicit operator Vector4(Color c) => new Vector4(c.r, c.g, c.b, c.a);
-        public static implicit operator Color(Vector4 v) => new Color(v.x, v.y, v.z, v.w);
 
         public bool Equals(Color other) => r.Equals(other.r) && g.Equals(other.g) && b.Equals(other.b) && a.Equals(other.a);
         public override bool Equals(object other) => other is Color c && Equals(c);

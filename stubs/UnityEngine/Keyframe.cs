@@ -6,12 +6,8 @@ namespace UnityEngine
     /// </summary>
     public struct Keyframe
     {
-        public Keyframe(float time, float value)
+        public Keyframe(float time, float value) : this(time, value, 0f, 0f)
         {
-            this.time = time;
-            this.value = value;
-            inTangent = 0f;
-            outTangent = 0f;
         }
 
         public Keyframe(float time, float value, float inTangent, float outTangent)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's LayerMask: a 32-bit mask of layers, interchangeable with int, and the lookup of a
+// Stand-in for UnityEngine's LayerMask: a 32-bit mask of layers, made from an int, and the lookup of a
 // layer's index by its name.
 namespace UnityEngine
 {
@@ -32,7 +32,6 @@ namespace UnityEngine
             return -1;
         }
 
-        public static implicit operator int(LayerMask mask) => mask.Mask;
         public static implicit operator LayerMask(int intVal) => new LayerMask { Mask = intVal };
     }
 }

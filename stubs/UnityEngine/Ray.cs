@@ -15,21 +15,6 @@ namespace UnityEngine
             Direction = direction.normalized;
         }
 
-        public Vector3 origin
-        {
-            get => Origin;
-            set => Origin = value;
-        }
-
-        public Vector3 direction
-        {
-            get => Direction;
-            set => Direction = value.normalized;
-        }
-
-        /// <summary>The point distance units along the ray.</summary>
-        public Vector3 GetPoint(float distance) => Origin + Direction * distance;
-
         public override string ToString() => "Origin: " + Origin + ", Dir: " + Direction;
     }
 }
