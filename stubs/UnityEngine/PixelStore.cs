@@ -1,8 +1,8 @@
-// Not part of Unity's API: the pixel memory behind the stand-in's Texture2D, Texture2DArray and
-// Texture3D. Pixels are kept as bytes in the texture's format (RGBA32: r,g,b,a bytes; ARGB32:
-// a,r,g,b; R8: one byte; RFloat: one float; RGBAFloat: four floats; DXT5: 16-byte blocks of 4x4
-// pixels, kept but not decoded), mip level after mip level, each level slice after slice, rows
-// from the bottom, x fastest: the layout GetRawTextureData returns.
+// Not part of Unity's API: the pixel memory behind the stand-in's Texture2D and Texture3D. Pixels
+// are kept as bytes in the texture's format (RGBA32: r,g,b,a bytes; ARGB32: a,r,g,b; R8: one byte;
+// RFloat: one float; RGBAFloat: four floats; DXT5: 16-byte blocks of 4x4 pixels, kept but not
+// decoded), mip level after mip level, each level slice after slice, rows from the bottom, x
+// fastest: the layout GetRawTextureData returns.
 using System;
 
 namespace UnityEngine
@@ -16,22 +16,20 @@ namespace UnityEngine
         internal readonly int Width;
         internal readonly int Height;
         internal readonly int Depth;
-        internal readonly bool Volume;
         internal readonly int MipCount;
         internal byte[] Data;
 
         /// <summary>
-        /// depth is the slice count of an array (kept at every mip) or the depth of a volume
-        /// (halved with each mip, as width and height are).
+        /// depth is 1 for a 2D texture, or the depth of a volume (halved with each mip, as width
+        /// and height are).
         /// </summary>
-        internal PixelStore(TextureFormat format, int width, int height, int depth, int mipCount, bool volume)
+        internal PixelStore(TextureFormat format, int width, int height, int depth, int mipCount)
         {
             Format = format;
             Width = Math.Max(1, width);
             Height = Math.Max(1, height);
             Depth = Math.Max(1, depth);
-            Volume = volume;
-            int fullChain = FullMipCount(Width, Height, volume ? Depth : 1);
+            int fullChain = FullMipCount(Width, Height, Depth);
             MipCount = mipCount <= 0 ? fullChain : Math.Min(mipCount, fullChain);
             Data = new byte[LevelOffset(MipCount)];
         }
@@ -71,7 +69,7 @@ namespace UnityEngine
 
         internal int MipHeight(int mip) => Math.Max(1, Height >> mip);
 
-        internal int MipDepth(int mip) => Volume ? Math.Max(1, Depth >> mip) : Depth;
+        internal int MipDepth(int mip) => Math.Max(1, Depth >> mip);
 
         internal int SliceSize(int mip)
         {
@@ -125,9 +123,11 @@ namespace UnityEngine
                 case TextureFormat.R8:
                     return new Color(Data[offset] / 255f, 0f, 0f, 1f);
                 case TextureFormat.RGBA32:
-                    return new Color32(Data[offset], Data[offset + 1], Data[offset + 2], Data[offset + 3]);
                 case TextureFormat.ARGB32:
-                    return new Color32(Data[offset + 1], Data[offset + 2], Data[offset + 3], Data[offset]);
+                {
+                    int red = offset + RedIndex(Format);
+                    return new Color32(Data[red], Data[red + 1], Data[red + 2], Data[offset + AlphaIndex(Format)]);
+                }
                 case TextureFormat.RFloat:
                     return new Color(BitConverter.ToSingle(Data, offset), 0f, 0f, 1f);
                 default:
@@ -153,21 +153,14 @@ namespace UnityEngine
                     Data[offset] = ((Color32)color).r;
                     break;
                 case TextureFormat.RGBA32:
-                {
-                    Color32 c = color;
-                    Data[offset] = c.r;
-                    Data[offset + 1] = c.g;
-                    Data[offset + 2] = c.b;
-                    Data[offset + 3] = c.a;
-                    break;
-                }
                 case TextureFormat.ARGB32:
                 {
                     Color32 c = color;
-                    Data[offset] = c.a;
-                    Data[offset + 1] = c.r;
-                    Data[offset + 2] = c.g;
-                    Data[offset + 3] = c.b;
+                    int red = offset + RedIndex(Format);
+                    Data[red] = c.r;
+                    Data[red + 1] = c.g;
+                    Data[red + 2] = c.b;
+                    Data[offset + AlphaIndex(Format)] = c.a;
                     break;
                 }
                 case TextureFormat.RFloat:
@@ -181,6 +174,13 @@ namespace UnityEngine
                     break;
             }
         }
+
+        /// <summary>
+        /// Where red (then green, blue) and alpha sit in a pixel of a byte-per-channel format.
+        /// </summary>
+        private static int RedIndex(TextureFormat format) => format == TextureFormat.ARGB32 ? 1 : 0;
+
+        private static int AlphaIndex(TextureFormat format) => format == TextureFormat.ARGB32 ? 0 : 3;
 
         /// <summary>
         /// Rebuilds every mip level above 0 by averaging 2x2 (2x2x2 for volumes) pixels of the level
@@ -205,7 +205,7 @@ namespace UnityEngine
                         {
                             Color sum = new Color(0f, 0f, 0f, 0f);
                             int count = 0;
-                            int zEnd = Volume ? 2 : 1;
+                            int zEnd = Depth > 1 ? 2 : 1;
                             for (int dz = 0; dz < zEnd; ++dz)
                             {
                                 for (int dy = 0; dy < 2; ++dy)
@@ -214,7 +214,7 @@ namespace UnityEngine
                                     {
                                         int sx = Math.Min(x * 2 + dx, sourceWidth - 1);
                                         int sy = Math.Min(y * 2 + dy, sourceHeight - 1);
-                                        int sz = Volume ? Math.Min(z * 2 + dz, sourceDepth - 1) : z;
+                                        int sz = Math.Min(z * 2 + dz, sourceDepth - 1);
                                         sum += Read(mip - 1, sx, sy, sz);
                                         count++;
                                     }

@@ -25,12 +25,12 @@ namespace UnityEngine
 
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear)
         {
-            Store = new PixelStore(textureFormat, width, height, 1, mipChain ? -1 : 1, false);
+            Store = new PixelStore(textureFormat, width, height, 1, mipChain ? -1 : 1);
         }
 
         public Texture2D(int width, int height, TextureFormat textureFormat, int mipCount, bool linear)
         {
-            Store = new PixelStore(textureFormat, width, height, 1, mipCount, false);
+            Store = new PixelStore(textureFormat, width, height, 1, mipCount);
         }
 
         public override int width
@@ -60,7 +60,7 @@ namespace UnityEngine
 
         internal void Reinitialize(int width, int height, TextureFormat format, bool hasMipMap)
         {
-            Store = new PixelStore(format, width, height, 1, hasMipMap ? -1 : 1, false);
+            Store = new PixelStore(format, width, height, 1, hasMipMap ? -1 : 1);
         }
 
         #region Pixels

@@ -13,7 +13,7 @@ namespace UnityEngine
 
         public Texture3D(int width, int height, int depth, TextureFormat format, bool mipChain)
         {
-            Store = new PixelStore(format, width, height, depth, mipChain ? -1 : 1, true);
+            Store = new PixelStore(format, width, height, depth, mipChain ? -1 : 1);
         }
 
         public override int width
@@ -27,8 +27,6 @@ namespace UnityEngine
             get => Store.Height;
             set => throw new NotSupportedException("Texture3D's height can't be set.");
         }
-
-        public int depth => Store.Depth;
 
         public override int mipmapCount => Store.MipCount;
 
