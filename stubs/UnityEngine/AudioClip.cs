@@ -2,7 +2,7 @@
 namespace UnityEngine
 {
     /// <summary>
-    /// Made by Create from a sample count and frequency, which give its length; one made otherwise is of length 0.
+    /// No clip is loaded or made here, so its length is 0.
     /// </summary>
     public sealed class AudioClip : Object
     {
@@ -11,11 +11,6 @@ namespace UnityEngine
         }
 
         /// <summary>The length in seconds.</summary>
-        public float length { get; private set; }
-
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-        {
-            return new AudioClip { name = name, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
-        }
+        public float length { get; }
     }
 }

@@ -48,11 +48,9 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
         public void SetFloat(int nameID, float value) => Floats[nameID] = value;
-        public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
         public float GetFloat(int nameID) => Floats.TryGetValue(nameID, out float value) ? value : 0f;
 
         /// <summary>Integers are kept as floats, as the material keeps them.</summary>
-        public void SetInt(string name, int value) => SetFloat(name, value);
         public void SetInt(int nameID, int value) => SetFloat(nameID, value);
 
         /// <summary>Colours and vectors share one store, as a colour property reads back as a vector.</summary>
@@ -68,11 +66,9 @@ namespace UnityEngine
 
         /// <summary>The sub-element picks what a shader samples; the texture is kept as it is.</summary>
         public void SetTexture(string name, RenderTexture value, RenderTextureSubElement element) => SetTexture(name, value);
-        public void SetTexture(int nameID, RenderTexture value, RenderTextureSubElement element) => SetTexture(nameID, value);
 
         private Texture GetTexture(int nameID) => Textures.TryGetValue(nameID, out Texture value) ? value : null;
 
-        public void SetTextureScale(string name, Vector2 value) => SetTextureScale(Shader.PropertyToID(name), value);
         public void SetTextureScale(int nameID, Vector2 value) => TextureScales[nameID] = value;
 
         public void EnableKeyword(string keyword) => Keywords.Add(keyword);

@@ -76,8 +76,6 @@ namespace UnityEngine
 
         public void SetTangents(List<Vector4> inTangents) => Tangents = inTangents.ToArray();
 
-        public void SetTangents(Vector4[] inTangents) => tangents = inTangents;
-
         /// <summary>
         /// Only UV channel 0 is kept (the one the game sets), with up to four coordinates.
         /// </summary>

@@ -112,8 +112,6 @@ namespace UnityEngine
             }
 
             public float constant { get; set; }
-
-            public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
         }
 
         /// <summary>A colour given as a constant (the only form the game gives).</summary>

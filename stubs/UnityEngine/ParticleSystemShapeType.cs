@@ -3,8 +3,6 @@ namespace UnityEngine
 {
     public enum ParticleSystemShapeType
     {
-        Sphere = 0,
-        Hemisphere = 2,
         Cone = 4,
         Box = 5
     }

@@ -3,9 +3,6 @@ namespace UnityEngine
 {
     public enum RenderTextureSubElement
     {
-        Color = 0,
-        Depth = 1,
-        Stencil = 2,
-        Default = 3
+        Depth = 1
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's Screen: the size of the game's window. There is no window here; the
-// size is the one given to SetResolution, 1920x1080 until then.
+// size is 1920x1080.
 namespace UnityEngine
 {
     /// <summary>
@@ -7,14 +7,8 @@ namespace UnityEngine
     /// </summary>
     public static class Screen
     {
-        public static int width { get; private set; } = 1920;
+        public static int width { get; } = 1920;
 
-        public static int height { get; private set; } = 1080;
-
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            Screen.width = width;
-            Screen.height = height;
-        }
+        public static int height { get; } = 1080;
     }
 }

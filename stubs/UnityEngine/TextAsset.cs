@@ -4,7 +4,7 @@ using System.Text;
 namespace UnityEngine
 {
     /// <summary>
-    /// A file's contents, as text and as bytes.
+    /// A file's contents, read as text.
     /// </summary>
     public class TextAsset : Object
     {
@@ -35,8 +35,6 @@ namespace UnityEngine
                 return Encoding.UTF8.GetString(Bytes, start, Bytes.Length - start);
             }
         }
-
-        public byte[] bytes => (byte[])Bytes.Clone();
 
         public override string ToString()
         {
