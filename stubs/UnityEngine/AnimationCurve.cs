@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine's AnimationCurve: keys in time order and the curve through them (cubic Hermite
 // segments from the keys' tangents), held at its end values outside its keys.
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -22,28 +23,8 @@ namespace UnityEngine
         public Keyframe[] keys
         {
             get => (Keyframe[])Keys.Clone();
-            set
-            {
-                Keys = value == null ? new Keyframe[0] : (Keyframe[])value.Clone();
-                // A stable sort, so keys at equal times keep the order they were given in.
-                var order = new int[Keys.Length];
-                for (int i = 0; i < order.Length; i++)
-                {
-                    order[i] = i;
-                }
-                Keyframe[] sorted = Keys;
-                Array.Sort(order, (a, b) =>
-                {
-                    int byTime = sorted[a].time.CompareTo(sorted[b].time);
-                    return byTime != 0 ? byTime : a.CompareTo(b);
-                });
-                var result = new Keyframe[Keys.Length];
-                for (int i = 0; i < order.Length; i++)
-                {
-                    result[i] = sorted[order[i]];
-                }
-                Keys = result;
-            }
+            // OrderBy is a stable sort, so keys at equal times keep the order they were given in.
+            set => Keys = value == null ? new Keyframe[0] : value.OrderBy(key => key.time).ToArray();
         }
 
         /// <summary>A straight line from (timeStart, valueStart) to (timeEnd, valueEnd).</summary>

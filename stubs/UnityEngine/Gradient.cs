@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine's Gradient: colour keys and alpha keys over 0..1, and the colour they blend to at a time.
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -91,28 +92,8 @@ namespace UnityEngine
 
         private static T[] Sorted<T>(T[] keys, Func<T, float> timeOf)
         {
-            if (keys == null)
-            {
-                return new T[0];
-            }
-            var copy = (T[])keys.Clone();
-            // Stable, so keys at the same time keep their order.
-            var indices = new int[copy.Length];
-            for (int i = 0; i < indices.Length; i++)
-            {
-                indices[i] = i;
-            }
-            Array.Sort(indices, (a, b) =>
-            {
-                int byTime = timeOf(copy[a]).CompareTo(timeOf(copy[b]));
-                return byTime != 0 ? byTime : a.CompareTo(b);
-            });
-            var result = new T[copy.Length];
-            for (int i = 0; i < indices.Length; i++)
-            {
-                result[i] = copy[indices[i]];
-            }
-            return result;
+            // OrderBy is a stable sort, so keys at the same time keep their order.
+            return keys == null ? new T[0] : keys.OrderBy(timeOf).ToArray();
         }
     }
 }
