@@ -3,6 +3,7 @@
 // with alpha, RGB, RGBA or palette; not interlaced) into the texture, which becomes ARGB32 of the
 // image's size, as Unity's does. Other image kinds give false.
 using System;
+using System.Buffers.Binary;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
@@ -38,8 +39,8 @@ namespace UnityEngine
             using var output = new MemoryStream();
             output.Write(Signature, 0, Signature.Length);
             byte[] header = new byte[13];
-            WriteBigEndian(header, 0, (uint)width);
-            WriteBigEndian(header, 4, (uint)height);
+            BinaryPrimitives.WriteUInt32BigEndian(header, (uint)width);
+            BinaryPrimitives.WriteUInt32BigEndian(header.AsSpan(4), (uint)height);
             header[8] = 8;
             header[9] = 6;
             WriteChunk(output, "IHDR", header);
@@ -80,14 +81,14 @@ namespace UnityEngine
             int position = 8;
             while (position + 8 <= data.Length)
             {
-                int length = (int)ReadBigEndian(data, position);
+                int length = BinaryPrimitives.ReadInt32BigEndian(data.AsSpan(position));
                 string type = Encoding.ASCII.GetString(data, position + 4, 4);
                 int start = position + 8;
                 switch (type)
                 {
                     case "IHDR":
-                        width = (int)ReadBigEndian(data, start);
-                        height = (int)ReadBigEndian(data, start + 4);
+                        width = BinaryPrimitives.ReadInt32BigEndian(data.AsSpan(start));
+                        height = BinaryPrimitives.ReadInt32BigEndian(data.AsSpan(start + 4));
                         bitDepth = data[start + 8];
                         colorType = data[start + 9];
                         interlace = data[start + 12];
@@ -211,12 +212,12 @@ namespace UnityEngine
         {
             byte[] typeBytes = Encoding.ASCII.GetBytes(type);
             byte[] word = new byte[4];
-            WriteBigEndian(word, 0, (uint)content.Length);
+            BinaryPrimitives.WriteUInt32BigEndian(word, (uint)content.Length);
             output.Write(word, 0, 4);
             output.Write(typeBytes, 0, 4);
             output.Write(content, 0, content.Length);
             uint crc = Crc(Crc(0xFFFFFFFFu, typeBytes), content) ^ 0xFFFFFFFFu;
-            WriteBigEndian(word, 0, crc);
+            BinaryPrimitives.WriteUInt32BigEndian(word, crc);
             output.Write(word, 0, 4);
         }
 
@@ -241,19 +242,6 @@ namespace UnityEngine
                 crc = CrcTable[(crc ^ b) & 0xFF] ^ (crc >> 8);
             }
             return crc;
-        }
-
-        private static void WriteBigEndian(byte[] buffer, int offset, uint value)
-        {
-            buffer[offset] = (byte)(value >> 24);
-            buffer[offset + 1] = (byte)(value >> 16);
-            buffer[offset + 2] = (byte)(value >> 8);
-            buffer[offset + 3] = (byte)value;
-        }
-
-        private static uint ReadBigEndian(byte[] buffer, int offset)
-        {
-            return (uint)(buffer[offset] << 24 | buffer[offset + 1] << 16 | buffer[offset + 2] << 8 | buffer[offset + 3]);
         }
     }
 }
