@@ -126,10 +126,6 @@ namespace UnityEngine
 
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false)
         {
-            if (IsNull(obj))
-            {
-                return;
-            }
             DestroyNow(obj);
         }
 
