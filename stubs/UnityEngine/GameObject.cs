@@ -245,18 +245,7 @@ namespace UnityEngine
         /// </summary>
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
-            foreach (GameObject gameObject in DepthFirst(this))
-            {
-                if (!includeInactive && !gameObject.activeInHierarchy)
-                {
-                    continue;
-                }
-                if (gameObject.GetComponent<T>() is T found)
-                {
-                    return found;
-                }
-            }
-            return default;
+            return FirstComponent<T>(DepthFirst(this), includeInactive);
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -283,14 +272,26 @@ namespace UnityEngine
         /// </summary>
         public T GetComponentInParent<T>(bool includeInactive = false)
         {
+            return FirstComponent<T>(SelfAndParents(), includeInactive);
+        }
+
+        private IEnumerable<GameObject> SelfAndParents()
+        {
             for (Transform current = TransformComponent; current != null; current = current.parent)
             {
-                GameObject gameObject = current.gameObject;
-                if (!includeInactive && !gameObject.activeInHierarchy)
-                {
-                    continue;
-                }
-                if (gameObject.GetComponent<T>() is T found)
+                yield return current.gameObject;
+            }
+        }
+
+        /// <summary>
+        /// The first T on the GameObjects, in their order; inactive ones are passed over unless
+        /// includeInactive.
+        /// </summary>
+        private static T FirstComponent<T>(IEnumerable<GameObject> gameObjects, bool includeInactive)
+        {
+            foreach (GameObject gameObject in gameObjects)
+            {
+                if ((includeInactive || gameObject.activeInHierarchy) && gameObject.GetComponent<T>() is T found)
                 {
                     return found;
                 }
