@@ -118,7 +118,7 @@ namespace IXNOREN.Tests
             int early = 0, counted = 0, atOnce = 0, forScene = 0;
             game.DelayedActions.Enqueue(() => early++, 1);
 
-            RunFramesUntil(() => game.Ready, 600);
+            RunFramesUntil(() => game.Ready);
             Assert.Equal(0, early);
             EngineLoop.RunFrame();
             Assert.Equal(1, early);

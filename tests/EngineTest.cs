@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using IXNOREN;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
@@ -37,20 +39,31 @@ namespace IXNOREN.Tests
         }
 
         /// <summary>
-        /// Starts the game as the start does and runs frames until the GameManager is ready.
+        /// Starts the game as the start does (with the start's GameManager prefab unless given one)
+        /// and runs frames until the GameManager is ready.
         /// </summary>
-        protected GameManager StartGame(string sceneId = null, int maxFrames = 600)
+        protected GameManager StartGame(string sceneId = null, GameObject gameManagerPrefab = null)
         {
-            Example.Program.StartBootstrap(Example.Program.BuildGameManagerPrefab(), sceneId);
-            RunFramesUntil(() => GameManager.Instance != null && GameManager.Instance.Ready, maxFrames);
+            Example.Program.StartBootstrap(gameManagerPrefab ?? Example.Program.BuildGameManagerPrefab(), sceneId);
+            RunFramesUntil(() => GameManager.Instance != null && GameManager.Instance.Ready);
             return GameManager.Instance;
         }
 
-        protected static void RunFramesUntil(Func<bool> done, int maxFrames)
+        /// <summary>
+        /// Runs frames until done, for at most 20 s. The loader waits on the game's worker threads
+        /// (saving, the database), and frames here take far less than a real frame's time, so a
+        /// frame that finds them busy gives them a millisecond.
+        /// </summary>
+        protected static void RunFramesUntil(Func<bool> done)
         {
-            for (int i = 0; i < maxFrames && !done(); i++)
+            var clock = Stopwatch.StartNew();
+            while (!done() && clock.Elapsed < TimeSpan.FromSeconds(20))
             {
                 EngineLoop.RunFrame();
+                if (GameManager.Instance?.Threads?.IsEmpty() == false)
+                {
+                    Thread.Sleep(1);
+                }
             }
         }
 

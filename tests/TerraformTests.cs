@@ -166,10 +166,10 @@ namespace IXNOREN.Tests
 
         private GameManager LoadWorld()
         {
-            Example.Program.StartBootstrap(WorldContent.AddScene("Meadow"), "Meadow");
-            WorldContent.RunFramesUntil(() => GameManager.Instance.Scenes.Main?.Ready == true);
-            Assert.True(GameManager.Instance.Scenes.Main?.Ready);
-            return GameManager.Instance;
+            GameManager manager = StartGame("Meadow", WorldContent.AddScene("Meadow"));
+            RunFramesUntil(() => manager.Scenes.Main?.Ready == true);
+            Assert.True(manager.Scenes.Main?.Ready);
+            return manager;
         }
 
         private static void Act(GameManager manager, TerraformMode mode, int x, int z)

@@ -1,6 +1,3 @@
-using System;
-using System.Diagnostics;
-using System.Threading;
 using IXNOREN.Entities;
 using IXNOREN.Entities.State.Character;
 using IXNOREN.Input;
@@ -104,24 +101,6 @@ namespace IXNOREN.Tests
             textures.Textures.Add(new TerrainTexture { Id = "Grass", Albedo = texture, Normal = texture, Roughness = texture, Occlusion = texture, SlopeAdjustment = texture });
             gameManager.GetComponent<TerrainLayerManager>().TerrainTextures = textures;
             return gameManager;
-        }
-
-        /// <summary>
-        /// Runs frames until done, for at most 20 s. The loader waits on the game's worker threads
-        /// (saving, the database), and frames here take far less than a real frame's time, so a
-        /// frame that finds them busy gives them a millisecond.
-        /// </summary>
-        public static void RunFramesUntil(Func<bool> done)
-        {
-            var clock = Stopwatch.StartNew();
-            while (!done() && clock.Elapsed < TimeSpan.FromSeconds(20))
-            {
-                EngineLoop.RunFrame();
-                if (GameManager.Instance?.Threads?.IsEmpty() == false)
-                {
-                    Thread.Sleep(1);
-                }
-            }
         }
     }
 }

@@ -15,9 +15,7 @@ namespace IXNOREN.Tests
         [Fact]
         public void StartSceneLoadsGeneratesTheWorldAndSavesIt()
         {
-            Example.Program.StartBootstrap(WorldContent.AddScene("Meadow"), "Meadow");
-            RunFramesUntil(() => GameManager.Instance.Ready, 600);
-            GameManager manager = GameManager.Instance;
+            GameManager manager = StartGame("Meadow", WorldContent.AddScene("Meadow"));
             string loadedId = null;
             LoadStageType stageAtLoad = LoadStageType.NotStarted;
             manager.Scenes.Events.SceneLoadedEvent += (id, isMain) =>
@@ -26,7 +24,7 @@ namespace IXNOREN.Tests
                 stageAtLoad = manager.SceneLoader.CurrentStage;
             };
 
-            WorldContent.RunFramesUntil(() => loadedId != null);
+            RunFramesUntil(() => loadedId != null);
 
             Assert.Equal("Meadow", loadedId);
             Assert.Equal(LoadStageType.Finished, stageAtLoad);
