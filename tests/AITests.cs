@@ -5,13 +5,14 @@ using IXNOREN.AI.Tasks.Conditionals;
 using IXNOREN.Entities;
 using UnityEngine;
 using Xunit;
+using static IXNOREN.Tests.GameContent;
 
 namespace IXNOREN.Tests
 {
     /// <summary>
     /// The game's behaviour tree conditionals, ticked by the character's BehaviorTree.
     /// </summary>
-    public sealed class AITests : EntityWorldTest
+    public sealed class AITests : EngineTest
     {
         /// <summary>
         /// The task after the conditional: the tree reaches it only when the conditional succeeds.

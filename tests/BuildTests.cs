@@ -5,6 +5,7 @@ using IXNOREN.Entities;
 using IXNOREN.Items;
 using UnityEngine;
 using Xunit;
+using static IXNOREN.Tests.GameContent;
 
 namespace IXNOREN.Tests
 {
@@ -12,7 +13,7 @@ namespace IXNOREN.Tests
     /// Placing buildables through the BuildManager at the cost of their recipe, and the refund when
     /// one is destroyed.
     /// </summary>
-    public sealed class BuildTests : EntityWorldTest
+    public sealed class BuildTests : EngineTest
     {
         /// <summary>
         /// A wall costing three planks, a player, and four planks in the player's inventory.

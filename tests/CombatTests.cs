@@ -5,17 +5,18 @@ using IXNOREN.Entities;
 using IXNOREN.Items;
 using UnityEngine;
 using Xunit;
+using static IXNOREN.Tests.GameContent;
 
 namespace IXNOREN.Tests
 {
     /// <summary>
     /// Blocking and the combats that hits between characters start and deaths end.
     /// </summary>
-    public sealed class CombatTests : EntityWorldTest
+    public sealed class CombatTests : EngineTest
     {
         private void Hit(Entity target, Entity source, float amount)
         {
-            World.EntityStats.EnqueueModification(new StatModificationDescriptor(StatType.Health, amount, target.InstanceGuid, source.InstanceGuid));
+            Game.Scenes.Main.EntityStats.EnqueueModification(new StatModificationDescriptor(StatType.Health, amount, target.InstanceGuid, source.InstanceGuid));
             EngineLoop.RunFrame();
         }
 

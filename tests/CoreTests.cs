@@ -6,6 +6,7 @@ using IXNOREN.UI;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
+using static IXNOREN.Tests.GameContent;
 
 namespace IXNOREN.Tests
 {
@@ -13,7 +14,7 @@ namespace IXNOREN.Tests
     /// The GameManager's jobs: pause and resume, quitting, the start-up chain, delayed actions and
     /// the options file.
     /// </summary>
-    public sealed class CoreTests : CoreGameTest
+    public sealed class CoreTests : EngineTest
     {
         [Fact]
         public void PauseMenuPausesInTheNextUpdateAndItsResumeButtonResumes()
@@ -47,7 +48,10 @@ namespace IXNOREN.Tests
         [Fact]
         public void SystemMenuQuitSavesShutsTheSystemsDownInReverseAndEndsTheLoop()
         {
-            GameManager game = StartInScene();
+            StartInScene();
+            GameManager game = Game;
+            // The world generation save that every later save builds on.
+            game.Saves.SaveGame(SaveAction.WorldGeneration);
             AddButton<SystemMenuQuitButtonController>("Quit");
             var saves = new List<SaveAction>();
             game.Saves.Events.SaveTriggeredEvent += saves.Add;

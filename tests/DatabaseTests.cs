@@ -11,7 +11,7 @@ using IXNOREN.World;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using Xunit;
-using Labels = IXNOREN.Utils.Addressable.Labels;
+using static IXNOREN.Tests.GameContent;
 
 namespace IXNOREN.Tests
 {
@@ -24,7 +24,6 @@ namespace IXNOREN.Tests
     public sealed class DatabaseTests : EngineTest
     {
         // Mixed case, as ids stand on the prefabs; the dictionaries and the sync lower-case them.
-        private const string SceneId = "Isle";
         private const string EntityId = "Wolf";
         private const string ItemId = "Torch";
 
@@ -202,19 +201,11 @@ namespace IXNOREN.Tests
         /// </summary>
         private static void AddContent(params string[] entityIds)
         {
-            GameObject scenePrefab = EngineLoop.CreatePrefab(SceneId);
-            scenePrefab.AddComponent<Scene>().Id = SceneId;
-            Addressables.Catalog.Add("Scenes/" + SceneId, scenePrefab, Labels.Scenes.Label);
-
-            GameObject itemPrefab = EngineLoop.CreatePrefab(ItemId);
-            itemPrefab.AddComponent<ItemDescriptor>().Id = ItemId;
-            Addressables.Catalog.Add("Items/" + ItemId, itemPrefab, Labels.Items.Get(ItemSet.Generic));
-
+            AddScene(SceneId);
+            AddItem<Item>(ItemId, 1);
             foreach (string entityId in entityIds)
             {
-                GameObject entityPrefab = EngineLoop.CreatePrefab(entityId);
-                entityPrefab.AddComponent<Entity>().Id = entityId;
-                Addressables.Catalog.Add("Entities/" + entityId, entityPrefab, Labels.Entities.Get(EntitySet.Unknown));
+                AddEntity<Entity>(entityId, 0, EntitySet.Unknown);
             }
         }
 

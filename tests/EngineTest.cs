@@ -3,9 +3,13 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using IXNOREN;
+using IXNOREN.Entities;
+using IXNOREN.UI;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
+using UnityEngine.InputSystem;
 using Xunit;
+using static IXNOREN.Tests.GameContent;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -13,10 +17,14 @@ namespace IXNOREN.Tests
 {
     /// <summary>
     /// Base of the tests that run the game: each starts from an empty engine, an empty Addressables
-    /// catalog and an empty data folder, and collects the game's log.
+    /// catalog and an empty data folder, and collects the game's log. Starts the game as the start
+    /// does, or play in a scene made as the scene loader makes it, and drives it with the start's
+    /// typed commands.
     /// </summary>
     public abstract class EngineTest : IDisposable
     {
+        protected const string SceneId = "TestScene";
+
         /// <summary>
         /// The game reads its data folder once per process, so the whole run shares one folder,
         /// emptied before each test.
@@ -24,6 +32,11 @@ namespace IXNOREN.Tests
         protected static readonly string DataPath = Path.Combine(Path.GetTempPath(), "ixnoren-tests-" + Guid.NewGuid().ToString("N"));
 
         protected readonly GameLog Log = new GameLog();
+
+        /// <summary>
+        /// The GameManager the last StartGame made ready.
+        /// </summary>
+        protected GameManager Game { get; private set; }
 
         protected EngineTest()
         {
@@ -46,7 +59,44 @@ namespace IXNOREN.Tests
         {
             Example.Program.StartBootstrap(gameManagerPrefab ?? Example.Program.BuildGameManagerPrefab(), sceneId);
             RunFramesUntil(() => GameManager.Instance != null && GameManager.Instance.Ready);
-            return GameManager.Instance;
+            return Game = GameManager.Instance;
+        }
+
+        /// <summary>
+        /// Starts the game, then does what the scene loader does before generation: makes the scene
+        /// from its prefab, sets it main, creates and syncs the save database, and lays out a world of
+        /// 64 x 64 units in 2 x 2 segments (as WorldGenerator.Rebuild does) with no terrain.
+        /// </summary>
+        protected Scene StartInScene()
+        {
+            AddScene(SceneId);
+            Scene scene = StartGame().Scenes.GetOrCreateScene(SceneId);
+            Game.Scenes.SetMainScene(scene);
+            Game.Database.TriggerDatabaseCreation();
+            Game.Database.TriggerDatabaseSync();
+            EngineLoop.RunFrame();
+            scene.World.Rebuild(64, 2, 0f, 100f, null);
+            return scene;
+        }
+
+        protected Entity Spawn(string id, float x = 0f, float z = 0f)
+        {
+            Entity entity = Game.Entities.SpawnEntity(id, new Vector3(x, 0f, z), Quaternion.identity, Vector3.one);
+            EngineLoop.RunFrame();
+            return entity;
+        }
+
+        /// <summary>
+        /// A command of the start: "press X", "release X", "click Name", "frames N"; each runs a frame.
+        /// </summary>
+        protected static void Command(string line) => Example.Program.RunCommand(line);
+
+        protected static InputAction Action(string name) => GameManager.Instance.UnityPlayerInput.actions.FindAction(name);
+
+        protected static void Tap(string action)
+        {
+            Command("press " + action);
+            Command("release " + action);
         }
 
         /// <summary>
@@ -69,6 +119,14 @@ namespace IXNOREN.Tests
 
         public virtual void Dispose()
         {
+            // Lets the game's jobs (the database's among them) finish before the engine goes and the
+            // data folder is emptied for the next test.
+            Game?.Threads.Sync();
+            // Closes what is left open on the GUI singleton, which outlives the engine between tests.
+            if (EngineLoop.IsRunning && GameManager.Instance != null && GameManager.Instance.Input != null)
+            {
+                GuiManager.Instance.Screens.CloseAll();
+            }
             Logger.RemoveListener(Log);
             EngineLoop.Reset();
             Addressables.Catalog.Clear();

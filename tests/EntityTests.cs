@@ -4,13 +4,14 @@ using System.Reflection;
 using IXNOREN.Entities;
 using UnityEngine;
 using Xunit;
+using static IXNOREN.Tests.GameContent;
 
 namespace IXNOREN.Tests
 {
     /// <summary>
     /// Spawning entities, and damage and death through the scene's stat resolver.
     /// </summary>
-    public sealed class EntityTests : EntityWorldTest
+    public sealed class EntityTests : EngineTest
     {
         [Fact]
         public void SpawnEntityPlacesTheEntityTracksItAndRaisesTheSpawnEvent()

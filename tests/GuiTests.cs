@@ -4,13 +4,14 @@ using IXNOREN.SaveLoad;
 using IXNOREN.UI;
 using UnityEngine;
 using Xunit;
+using static IXNOREN.Tests.GameContent;
 
 namespace IXNOREN.Tests
 {
     /// <summary>
     /// Screens opened and closed through their hotkeys, CloseMenu and the menu buttons.
     /// </summary>
-    public sealed class GuiTests : CoreGameTest
+    public sealed class GuiTests : EngineTest
     {
         private sealed class ToolScreen : GuiScreenBehaviour
         {

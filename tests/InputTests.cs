@@ -9,7 +9,7 @@ namespace IXNOREN.Tests
     /// <summary>
     /// Input modes and the handlers that hear the player's input actions.
     /// </summary>
-    public sealed class InputTests : CoreGameTest
+    public sealed class InputTests : EngineTest
     {
         private readonly List<(InputMode, InputMode)> Switches = new List<(InputMode, InputMode)>();
         private readonly List<bool> MenuVisibility = new List<bool>();

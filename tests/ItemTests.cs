@@ -5,13 +5,14 @@ using IXNOREN.Entities;
 using IXNOREN.Items;
 using UnityEngine;
 using Xunit;
+using static IXNOREN.Tests.GameContent;
 
 namespace IXNOREN.Tests
 {
     /// <summary>
     /// Items spawned into a character's inventory, stacked, equipped and dropped.
     /// </summary>
-    public sealed class ItemTests : EntityWorldTest
+    public sealed class ItemTests : EngineTest
     {
         [Fact]
         public void SpawnedItemEntersTheOwnersInventoryAndStacksAsTheRulesSay()

@@ -6,6 +6,7 @@ using IXNOREN.UI;
 using Newtonsoft.Json;
 using UnityEngine;
 using Xunit;
+using static IXNOREN.Tests.GameContent;
 
 namespace IXNOREN.Tests
 {
@@ -13,7 +14,7 @@ namespace IXNOREN.Tests
     /// Save slots as the game fills and empties them, and the save objects written beside a
     /// scene's save and read back.
     /// </summary>
-    public sealed class SaveTests : CoreGameTest
+    public sealed class SaveTests : EngineTest
     {
         /// <summary>
         /// As the save file holds it: the JSON keeps the path, the data is read from its own file.
@@ -23,7 +24,10 @@ namespace IXNOREN.Tests
         [Fact]
         public void SaveButtonFillsTheSlotAndNewGameEmptiesIt()
         {
-            GameManager game = StartInScene();
+            StartInScene();
+            GameManager game = Game;
+            // The world generation save that every later save builds on.
+            game.Saves.SaveGame(SaveAction.WorldGeneration);
             AddButton<SystemMenuSaveButtonController>("Save");
             AddButton<TitleScreenNewGameButton>("NewGame").NewGameScene = "TitleScreen";
             var saves = new List<SaveAction>();

@@ -6,6 +6,7 @@ using IXNOREN.World;
 using IXNOREN.World.Terraform;
 using UnityEngine;
 using Xunit;
+using static IXNOREN.Tests.GameContent;
 
 namespace IXNOREN.Tests
 {
@@ -166,7 +167,7 @@ namespace IXNOREN.Tests
 
         private GameManager LoadWorld()
         {
-            GameManager manager = StartGame("Meadow", WorldContent.AddScene("Meadow"));
+            GameManager manager = StartGame("Meadow", AddWorldScene("Meadow"));
             RunFramesUntil(() => manager.Scenes.Main?.Ready == true);
             Assert.True(manager.Scenes.Main?.Ready);
             return manager;

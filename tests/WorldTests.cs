@@ -3,6 +3,7 @@ using IXNOREN.SaveLoad;
 using IXNOREN.World;
 using UnityEngine;
 using Xunit;
+using static IXNOREN.Tests.GameContent;
 
 namespace IXNOREN.Tests
 {
@@ -15,7 +16,7 @@ namespace IXNOREN.Tests
         [Fact]
         public void StartSceneLoadsGeneratesTheWorldAndSavesIt()
         {
-            GameManager manager = StartGame("Meadow", WorldContent.AddScene("Meadow"));
+            GameManager manager = StartGame("Meadow", AddWorldScene("Meadow"));
             string loadedId = null;
             LoadStageType stageAtLoad = LoadStageType.NotStarted;
             manager.Scenes.Events.SceneLoadedEvent += (id, isMain) =>
@@ -32,7 +33,7 @@ namespace IXNOREN.Tests
             Assert.Same(manager.Scenes.Main, manager.Scenes.GetOrCreateScene("MEADOW"));
 
             TerrainGrid terrain = manager.World.Terrain;
-            Assert.Equal(WorldContent.WorldDimensions, terrain.WorldDimensions);
+            Assert.Equal(WorldDimensions, terrain.WorldDimensions);
             Assert.Equal(2, terrain.TerrainsPerDimension);
             Assert.Equal(4, terrain.ActiveTerrainCount());
             Assert.All(terrain.GetTerrains(), segment => Assert.IsType<TerrainSegment>(segment));
@@ -40,7 +41,7 @@ namespace IXNOREN.Tests
             Assert.Equal(25f, terrain.GetHeight(63, 40), 3);
 
             SceneSection saved = SaveFile.Load(manager.Saves.GetSaveFilePath(0)).GetSceneSection("Meadow");
-            Assert.Equal(WorldContent.WorldDimensions, saved.Arda.WorldDimensions);
+            Assert.Equal(WorldDimensions, saved.Arda.WorldDimensions);
             string sceneFolder = manager.Saves.GetSceneDirectory(0, "Meadow");
             Assert.Equal(4, Directory.GetFiles(sceneFolder, "TerrainHeightData_*.raw").Length);
             Assert.Equal(8, Directory.GetFiles(sceneFolder, "TerrainMesh_*.bin").Length);
