@@ -21,9 +21,9 @@ namespace IXNOREN.Tests
     internal static class GameContent
     {
         public const int WorldDimensions = 64;
-        public const int SegmentDimensions = 32;
-        public const float MaxHeight = 100f;
-        public const float FlatHeight01 = 0.25f;
+        private const int SegmentDimensions = 32;
+        private const float MaxHeight = 100f;
+        private const float FlatHeight01 = 0.25f;
 
         /// <summary>
         /// A prefab registered in the catalog under the label its dictionary loads.

@@ -20,32 +20,25 @@ namespace IXNOREN.Tests
             forest.AddComponent<RegionDescriptor>().Id = "Forest";
             Addressables.Catalog.Add("Regions/Forest.prefab", forest, "Regions");
             Addressables.Catalog.Add("Regions/Empty.prefab", EngineLoop.CreatePrefab("Empty"), "Regions");
-            try
-            {
-                RegionDictionary regions = StartGame().Regions.RegionDictionary;
-                int readyEvents = 0;
-                regions.OnResourceMapReady += _ => readyEvents++;
+            RegionDictionary regions = StartGame().Regions.RegionDictionary;
+            int readyEvents = 0;
+            regions.OnResourceMapReady += _ => readyEvents++;
 
-                Assert.Equal(ResourceMapStatus.Ready, regions.Status);
-                Assert.Same(forest, regions.GetPrefab("forest"));
-                Assert.Contains("Info: Loaded 1 resources from the following labels: Regions", Log.Messages);
+            Assert.Equal(ResourceMapStatus.Ready, regions.Status);
+            Assert.Same(forest, regions.GetPrefab("forest"));
+            Assert.Contains("Info: Loaded 1 resources from the following labels: Regions", Log.Messages);
 
-                Assert.False(regions.AssignMappings());
-                Assert.True(regions.Populate());
-                Assert.Equal(ResourceMapStatus.LoadingComplete, regions.Status);
-                Assert.False(regions.Populate());
-                Assert.Null(regions.GetPrefab("forest"));
+            Assert.False(regions.AssignMappings());
+            Assert.True(regions.Populate());
+            Assert.Equal(ResourceMapStatus.LoadingComplete, regions.Status);
+            Assert.False(regions.Populate());
+            Assert.Null(regions.GetPrefab("forest"));
 
-                // RegionManager assigns the mappings on its next frame, once.
-                EngineLoop.RunFrames(2);
-                Assert.Equal(ResourceMapStatus.Ready, regions.Status);
-                Assert.Equal(1, readyEvents);
-                Assert.Same(forest, regions.GetPrefab("FOREST"));
-            }
-            finally
-            {
-                Addressables.Catalog.Clear();
-            }
+            // RegionManager assigns the mappings on its next frame, once.
+            EngineLoop.RunFrames(2);
+            Assert.Equal(ResourceMapStatus.Ready, regions.Status);
+            Assert.Equal(1, readyEvents);
+            Assert.Same(forest, regions.GetPrefab("FOREST"));
         }
 
         [Fact]
@@ -55,36 +48,29 @@ namespace IXNOREN.Tests
             Addressables.Catalog.Add("Trees/Oak.prefab", oak, "Trees");
             Addressables.Catalog.Add("Trees/Pine.prefab", pine, "Trees", "Evergreen");
             Addressables.Catalog.Add("Rocks/Stone.prefab", EngineLoop.CreatePrefab("Stone"), "Rocks");
-            try
-            {
-                var trees = new AddressableMap<GameObject>("Trees");
-                int completions = 0;
-                trees.OnAddressableMapLoadComplete += _ => completions++;
-                Assert.Equal(AddressableLoadStatus.NotStarted, trees.Status);
+            var trees = new AddressableMap<GameObject>("Trees");
+            int completions = 0;
+            trees.OnAddressableMapLoadComplete += _ => completions++;
+            Assert.Equal(AddressableLoadStatus.NotStarted, trees.Status);
 
-                trees.Populate();
-                trees.Populate();
+            trees.Populate();
+            trees.Populate();
 
-                Assert.Equal(AddressableLoadStatus.Complete, trees.Status);
-                Assert.Equal(1, completions);
-                Assert.Equal(new[] { "Trees/Oak.prefab", "Trees/Pine.prefab" }, trees.ResourceMap.Keys.OrderBy(k => k));
-                Assert.Same(pine, trees.ResourceMap["Trees/Pine.prefab"].Resource);
+            Assert.Equal(AddressableLoadStatus.Complete, trees.Status);
+            Assert.Equal(1, completions);
+            Assert.Equal(new[] { "Trees/Oak.prefab", "Trees/Pine.prefab" }, trees.ResourceMap.Keys.OrderBy(k => k));
+            Assert.Same(pine, trees.ResourceMap["Trees/Pine.prefab"].Resource);
 
-                var none = new AddressableMap<GameObject>("Caves");
-                none.Populate();
-                Assert.Equal(AddressableLoadStatus.Complete, none.Status);
-                Assert.Empty(none.ResourceMap);
+            var none = new AddressableMap<GameObject>("Caves");
+            none.Populate();
+            Assert.Equal(AddressableLoadStatus.Complete, none.Status);
+            Assert.Empty(none.ResourceMap);
 
-                // The collection is ready once each of its labels' maps is.
-                var collection = new AddressableCollection<GameObject>("Evergreen", "Rocks");
-                collection.Populate();
-                Assert.True(collection.Ready);
-                Assert.Equal(new[] { "Pine", "Stone" }, collection.GetAllResources().Select(r => r.Resource.name).OrderBy(n => n));
-            }
-            finally
-            {
-                Addressables.Catalog.Clear();
-            }
+            // The collection is ready once each of its labels' maps is.
+            var collection = new AddressableCollection<GameObject>("Evergreen", "Rocks");
+            collection.Populate();
+            Assert.True(collection.Ready);
+            Assert.Equal(new[] { "Pine", "Stone" }, collection.GetAllResources().Select(r => r.Resource.name).OrderBy(n => n));
         }
     }
 }
