@@ -47,15 +47,23 @@ namespace IXNOREN.Tests
         }
 
         [Fact]
-        public void AHitBetweenCharactersStartsACombatAndTheTargetsDeathEndsIt()
+        public void OnlyAHitFromAnotherCharacterStartsACombatAndTheTargetsDeathEndsIt()
         {
             AddCharacter<CharacterEntity>("Guard");
             AddCharacter<CharacterEntity>("Raider");
+            AddEntity<Entity>("Rock", 0);
             StartInScene();
             Entity guard = Spawn("Guard", 10f, 10f);
             Entity raider = Spawn("Raider", 10f, 12f);
+            Entity rock = Spawn("Rock", 12f, 10f);
             var ended = new List<CombatEndReason>();
             Game.Combat.Events.CombatEndedEvent += (combat, a, b, initiator, reason) => ended.Add(reason);
+
+            Hit(guard, guard, -10f);
+            Hit(guard, rock, -10f);
+
+            Assert.Equal(80f, guard.Stats.GetStatValue(StatType.Health).Current);
+            Assert.False(Game.Combat.Tracker.IsEntityInCombat(guard.InstanceGuid));
 
             Hit(guard, raider, -30f);
 
@@ -90,22 +98,6 @@ namespace IXNOREN.Tests
             Game.Entities.UnloadEntity(scout);
 
             Assert.Equal(new List<CombatEndReason> { CombatEndReason.Destroyed, CombatEndReason.Unloaded }, ended);
-            Assert.False(Game.Combat.Tracker.IsEntityInCombat(guard.InstanceGuid));
-        }
-
-        [Fact]
-        public void OnlyAHitFromAnotherCharacterStartsACombat()
-        {
-            AddCharacter<CharacterEntity>("Guard");
-            AddEntity<Entity>("Rock", 0);
-            StartInScene();
-            Entity guard = Spawn("Guard", 10f, 10f);
-            Entity rock = Spawn("Rock", 10f, 12f);
-
-            Hit(guard, guard, -10f);
-            Hit(guard, rock, -10f);
-
-            Assert.Equal(80f, guard.Stats.GetStatValue(StatType.Health).Current);
             Assert.False(Game.Combat.Tracker.IsEntityInCombat(guard.InstanceGuid));
         }
 

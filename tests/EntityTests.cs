@@ -14,7 +14,7 @@ namespace IXNOREN.Tests
     public sealed class EntityTests : EngineTest
     {
         [Fact]
-        public void SpawnEntityPlacesTheEntityTracksItAndRaisesTheSpawnEvent()
+        public void SpawnEntityPlacesTheEntityTracksItAndRaisesTheSpawnEventAndAnUnknownIdSpawnsNothing()
         {
             AddEntity<Entity>("Crate", 50);
             Scene scene = StartInScene();
@@ -29,19 +29,11 @@ namespace IXNOREN.Tests
             Assert.Equal((crate, SceneId, false), Assert.Single(spawned));
             Assert.Same(crate, scene.EntityTracker.Get(crate.InstanceGuid));
             Assert.Same(crate, Game.Entities.GetEntity(crate.InstanceGuid));
-        }
-
-        [Fact]
-        public void SpawningAnUnknownIdLogsAndReturnsNullWithoutAnEvent()
-        {
-            StartInScene();
-            int spawned = 0;
-            Game.Entities.Events.EntitySpawnedEvent += (entity, sceneId, wasLoaded) => spawned++;
 
             Assert.Null(Game.Entities.SpawnEntity("Nothing"));
 
             Assert.Contains("Error: Failed to spawn entity 'Nothing', not found.", Log.Messages);
-            Assert.Equal(0, spawned);
+            Assert.Single(spawned);
         }
 
         [Fact]

@@ -15,7 +15,7 @@ namespace IXNOREN.Tests
     public sealed class ItemTests : EngineTest
     {
         [Fact]
-        public void SpawnedItemEntersTheOwnersInventoryAndStacksAsTheRulesSay()
+        public void SpawnedItemsEnterTheOwnersInventoryStackAsTheRulesSayAndAreDestroyedAllOrNothing()
         {
             AddCharacter<CharacterEntity>("Guard");
             AddItem<Item>("Stone", 5).StackCount = 4;
@@ -39,6 +39,17 @@ namespace IXNOREN.Tests
             Assert.Same(second, guard.Inventory.At(1).Item);
             Assert.Equal(3, second.Count);
             Assert.Equal(8, guard.Inventory.GetItemCount("stone"));
+
+            Game.Items.SpawnItem("Stone", guard.InstanceGuid, scene);
+            Assert.Equal(new[] { 5, 5, 2 }, new[] { 0, 1, 2 }.Select(i => guard.Inventory.At(i).Item.Count));
+
+            Assert.False(Game.Items.TryDestroyItemsInInventory(guard.Inventory, new List<(string, int)> { ("Stone", 7), ("Plank", 1) }));
+            Assert.Equal(12, guard.Inventory.GetItemCount("Stone"));
+
+            Assert.True(Game.Items.TryDestroyItemsInInventory(guard.Inventory, new List<(string, int)> { ("Stone", 7) }));
+            Assert.Null(guard.Inventory.At(0).Item);
+            Assert.Equal(3, guard.Inventory.At(1).Item.Count);
+            Assert.Equal(5, guard.Inventory.GetItemCount("Stone"));
         }
 
         [Fact]
@@ -117,28 +128,6 @@ namespace IXNOREN.Tests
             Assert.False(guard.Inventory.Insert(1, second));
             second.Count = 99;
             Assert.Equal(1, second.Count);
-        }
-
-        [Fact]
-        public void DestroyingItemsInAnInventoryTakesAllOrNothingAcrossStacks()
-        {
-            AddCharacter<CharacterEntity>("Guard");
-            AddItem<Item>("Stone", 5).StackCount = 4;
-            Scene scene = StartInScene();
-            var guard = (CharacterEntity)Spawn("Guard");
-            for (int i = 0; i < 3; i++)
-            {
-                Game.Items.SpawnItem("Stone", guard.InstanceGuid, scene);
-            }
-            Assert.Equal(new[] { 5, 5, 2 }, new[] { 0, 1, 2 }.Select(i => guard.Inventory.At(i).Item.Count));
-
-            Assert.False(Game.Items.TryDestroyItemsInInventory(guard.Inventory, new List<(string, int)> { ("Stone", 7), ("Plank", 1) }));
-            Assert.Equal(12, guard.Inventory.GetItemCount("Stone"));
-
-            Assert.True(Game.Items.TryDestroyItemsInInventory(guard.Inventory, new List<(string, int)> { ("Stone", 7) }));
-            Assert.Null(guard.Inventory.At(0).Item);
-            Assert.Equal(3, guard.Inventory.At(1).Item.Count);
-            Assert.Equal(5, guard.Inventory.GetItemCount("Stone"));
         }
 
         [Fact]
