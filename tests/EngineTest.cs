@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
-using IXNOREN;
 using IXNOREN.Entities;
 using IXNOREN.UI;
 using UnityEngine;

@@ -1,12 +1,14 @@
 using System;
 using System.IO;
 using System.Linq;
-using IXNOREN.Game;
 using UnityEngine;
 using Xunit;
 
 namespace IXNOREN.Tests
 {
+    /// <summary>
+    /// The bootstrap starting the GameManager, and refusing to start without its prefab.
+    /// </summary>
     public sealed class StartTests : EngineTest
     {
         [Fact]

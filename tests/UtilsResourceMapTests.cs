@@ -4,6 +4,7 @@ using IXNOREN.World;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using Xunit;
+using static IXNOREN.Tests.GameContent;
 
 namespace IXNOREN.Tests
 {
@@ -16,10 +17,9 @@ namespace IXNOREN.Tests
         [Fact]
         public void RegionDictionaryMapsItsLabelAndPopulatesAgainOnlyFromReady()
         {
-            GameObject forest = EngineLoop.CreatePrefab("Forest");
+            GameObject forest = AddPrefab("Forest", "Regions");
             forest.AddComponent<RegionDescriptor>().Id = "Forest";
-            Addressables.Catalog.Add("Regions/Forest.prefab", forest, "Regions");
-            Addressables.Catalog.Add("Regions/Empty.prefab", EngineLoop.CreatePrefab("Empty"), "Regions");
+            AddPrefab("Empty", "Regions");
             RegionDictionary regions = StartGame().Regions.RegionDictionary;
             int readyEvents = 0;
             regions.OnResourceMapReady += _ => readyEvents++;
