@@ -11,7 +11,7 @@ namespace IXNOREN.Utils
     /// </summary>
     public sealed class SpatialGrid2D<T>
     {
-        private readonly float CellSize;
+        private readonly int CellSize;
         private readonly int CellsPerDimension;
         private readonly List<(T Item, float X, float Z)>[,] Cells;
 
@@ -69,8 +69,7 @@ namespace IXNOREN.Utils
 
         private int GetCell(float position)
         {
-            int cell = (int)Math.Floor(position / CellSize);
-            return Math.Clamp(cell, 0, CellsPerDimension - 1);
+            return MathUtils.GetCell(position, CellSize, CellsPerDimension);
         }
     }
 }
