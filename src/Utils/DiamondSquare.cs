@@ -134,12 +134,8 @@ namespace IXNOREN.Utils
             int y0 = (int)y;
             int x1 = Math.Min(x0 + 1, last);
             int y1 = Math.Min(y0 + 1, last);
-            float tx = x - x0;
-            float ty = y - y0;
 
-            float bottom = Mathf.Lerp(heights[x0, y0], heights[x1, y0], tx);
-            float top = Mathf.Lerp(heights[x0, y1], heights[x1, y1], tx);
-            return Mathf.Lerp(bottom, top, ty);
+            return Interpolation.SampleBilinear(x, y, heights[x0, y0], heights[x1, y0], heights[x0, y1], heights[x1, y1]);
         }
 
         /// <summary>
