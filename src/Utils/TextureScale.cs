@@ -21,23 +21,16 @@ namespace IXNOREN.Utils
             float ratioX = (float)width / newWidth;
             float ratioY = (float)height / newHeight;
 
+            // Interpolation takes 0..1 from the first to the last source pixel, so each pixel
+            // centre's source position is divided by the last index.
             for (int y = 0; y < newHeight; y++)
             {
-                float sy = Mathf.Clamp((y + 0.5f) * ratioY - 0.5f, 0f, height - 1);
-                int y0 = (int)sy;
-                int y1 = Mathf.Min(y0 + 1, height - 1);
-                float ty = sy - y0;
+                float v = Mathf.Clamp((y + 0.5f) * ratioY - 0.5f, 0f, height - 1) / Mathf.Max(height - 1, 1);
 
                 for (int x = 0; x < newWidth; x++)
                 {
-                    float sx = Mathf.Clamp((x + 0.5f) * ratioX - 0.5f, 0f, width - 1);
-                    int x0 = (int)sx;
-                    int x1 = Mathf.Min(x0 + 1, width - 1);
-                    float tx = sx - x0;
-
-                    Color bottom = Color.Lerp(source[y0 * width + x0], source[y0 * width + x1], tx);
-                    Color top = Color.Lerp(source[y1 * width + x0], source[y1 * width + x1], tx);
-                    result[y * newWidth + x] = Color.Lerp(bottom, top, ty);
+                    float u = Mathf.Clamp((x + 0.5f) * ratioX - 0.5f, 0f, width - 1) / Mathf.Max(width - 1, 1);
+                    result[y * newWidth + x] = Interpolation.SampleBilinear(source, width, height, u, v);
                 }
             }
 
