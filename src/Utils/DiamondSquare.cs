@@ -33,22 +33,7 @@ namespace IXNOREN.Utils
         /// </summary>
         public void SetHeightSeedsFromTexture(Texture2D texture)
         {
-            if (texture == null)
-            {
-                SeedHeights = null;
-                return;
-            }
-
-            Color[] pixels = texture.GetPixels();
-            SeedHeights = new float[texture.width, texture.height];
-
-            for (int y = 0; y < texture.height; y++)
-            {
-                for (int x = 0; x < texture.width; x++)
-                {
-                    SeedHeights[x, y] = pixels[x + y * texture.width].r;
-                }
-            }
+            SeedHeights = texture == null ? null : TextureUtils.TextureToFloatArray(texture);
         }
 
         /// <summary>
