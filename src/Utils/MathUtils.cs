@@ -432,9 +432,9 @@ namespace IXNOREN.Utils
         public static Vector3 RandomPointInBox(System.Random rng, Vector3 center, Vector3 extents, Quaternion rotation)
         {
             Vector3 local = new Vector3(
-                extents.x * (float)(rng.NextDouble() * 2.0 - 1.0),
-                extents.y * (float)(rng.NextDouble() * 2.0 - 1.0),
-                extents.z * (float)(rng.NextDouble() * 2.0 - 1.0));
+                extents.x * rng.NextFloatSigned(),
+                extents.y * rng.NextFloatSigned(),
+                extents.z * rng.NextFloatSigned());
             return center + rotation * local;
         }
 
