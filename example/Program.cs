@@ -127,9 +127,10 @@ namespace Example
             {
                 return;
             }
+            string command = parts[0].ToLowerInvariant();
             string argument = parts.Length > 1 ? parts[1].Trim() : "";
 
-            switch (parts[0].ToLowerInvariant())
+            switch (command)
             {
                 case "press":
                 case "release":
@@ -139,7 +140,7 @@ namespace Example
                         Console.WriteLine($"No input action named '{argument}'.");
                         return;
                     }
-                    if (parts[0].ToLowerInvariant() == "press")
+                    if (command == "press")
                     {
                         action.Press();
                     }
