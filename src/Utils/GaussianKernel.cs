@@ -1,3 +1,5 @@
+using System;
+
 namespace IXNOREN.Utils
 {
     /// <summary>
@@ -50,21 +52,16 @@ namespace IXNOREN.Utils
 
             for (int j = -radius; j <= radius; j++)
             {
-                int sy = Clamp(y + j, height);
+                int sy = Math.Clamp(y + j, 0, height - 1);
 
                 for (int i = -radius; i <= radius; i++)
                 {
-                    int sx = Clamp(x + i, width);
+                    int sx = Math.Clamp(x + i, 0, width - 1);
                     sum += source[sx, sy] * Weights[index++];
                 }
             }
 
             return sum;
-        }
-
-        private static int Clamp(int value, int size)
-        {
-            return value < 0 ? 0 : (value >= size ? size - 1 : value);
         }
 
         /// <summary>
