@@ -33,22 +33,7 @@ namespace IXNOREN.Utils
         /// </summary>
         public void SetHeightSeedsFromTexture(Texture2D texture)
         {
-            if (texture == null)
-            {
-                SeedHeights = null;
-                return;
-            }
-
-            Color[] pixels = texture.GetPixels();
-            SeedHeights = new float[texture.width, texture.height];
-
-            for (int y = 0; y < texture.height; y++)
-            {
-                for (int x = 0; x < texture.width; x++)
-                {
-                    SeedHeights[x, y] = pixels[x + y * texture.width].r;
-                }
-            }
+            SeedHeights = texture == null ? null : TextureUtils.TextureToFloatArray(texture);
         }
 
         /// <summary>
@@ -134,12 +119,8 @@ namespace IXNOREN.Utils
             int y0 = (int)y;
             int x1 = Math.Min(x0 + 1, last);
             int y1 = Math.Min(y0 + 1, last);
-            float tx = x - x0;
-            float ty = y - y0;
 
-            float bottom = Mathf.Lerp(heights[x0, y0], heights[x1, y0], tx);
-            float top = Mathf.Lerp(heights[x0, y1], heights[x1, y1], tx);
-            return Mathf.Lerp(bottom, top, ty);
+            return Interpolation.SampleBilinear(x, y, heights[x0, y0], heights[x1, y0], heights[x0, y1], heights[x1, y1]);
         }
 
         /// <summary>
