@@ -34,9 +34,7 @@ namespace UnityEngine.AddressableAssets
         public static AsyncOperationHandle<IList<IResourceLocation>> LoadResourceLocationsAsync(object key, Type type = null)
         {
             IList<IResourceLocation> locations = Catalog.Find(key, type).Select(entry => entry.Location).ToList();
-            var operation = new OperationState();
-            operation.Complete(AsyncOperationStatus.Succeeded, locations, null);
-            return new AsyncOperationHandle<IList<IResourceLocation>>(operation);
+            return new AsyncOperationHandle<IList<IResourceLocation>>(new OperationState(AsyncOperationStatus.Succeeded, locations, null));
         }
 
         /// <summary>
@@ -45,30 +43,20 @@ namespace UnityEngine.AddressableAssets
         /// </summary>
         public static AsyncOperationHandle<TObject> LoadAssetAsync<TObject>(object key)
         {
-            var operation = new OperationState();
             var entry = Catalog.Find(key, typeof(TObject)).FirstOrDefault();
             if (entry == null)
             {
                 var exception = new InvalidKeyException(key, typeof(TObject));
                 Debug.LogException(exception);
-                operation.Complete(AsyncOperationStatus.Failed, null, exception);
+                return new AsyncOperationHandle<TObject>(new OperationState(AsyncOperationStatus.Failed, null, exception));
             }
-            else
-            {
-                operation.Complete(AsyncOperationStatus.Succeeded, entry.Asset, null);
-            }
-            return new AsyncOperationHandle<TObject>(operation);
+            return new AsyncOperationHandle<TObject>(new OperationState(AsyncOperationStatus.Succeeded, entry.Asset, null));
         }
 
         /// <summary>
         /// Invalidates the handle; its asset stays in the catalog.
         /// </summary>
         public static void Release<TObject>(AsyncOperationHandle<TObject> handle)
-        {
-            Release((AsyncOperationHandle)handle);
-        }
-
-        public static void Release(AsyncOperationHandle handle)
         {
             if (handle.IsValid())
             {

@@ -33,8 +33,7 @@ namespace UnityEngine.AddressableAssets
                 throw new ArgumentNullException(nameof(asset));
             }
 
-            var location = new ResourceLocationBase(key, key, "AddressablesCatalog", asset.GetType());
-            Entries.Add(new Entry(key, new HashSet<string>(labels ?? new string[0]), asset, location));
+            Entries.Add(new Entry(key, new HashSet<string>(labels ?? new string[0]), asset));
         }
 
         public void Clear()
@@ -44,7 +43,8 @@ namespace UnityEngine.AddressableAssets
 
         /// <summary>
         /// Entries whose key or one of whose labels equals the key (or, for a location, the entry at
-        /// that location), holding an asset of the given type (any type when null).
+        /// that location), holding an asset of the given type (any type when null). A key of any
+        /// other kind finds nothing.
         /// </summary>
         internal IEnumerable<Entry> Find(object key, Type type)
         {
@@ -53,12 +53,12 @@ namespace UnityEngine.AddressableAssets
 
         internal sealed class Entry
         {
-            public Entry(string key, HashSet<string> labels, object asset, IResourceLocation location)
+            public Entry(string key, HashSet<string> labels, object asset)
             {
                 Key = key;
                 Labels = labels;
                 Asset = asset;
-                Location = location;
+                Location = new ResourceLocationBase(key, key);
             }
 
             public string Key { get; }
@@ -74,11 +74,11 @@ namespace UnityEngine.AddressableAssets
                 switch (key)
                 {
                     case IResourceLocation location:
-                        return location == Location || location.InternalId == Location.InternalId;
+                        return location.InternalId == Key;
                     case string name:
                         return name == Key || Labels.Contains(name);
                     default:
-                        return key != null && (key.ToString() == Key || Labels.Contains(key.ToString()));
+                        return false;
                 }
             }
         }

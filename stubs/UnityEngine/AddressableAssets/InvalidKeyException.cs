@@ -11,12 +11,6 @@ namespace UnityEngine.AddressableAssets
         public InvalidKeyException(object key, Type type)
             : base($"No asset found for Key={key}, Type={type}")
         {
-            Key = key;
-            Type = type;
         }
-
-        public object Key { get; }
-
-        public Type Type { get; }
     }
 }

@@ -1,12 +1,9 @@
-// Stand-in for Addressables' AsyncOperationHandle (untyped): status, result, exception, Completed
-// and validity of an operation.
-using System;
-
+// Stand-in for Addressables' AsyncOperationHandle (untyped): a typed handle converted so that
+// handles of several types can be listed together (for ResourceManager's group operation).
 namespace UnityEngine.ResourceManagement.AsyncOperations
 {
     /// <summary>
-    /// A handle to an operation; a default or released handle is invalid, and reading its state
-    /// throws. Completed runs at once when added to a done operation.
+    /// An untyped handle to an operation; the game only collects these.
     /// </summary>
     public struct AsyncOperationHandle
     {
@@ -16,29 +13,5 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         {
             Operation = operation;
         }
-
-        private OperationState Valid => IsValid() ? Operation : throw new Exception("Attempting to use an invalid operation handle");
-
-        public bool IsValid() => Operation != null && !Operation.Released;
-
-        public bool IsDone => Valid.IsDone;
-
-        public AsyncOperationStatus Status => Valid.Status;
-
-        public object Result => Valid.Result;
-
-        public Exception OperationException => Valid.Exception;
-
-        public event Action<AsyncOperationHandle> Completed
-        {
-            add
-            {
-                var handle = this;
-                Valid.AddCompleted(value, () => value(handle));
-            }
-            remove => Valid.RemoveCompleted(value);
-        }
-
-        public object WaitForCompletion() => Valid.Result;
     }
 }

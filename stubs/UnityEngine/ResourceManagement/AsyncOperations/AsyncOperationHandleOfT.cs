@@ -1,4 +1,4 @@
-// Stand-in for Addressables' AsyncOperationHandle<TObject>: a typed handle with its result, status,
+// Stand-in for Addressables' AsyncOperationHandle<TObject>: a typed handle with its result,
 // exception, Completed and validity.
 using System;
 
@@ -6,8 +6,8 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 {
     /// <summary>
     /// A typed handle to an operation; converts to the untyped handle. A default or released handle
-    /// is invalid, and reading its state throws. Completed runs at once when added to a done
-    /// operation.
+    /// is invalid, and reading its state throws. Operations here are done when made, so IsDone is
+    /// true and a Completed handler runs as soon as it is added.
     /// </summary>
     public struct AsyncOperationHandle<TObject>
     {
@@ -22,9 +22,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 
         public bool IsValid() => Operation != null && !Operation.Released;
 
-        public bool IsDone => Valid.IsDone;
-
-        public AsyncOperationStatus Status => Valid.Status;
+        public bool IsDone => Valid.Status != AsyncOperationStatus.None;
 
         public TObject Result => Valid.Result is TObject result ? result : default;
 
@@ -34,10 +32,12 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         {
             add
             {
-                var handle = this;
-                Valid.AddCompleted(value, () => value(handle));
+                _ = Valid;
+                value?.Invoke(this);
             }
-            remove => Valid.RemoveCompleted(value);
+            remove
+            {
+            }
         }
 
         /// <summary>
