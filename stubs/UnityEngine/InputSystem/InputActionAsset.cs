@@ -3,14 +3,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine.InputSystem.Utilities;
 
 namespace UnityEngine.InputSystem
 {
     /// <summary>
-    /// Holds action maps (added with InputActionSetupExtensions.AddActionMap). FindAction takes an
-    /// action name, searched in every map in order, or "map/action". Names are looked up ignoring
-    /// case.
+    /// Holds action maps (added with InputActionSetupExtensions.AddActionMap). FindAction searches
+    /// every map in order. Names are looked up ignoring case.
     /// </summary>
     public class InputActionAsset : ScriptableObject
     {
@@ -22,62 +20,14 @@ namespace UnityEngine.InputSystem
         /// </summary>
         internal event Action<InputAction.CallbackContext> ActionTriggered;
 
-        public ReadOnlyArray<InputActionMap> actionMaps => new ReadOnlyArray<InputActionMap>(Maps.ToArray());
-
-        public InputActionMap FindActionMap(string nameOrId, bool throwIfNotFound = false)
+        public InputActionMap FindActionMap(string nameOrId)
         {
-            var map = Maps.FirstOrDefault(m => string.Equals(m.name, nameOrId, StringComparison.OrdinalIgnoreCase));
-            if (map == null && throwIfNotFound)
-            {
-                throw new ArgumentException($"Cannot find action map '{nameOrId}' in '{this}'", nameof(nameOrId));
-            }
-
-            return map;
+            return Maps.FirstOrDefault(m => string.Equals(m.name, nameOrId, StringComparison.OrdinalIgnoreCase));
         }
 
-        public InputAction FindAction(string actionNameOrId, bool throwIfNotFound = false)
+        public InputAction FindAction(string actionNameOrId)
         {
-            InputAction action = null;
-
-            var slash = actionNameOrId?.IndexOf('/') ?? -1;
-            if (slash >= 0)
-            {
-                action = FindActionMap(actionNameOrId.Substring(0, slash))?.FindAction(actionNameOrId.Substring(slash + 1));
-            }
-            else
-            {
-                foreach (var map in Maps)
-                {
-                    action = map.FindAction(actionNameOrId);
-                    if (action != null)
-                    {
-                        break;
-                    }
-                }
-            }
-
-            if (action == null && throwIfNotFound)
-            {
-                throw new ArgumentException($"No action '{actionNameOrId}' in '{this}'", nameof(actionNameOrId));
-            }
-
-            return action;
-        }
-
-        public void Enable()
-        {
-            foreach (var map in Maps)
-            {
-                map.Enable();
-            }
-        }
-
-        public void Disable()
-        {
-            foreach (var map in Maps)
-            {
-                map.Disable();
-            }
+            return Maps.Select(map => map.FindAction(actionNameOrId)).FirstOrDefault(action => action != null);
         }
 
         internal void RaiseActionTriggered(InputAction.CallbackContext context)

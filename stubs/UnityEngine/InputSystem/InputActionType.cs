@@ -3,13 +3,11 @@ namespace UnityEngine.InputSystem
 {
     /// <summary>
     /// Value: started when actuated, performed on each change, canceled back at default. Button:
-    /// started and performed when pressed, canceled when released. PassThrough: performed on every
-    /// change.
+    /// started and performed when pressed, canceled when released.
     /// </summary>
     public enum InputActionType
     {
         Value,
-        Button,
-        PassThrough
+        Button
     }
 }

@@ -1,35 +1,12 @@
-// Stand-in for the Input System's InputControl and InputControl<TValue>: a named control of a
-// device whose value is read with ReadValue.
-//
-// Host-side API, not Unity's: InputControl<TValue>.SetValue(value) sets what ReadValue returns,
-// e.g. Mouse.current.position.SetValue(new Vector2(x, y)) to move the pointer.
+// Stand-in for the Input System's InputControl<TValue>: a control of a device whose value is read
+// with ReadValue. No device sends input here, so a control stays at its default value.
 namespace UnityEngine.InputSystem
 {
     /// <summary>
-    /// A named control; a device is itself a control.
+    /// A control holding a value of TValue; always its default here.
     /// </summary>
-    public abstract class InputControl
+    public abstract class InputControl<TValue> where TValue : struct
     {
-        public string name { get; internal set; }
-
-        public InputDevice device { get; internal set; }
-    }
-
-    /// <summary>
-    /// A control holding a value of TValue, default until the host sets it.
-    /// </summary>
-    public abstract class InputControl<TValue> : InputControl where TValue : struct
-    {
-        private TValue Value;
-
-        public TValue ReadValue() => Value;
-
-        /// <summary>
-        /// Host-side, not Unity's: sets the control's value.
-        /// </summary>
-        public void SetValue(TValue value)
-        {
-            Value = value;
-        }
+        public TValue ReadValue() => default;
     }
 }

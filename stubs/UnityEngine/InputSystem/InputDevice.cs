@@ -5,13 +5,8 @@ namespace UnityEngine.InputSystem
     /// <summary>
     /// A device; MakeCurrent makes it the one its kind's current property returns.
     /// </summary>
-    public class InputDevice : InputControl
+    public class InputDevice
     {
-        public InputDevice()
-        {
-            device = this;
-        }
-
         public virtual void MakeCurrent()
         {
         }

@@ -6,9 +6,9 @@ namespace UnityEngine.InputSystem
     /// </summary>
     public static class InputSystem
     {
-        public static TDevice AddDevice<TDevice>(string name = null) where TDevice : InputDevice, new()
+        public static TDevice AddDevice<TDevice>() where TDevice : InputDevice, new()
         {
-            var device = new TDevice { name = name ?? typeof(TDevice).Name };
+            var device = new TDevice();
             device.MakeCurrent();
             return device;
         }

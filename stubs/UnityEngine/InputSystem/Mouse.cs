@@ -1,7 +1,7 @@
 // Stand-in for the Input System's Mouse: the current mouse and its position.
 //
 // As in Unity, Mouse.current is null until a mouse is added: the host calls
-// InputSystem.AddDevice<Mouse>(), then moves it with Mouse.current.position.SetValue(...).
+// InputSystem.AddDevice<Mouse>().
 namespace UnityEngine.InputSystem
 {
     /// <summary>

@@ -8,11 +8,6 @@ namespace UnityEngine.InputSystem
     /// </summary>
     public class Pointer : InputDevice
     {
-        public Pointer()
-        {
-            position = new Vector2Control { name = "position", device = this };
-        }
-
-        public Vector2Control position { get; }
+        public Vector2Control position { get; } = new Vector2Control();
     }
 }
