@@ -2,14 +2,11 @@
 namespace Unity.Collections
 {
     /// <summary>
-    /// Lifetime kind of a native container; the stand-in keeps every kind in managed memory.
+    /// Lifetime kind of a native container (only the kind named here); the stand-in keeps every
+    /// container in managed memory.
     /// </summary>
     public enum Allocator
     {
-        Invalid = 0,
-        None = 1,
-        Temp = 2,
-        TempJob = 3,
-        Persistent = 4
+        None = 1
     }
 }

@@ -1,8 +1,8 @@
-// Stand-in for Unity.Mathematics' float2: two float components, converting to and from Vector2.
+// Stand-in for Unity.Mathematics' float2: two float components, converting to Vector2.
 namespace Unity.Mathematics
 {
     /// <summary>
-    /// A two-component float vector; converts implicitly to and from UnityEngine.Vector2.
+    /// A two-component float vector; converts implicitly to UnityEngine.Vector2.
     /// </summary>
     public struct float2
     {
@@ -14,8 +14,6 @@ namespace Unity.Mathematics
             this.x = x;
             this.y = y;
         }
-
-        public static implicit operator float2(UnityEngine.Vector2 v) => new float2(v.x, v.y);
 
         public static implicit operator UnityEngine.Vector2(float2 v) => new UnityEngine.Vector2(v.x, v.y);
     }

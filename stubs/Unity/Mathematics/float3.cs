@@ -1,8 +1,8 @@
-// Stand-in for Unity.Mathematics' float3: three float components, converting to and from Vector3.
+// Stand-in for Unity.Mathematics' float3: three float components.
 namespace Unity.Mathematics
 {
     /// <summary>
-    /// A three-component float vector; converts implicitly to and from UnityEngine.Vector3.
+    /// A three-component float vector.
     /// </summary>
     public struct float3
     {
@@ -16,9 +16,5 @@ namespace Unity.Mathematics
             this.y = y;
             this.z = z;
         }
-
-        public static implicit operator float3(UnityEngine.Vector3 v) => new float3(v.x, v.y, v.z);
-
-        public static implicit operator UnityEngine.Vector3(float3 v) => new UnityEngine.Vector3(v.x, v.y, v.z);
     }
 }

@@ -1,9 +1,8 @@
-// Stand-in for Unity.Mathematics' float4: four float components (a quaternion's value), converting
-// to and from Vector4.
+// Stand-in for Unity.Mathematics' float4: four float components (a quaternion's value).
 namespace Unity.Mathematics
 {
     /// <summary>
-    /// A four-component float vector; converts implicitly to and from UnityEngine.Vector4.
+    /// A four-component float vector.
     /// </summary>
     public struct float4
     {
@@ -19,9 +18,5 @@ namespace Unity.Mathematics
             this.z = z;
             this.w = w;
         }
-
-        public static implicit operator float4(UnityEngine.Vector4 v) => new float4(v.x, v.y, v.z, v.w);
-
-        public static implicit operator UnityEngine.Vector4(float4 v) => new UnityEngine.Vector4(v.x, v.y, v.z, v.w);
     }
 }

@@ -1,11 +1,9 @@
-// Stand-in for Unity.Mathematics' quaternion: its value as a float4, identity, and conversion to and
-// from UnityEngine.Quaternion.
+// Stand-in for Unity.Mathematics' quaternion: its value as a float4, and identity.
 #pragma warning disable CS8981 // The package names its types in lower case.
 namespace Unity.Mathematics
 {
     /// <summary>
-    /// A rotation stored as (x, y, z, w) in value; converts implicitly to and from
-    /// UnityEngine.Quaternion.
+    /// A rotation stored as (x, y, z, w) in value.
     /// </summary>
     public struct quaternion
     {
@@ -17,14 +15,5 @@ namespace Unity.Mathematics
         {
             value = new float4(x, y, z, w);
         }
-
-        public quaternion(float4 value)
-        {
-            this.value = value;
-        }
-
-        public static implicit operator quaternion(UnityEngine.Quaternion q) => new quaternion(q.x, q.y, q.z, q.w);
-
-        public static implicit operator UnityEngine.Quaternion(quaternion q) => new UnityEngine.Quaternion(q.value.x, q.value.y, q.value.z, q.value.w);
     }
 }

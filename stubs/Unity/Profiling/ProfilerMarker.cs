@@ -1,12 +1,11 @@
-// Stand-in for Unity.Profiling's ProfilerMarker: a named marker with Begin/End and an Auto() scope;
-// no profiler is attached, so marking records nothing.
+// Stand-in for Unity.Profiling's ProfilerMarker: a named marker with an Auto() scope; no profiler
+// is attached, so marking records nothing.
 using System;
 
 namespace Unity.Profiling
 {
     /// <summary>
-    /// Marks a named section of code; with no profiler attached, Begin, End and the Auto scope
-    /// record nothing.
+    /// Marks a named section of code; with no profiler attached, the Auto scope records nothing.
     /// </summary>
     public readonly struct ProfilerMarker
     {
@@ -14,38 +13,21 @@ namespace Unity.Profiling
         {
         }
 
-        public void Begin()
-        {
-        }
-
-        public void End()
-        {
-        }
-
         /// <summary>
-        /// Begins the marker and returns a scope that ends it when disposed.
+        /// A scope that would span one marked section until disposed.
         /// </summary>
         public AutoScope Auto()
         {
-            Begin();
-            return new AutoScope(this);
+            return new AutoScope();
         }
 
         /// <summary>
-        /// Ends its marker when disposed, so a using block spans one marked section.
+        /// Ends its marker's section when disposed; nothing to end here.
         /// </summary>
         public readonly struct AutoScope : IDisposable
         {
-            private readonly ProfilerMarker Marker;
-
-            internal AutoScope(ProfilerMarker marker)
-            {
-                Marker = marker;
-            }
-
             public void Dispose()
             {
-                Marker.End();
             }
         }
     }
