@@ -4,8 +4,6 @@ namespace UnityEngine.Rendering
     public enum AmbientMode
     {
         Skybox = 0,
-        Trilight = 1,
-        Flat = 3,
-        Custom = 4
+        Flat = 3
     }
 }

@@ -1,13 +1,13 @@
 // Stand-in for UnityEngine.Rendering's ClampedFloatParameter: a float volume parameter kept within [min, max].
 namespace UnityEngine.Rendering
 {
-    public class ClampedFloatParameter : FloatParameter
+    public class ClampedFloatParameter : VolumeParameter<float>
     {
         public readonly float min;
         public readonly float max;
 
-        public ClampedFloatParameter(float value, float min, float max, bool overrideState = false)
-            : base(value, overrideState)
+        public ClampedFloatParameter(float value, float min, float max)
+            : base(value)
         {
             this.min = min;
             this.max = max;

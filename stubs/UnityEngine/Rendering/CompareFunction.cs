@@ -1,16 +1,9 @@
-// Stand-in for UnityEngine.Rendering's CompareFunction: depth and stencil test functions (values as the engine's).
+// Stand-in for UnityEngine.Rendering's CompareFunction: depth and stencil test functions (the value
+// named here as the engine's, since it is handed to shaders as a number).
 namespace UnityEngine.Rendering
 {
     public enum CompareFunction
     {
-        Disabled = 0,
-        Never = 1,
-        Less = 2,
-        Equal = 3,
-        LessEqual = 4,
-        Greater = 5,
-        NotEqual = 6,
-        GreaterEqual = 7,
         Always = 8
     }
 }

@@ -3,10 +3,9 @@ namespace UnityEngine.Rendering
 {
     public class VolumeParameter<T>
     {
-        public VolumeParameter(T value, bool overrideState)
+        public VolumeParameter(T value)
         {
-            this.value = value;
-            this.overrideState = overrideState;
+            Value = value;
         }
 
         private T Value;

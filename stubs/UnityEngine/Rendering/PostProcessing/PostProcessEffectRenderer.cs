@@ -7,16 +7,6 @@ namespace UnityEngine.Rendering.PostProcessing
     /// </summary>
     public abstract class PostProcessEffectRenderer<T> where T : PostProcessEffectSettings
     {
-        public T settings { get; internal set; }
-
-        public virtual void Init()
-        {
-        }
-
         public abstract void Render(PostProcessRenderContext context);
-
-        public virtual void Release()
-        {
-        }
     }
 }

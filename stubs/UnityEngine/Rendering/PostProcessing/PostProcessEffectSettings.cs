@@ -1,5 +1,5 @@
 // Stand-in for the Post Processing stack's PostProcessEffectSettings: the base of an effect's
-// settings, with its enabled and active state.
+// settings, with its enabled state.
 using System;
 
 namespace UnityEngine.Rendering.PostProcessing
@@ -10,8 +10,6 @@ namespace UnityEngine.Rendering.PostProcessing
     [Serializable]
     public class PostProcessEffectSettings : ScriptableObject
     {
-        public bool active = true;
-
         public BoolParameter enabled = new BoolParameter();
 
         public virtual bool IsEnabledAndSupported(PostProcessRenderContext context) => enabled.value;

@@ -6,8 +6,6 @@ namespace UnityEngine.Rendering.PostProcessing
     /// </summary>
     public enum PostProcessEvent
     {
-        BeforeTransparent = 0,
-        BeforeStack = 1,
         AfterStack = 2
     }
 }
