@@ -14,10 +14,7 @@ namespace Pathfinding
         /// </summary>
         public enum Quality
         {
-            Low,
-            Medium,
-            High,
-            Highest
+            Medium
         }
 
         public Quality quality;

@@ -13,8 +13,7 @@ namespace RootMotion.FinalIK
         public enum Smoothing
         {
             None,
-            Exponential,
-            Cubic
+            Exponential
         }
 
         public float reach;

@@ -14,9 +14,7 @@ namespace RootMotion.FinalIK
         /// </summary>
         public enum Quality
         {
-            Fastest,
-            Simple,
-            Best
+            Simple
         }
 
         /// <summary>

@@ -2,11 +2,10 @@
 namespace UnityEngine.SceneManagement
 {
     /// <summary>
-    /// Whether a scene load replaces the loaded scenes or adds to them.
+    /// How a scene load treats the loaded scenes; here a load always replaces them.
     /// </summary>
     public enum LoadSceneMode
     {
-        Single = 0,
-        Additive = 1
+        Single = 0
     }
 }

@@ -6,7 +6,6 @@ namespace BehaviorDesigner.Runtime.Tasks
     /// </summary>
     public enum TaskStatus
     {
-        Inactive,
         Failure,
         Success,
         Running
