@@ -1,6 +1,7 @@
-// Stand-in for Mono.Data.Sqlite's SqliteCommand: hands on to Microsoft.Data.Sqlite's SqliteCommand.
-// As in Mono, a command runs inside the transaction pending on its connection whether or not it
-// was given that transaction, and its text may hold many statements.
+// Stand-in for Mono.Data.Sqlite's SqliteCommand: Microsoft.Data.Sqlite's SqliteCommand with Mono's
+// connection, transaction, parameter and reader types. As in Mono, a command runs inside the
+// transaction pending on its connection whether or not it was given that transaction, and its text
+// may hold many statements.
 using System.Data;
 using System.Data.Common;
 
@@ -9,9 +10,8 @@ namespace Mono.Data.Sqlite
     /// <summary>
     /// SQL text with its parameters, run on a SqliteConnection.
     /// </summary>
-    public sealed class SqliteCommand : DbCommand
+    public sealed class SqliteCommand : Microsoft.Data.Sqlite.SqliteCommand
     {
-        private readonly Microsoft.Data.Sqlite.SqliteCommand Inner = new Microsoft.Data.Sqlite.SqliteCommand();
         private SqliteConnection MonoConnection;
 
         public SqliteCommand()
@@ -30,43 +30,13 @@ namespace Mono.Data.Sqlite
             Transaction = transaction;
         }
 
-        public override string CommandText
-        {
-            get => Inner.CommandText;
-            set => Inner.CommandText = value;
-        }
-
-        public override int CommandTimeout
-        {
-            get => Inner.CommandTimeout;
-            set => Inner.CommandTimeout = value;
-        }
-
-        public override CommandType CommandType
-        {
-            get => Inner.CommandType;
-            set => Inner.CommandType = value;
-        }
-
-        public override bool DesignTimeVisible
-        {
-            get => Inner.DesignTimeVisible;
-            set => Inner.DesignTimeVisible = value;
-        }
-
-        public override UpdateRowSource UpdatedRowSource
-        {
-            get => Inner.UpdatedRowSource;
-            set => Inner.UpdatedRowSource = value;
-        }
-
         public new SqliteConnection Connection
         {
             get => MonoConnection;
             set
             {
                 MonoConnection = value;
-                Inner.Connection = value?.Inner;
+                base.Connection = value?.Inner;
             }
         }
 
@@ -84,39 +54,27 @@ namespace Mono.Data.Sqlite
             set => Transaction = (SqliteTransaction)value;
         }
 
-        protected override DbParameterCollection DbParameterCollection => Inner.Parameters;
-
-        public new SqliteParameter CreateParameter()
+        public override SqliteParameter CreateParameter()
         {
             return new SqliteParameter();
-        }
-
-        protected override DbParameter CreateDbParameter()
-        {
-            return CreateParameter();
-        }
-
-        public override void Cancel()
-        {
-            Inner.Cancel();
         }
 
         public override void Prepare()
         {
             JoinPendingTransaction();
-            Inner.Prepare();
+            base.Prepare();
         }
 
         public override int ExecuteNonQuery()
         {
             JoinPendingTransaction();
-            return Inner.ExecuteNonQuery();
+            return base.ExecuteNonQuery();
         }
 
         public override object ExecuteScalar()
         {
             JoinPendingTransaction();
-            return Inner.ExecuteScalar();
+            return base.ExecuteScalar();
         }
 
         public new SqliteDataReader ExecuteReader()
@@ -127,21 +85,12 @@ namespace Mono.Data.Sqlite
         public new SqliteDataReader ExecuteReader(CommandBehavior behavior)
         {
             JoinPendingTransaction();
-            return new SqliteDataReader(Inner.ExecuteReader(behavior));
+            return new SqliteDataReader(base.ExecuteReader(behavior));
         }
 
         protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
         {
             return ExecuteReader(behavior);
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing)
-            {
-                Inner.Dispose();
-            }
-            base.Dispose(disposing);
         }
 
         /// <summary>
@@ -150,7 +99,7 @@ namespace Mono.Data.Sqlite
         /// </summary>
         private void JoinPendingTransaction()
         {
-            Inner.Transaction = MonoConnection?.PendingTransaction;
+            base.Transaction = MonoConnection?.PendingTransaction;
         }
     }
 }
