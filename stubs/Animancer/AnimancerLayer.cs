@@ -1,29 +1,27 @@
-// Stand-in for Animancer's AnimancerLayer: a layer of states with a weight and an AvatarMask. Nothing is
-// animated and no time passes, so a fade reaches its target weight at once.
+// Stand-in for Animancer's AnimancerLayer: a layer of states. Nothing is animated and no time
+// passes, so a layer's mask and fades change nothing here.
 using System.Collections.Generic;
 using UnityEngine;
 
 namespace Animancer
 {
     /// <summary>
-    /// Keeps the states played on it, its weight and its mask.
+    /// Keeps the states played on it.
     /// </summary>
     public sealed class AnimancerLayer
     {
         private readonly List<AnimancerState> States = new List<AnimancerState>();
 
-        private float Weight;
-
-        private AvatarMask Mask;
-
+        /// <summary>
+        /// Would limit the layer to the mask's bones; nothing is animated here.
+        /// </summary>
         public void SetMask(AvatarMask mask)
         {
-            Mask = mask;
         }
 
         /// <summary>
         /// Plays state on this layer and stops the others on it (the fade over fadeDuration ends at
-        /// once). A layer at weight 0 is brought to weight 1. Returns state.
+        /// once). Returns state.
         /// </summary>
         public AnimancerState Play(AnimancerState state, float fadeDuration)
         {
@@ -38,11 +36,6 @@ namespace Animancer
                 {
                     other.Stop();
                 }
-            }
-
-            if (Weight == 0f)
-            {
-                Weight = 1f;
             }
 
             state.Play();
@@ -61,11 +54,10 @@ namespace Animancer
         }
 
         /// <summary>
-        /// Fades the layer's weight to targetWeight; with no time passing it is there at once.
+        /// Would fade the layer's own weight to targetWeight; the states' weights stay as they are.
         /// </summary>
         public void StartFade(float targetWeight, float fadeDuration)
         {
-            Weight = targetWeight;
         }
 
         /// <summary>

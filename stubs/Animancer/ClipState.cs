@@ -4,15 +4,12 @@ using UnityEngine;
 namespace Animancer
 {
     /// <summary>
-    /// A state for one clip.
+    /// A state for one clip; nothing plays the clip here.
     /// </summary>
     public class ClipState : AnimancerState
     {
-        public AnimationClip Clip { get; }
-
         public ClipState(AnimationClip clip)
         {
-            Clip = clip;
         }
     }
 }

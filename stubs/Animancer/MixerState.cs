@@ -1,17 +1,14 @@
 // Stand-in for Animancer's MixerState<TParameter>: a state blending child clips by a parameter compared
-// with each child's threshold. No blending is done: it keeps the children and the parameter.
-using System.Collections.Generic;
+// with each child's threshold. No blending is done: it keeps the parameter.
 using UnityEngine;
 
 namespace Animancer
 {
     /// <summary>
-    /// Child clips with their thresholds, and the current parameter.
+    /// The current parameter of a mixer whose children nothing blends.
     /// </summary>
     public abstract class MixerState<TParameter> : AnimancerState
     {
-        private readonly List<(ClipState State, TParameter Threshold)> Children = new List<(ClipState, TParameter)>();
-
         public TParameter Parameter { get; set; }
 
         /// <summary>
@@ -19,9 +16,7 @@ namespace Animancer
         /// </summary>
         public ClipState Add(AnimationClip clip, TParameter threshold)
         {
-            var state = new ClipState(clip);
-            Children.Add((state, threshold));
-            return state;
+            return new ClipState(clip);
         }
     }
 }

@@ -38,8 +38,6 @@ namespace KinematicCharacterController
 
         private Quaternion TransientRotation;
         private Vector3 BaseVelocity;
-        private bool GroundSolvingActive = true;
-        private float MustUngroundTime;
 
         private void Awake()
         {
@@ -52,11 +50,10 @@ namespace KinematicCharacterController
         }
 
         /// <summary>
-        /// Turns ground probing on or off.
+        /// Turns ground probing on or off; it finds nothing here either way.
         /// </summary>
         public void SetGroundSolvingActivation(bool stabilitySolveActive)
         {
-            GroundSolvingActive = stabilitySolveActive;
         }
 
         /// <summary>
@@ -69,11 +66,10 @@ namespace KinematicCharacterController
         }
 
         /// <summary>
-        /// Skips ground snapping for the given time.
+        /// Skips ground snapping for the given time; there is no ground to snap to here.
         /// </summary>
         public void ForceUnground(float time = 0.1f)
         {
-            MustUngroundTime = time;
         }
 
         private void FixedUpdate()

@@ -1,13 +1,10 @@
-// Stand-in for UnityEngine.EventSystems' BaseEventData: the event system an event belongs to.
+// Stand-in for UnityEngine.EventSystems' BaseEventData: the base of the data an event carries.
 namespace UnityEngine.EventSystems
 {
     public class BaseEventData
     {
-        private readonly EventSystem EventSystem;
-
         public BaseEventData(EventSystem eventSystem)
         {
-            EventSystem = eventSystem;
         }
     }
 }

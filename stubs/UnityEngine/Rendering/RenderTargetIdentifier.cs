@@ -1,17 +1,11 @@
-// Stand-in for UnityEngine.Rendering's RenderTargetIdentifier: names the texture a command would render into.
+// Stand-in for UnityEngine.Rendering's RenderTargetIdentifier: names the texture a command would
+// render into; no command runs here, so nothing reads it.
 using UnityEngine;
 
 namespace UnityEngine.Rendering
 {
     public struct RenderTargetIdentifier
     {
-        private readonly Texture Texture;
-
-        public RenderTargetIdentifier(Texture tex)
-        {
-            Texture = tex;
-        }
-
-        public static implicit operator RenderTargetIdentifier(Texture tex) => new RenderTargetIdentifier(tex);
+        public static implicit operator RenderTargetIdentifier(Texture tex) => new RenderTargetIdentifier();
     }
 }
