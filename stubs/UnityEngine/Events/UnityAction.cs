@@ -1,6 +1,7 @@
-// Stand-in for UnityEngine.Events' UnityAction delegates (here the two-argument one that
-// SceneManager.sceneLoaded takes).
+// Stand-in for UnityEngine.Events' UnityAction delegate, the listener of UnityEvents. Nothing here
+// calls it: it keeps the namespace UnityEngine.Events, which src/Audio/AudioEvents.cs names in a
+// using.
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+    public delegate void UnityAction();
 }

@@ -1,23 +1,16 @@
 // Stand-in for UnityEngine.SceneManagement's SceneManager. There are no scene files here: loading a
 // scene by name, at the start of the next frame as in Unity, destroys every GameObject not kept by
-// DontDestroyOnLoad, makes the named scene the active one and raises sceneLoaded, where the host
-// (the start) builds the scene's contents.
-using UnityEngine.Events;
+// DontDestroyOnLoad and makes the named scene the active one.
 
 namespace UnityEngine.SceneManagement
 {
     /// <summary>
-    /// Loads scenes by name and tells when one is loaded.
+    /// Loads scenes by name and tells which one is active.
     /// </summary>
     public static class SceneManager
     {
         private static Scene ActiveScene = new Scene(string.Empty);
         private static string PendingScene;
-
-        /// <summary>
-        /// Raised once a scene has been loaded.
-        /// </summary>
-        public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
         public static Scene GetActiveScene()
         {
@@ -51,7 +44,6 @@ namespace UnityEngine.SceneManagement
                 }
             }
             ActiveScene = new Scene(sceneName);
-            sceneLoaded?.Invoke(ActiveScene, LoadSceneMode.Single);
         }
 
         internal static void Reset()
