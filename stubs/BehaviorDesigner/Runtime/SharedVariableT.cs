@@ -6,12 +6,6 @@ namespace BehaviorDesigner.Runtime
     /// </summary>
     public abstract class SharedVariable<T> : SharedVariable
     {
-        protected T mValue;
-
-        public T Value
-        {
-            get => mValue;
-            set => mValue = value;
-        }
+        public T Value { get; set; }
     }
 }
