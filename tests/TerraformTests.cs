@@ -6,6 +6,7 @@ using IXNOREN.World;
 using IXNOREN.World.Terraform;
 using UnityEngine;
 using Xunit;
+using static IXNOREN.Tests.GameContent;
 
 namespace IXNOREN.Tests
 {
@@ -166,10 +167,10 @@ namespace IXNOREN.Tests
 
         private GameManager LoadWorld()
         {
-            Example.Program.StartBootstrap(WorldContent.AddScene("Meadow"), "Meadow");
-            WorldContent.RunFramesUntil(() => GameManager.Instance.Scenes.Main?.Ready == true);
-            Assert.True(GameManager.Instance.Scenes.Main?.Ready);
-            return GameManager.Instance;
+            GameManager manager = StartGame("Meadow", AddWorldScene("Meadow"));
+            RunFramesUntil(() => manager.Scenes.Main?.Ready == true);
+            Assert.True(manager.Scenes.Main?.Ready);
+            return manager;
         }
 
         private static void Act(GameManager manager, TerraformMode mode, int x, int z)
