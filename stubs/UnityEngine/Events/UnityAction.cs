@@ -1,9 +1,7 @@
-// Stand-in for UnityEngine.Events' UnityAction delegates, the listeners of UnityEvents.
+// Stand-in for UnityEngine.Events' UnityAction delegate, the listener of UnityEvents. Nothing here
+// calls it: it keeps the namespace UnityEngine.Events, which src/Audio/AudioEvents.cs names in a
+// using.
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-
-    public delegate void UnityAction<T0>(T0 arg0);
-
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 }
