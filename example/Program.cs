@@ -6,8 +6,10 @@
 //   dotnet run --project example              starts MainMenuGameBootstrap
 //   dotnet run --project example -- <scene>   starts TestGameBootstrap on that scene id
 //
-// Commands: press <action> | release <action> | click <object name> | frames <n> | quit
+// Commands: press <action> | release <action> | set <action> <x> [<y>] | click <object name> |
+//           frames <n> | quit
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using IXNOREN;
@@ -35,7 +37,7 @@ namespace Example
                 ? "GameManager is ready."
                 : "GameManager did not become ready.");
 
-            Console.WriteLine("Commands: press <action> | release <action> | click <object name> | frames <n> | quit");
+            Console.WriteLine("Commands: press <action> | release <action> | set <action> <x> [<y>] | click <object name> | frames <n> | quit");
             string line;
             while (EngineLoop.IsRunning && (line = Console.ReadLine()) != null)
             {
@@ -134,7 +136,9 @@ namespace Example
             {
                 case "press":
                 case "release":
-                    InputAction action = GameManager.Instance?.UnityPlayerInput?.actions?.FindAction(argument);
+                case "set":
+                    string[] words = argument.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    InputAction action = words.Length == 0 ? null : GameManager.Instance?.UnityPlayerInput?.actions?.FindAction(words[0]);
                     if (action == null)
                     {
                         Console.WriteLine($"No input action named '{argument}'.");
@@ -144,9 +148,21 @@ namespace Example
                     {
                         action.Press();
                     }
-                    else
+                    else if (command == "release")
                     {
                         action.Release();
+                    }
+                    else
+                    {
+                        float[] values = words.Skip(1).Select(word => float.Parse(word, CultureInfo.InvariantCulture)).ToArray();
+                        if (values.Length == 2)
+                        {
+                            action.SetValue(new Vector2(values[0], values[1]));
+                        }
+                        else
+                        {
+                            action.SetValue(values.FirstOrDefault());
+                        }
                     }
                     EngineLoop.RunFrame();
                     break;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using IXNOREN.Input;
 using IXNOREN.UI;
+using static IXNOREN.Tests.GameContent;
 using UnityEngine;
 using Xunit;
 
@@ -39,6 +40,22 @@ namespace IXNOREN.Tests
             Assert.Equal(InputMode.Game, input.CurrentMode);
             Assert.Equal(new[] { (InputMode.Build, InputMode.Game) }, Switches);
             Assert.Equal(new[] { false }, MenuVisibility);
+        }
+
+        [Fact]
+        public void MoveSetsThePlayersInputDirectionAndLettingGoStopsIt()
+        {
+            AddPlayer().gameObject.AddComponent<PlayerController>();
+            StartInScene();
+            Spawn("Player", 20f, 20f);
+            PlayerController controller = Game.PlayerData.PlayerController;
+            Game.Input.SetMenuModeActive(false);
+
+            Command("set Move 0 1");
+            Assert.Equal(Vector3.forward, controller.LastRawInputDirection);
+
+            Command("set Move 0 0");
+            Assert.Equal(Vector3.zero, controller.LastRawInputDirection);
         }
 
         [Fact]

@@ -3,7 +3,8 @@
 //
 // Host-side API, not Unity's: no device drives the actions here, so the host presses them itself.
 //   Press()          sets the value 1f (a button pressed);
-//   Release()        returns the value to its default (let go).
+//   Release()        returns the value to its default (let go);
+//   SetValue(v)      sets a value action's value (e.g. a Vector2 for Move); its default lets go.
 // Pressing an action at rest raises started then performed; pressing a Value action again raises
 // performed again (a Button stays pressed); releasing it raises canceled. Only enabled actions
 // raise; a disabled action ignores them. Disabling an action in progress cancels it.
@@ -14,7 +15,7 @@ using UnityEngine.InputSystem.Utilities;
 namespace UnityEngine.InputSystem
 {
     /// <summary>
-    /// A named input signal. Its value is set by the host (Press, Release) and read back with
+    /// A named input signal. Its value is set by the host (Press, Release, SetValue) and read back with
     /// ReadValue; each phase change (started, performed, canceled) raises the owning asset's
     /// ActionTriggered. No device binds to it, so it has no bindings.
     /// </summary>
@@ -105,6 +106,30 @@ namespace UnityEngine.InputSystem
             {
                 Raise(InputActionPhase.Performed);
             }
+        }
+
+        /// <summary>
+        /// Host-side, not Unity's: moves a value action to the given value (started when it leaves
+        /// rest, then performed); the type's default lets it go.
+        /// </summary>
+        public void SetValue<TValue>(TValue value) where TValue : struct
+        {
+            if (value.Equals(default(TValue)))
+            {
+                Release();
+                return;
+            }
+            if (!enabled)
+            {
+                return;
+            }
+
+            Value = value;
+            if (!IsInProgress)
+            {
+                Raise(InputActionPhase.Started);
+            }
+            Raise(InputActionPhase.Performed);
         }
 
         /// <summary>
