@@ -1,43 +1,64 @@
-// The start: does what the Unity player does for the game and no more. It builds the objects that
-// the start-up scene and the GameManager prefab hold, activates the bootstrap so that the game's own
-// Awake, Start, FixedUpdate and Update run through the stand-in's frame loop, then reads typed
-// commands in place of keyboard and mouse.
+// The start: does what the Unity player does for the game and no more. It loads the first Unity
+// scene and, when a scene has loaded, builds the few objects that scene holds (Unity scenes are not
+// written as files; everything else is content, read from the data files). The game's own Awake,
+// Start, FixedUpdate and Update run through the stand-in's frame loop; typed commands stand in for
+// keyboard and mouse.
 //
-//   dotnet run --project example              starts MainMenuGameBootstrap
-//   dotnet run --project example -- <scene>   starts TestGameBootstrap on that scene id
+//   dotnet run --project example              loads "TitleScreen" (MainMenuGameBootstrap)
+//   dotnet run --project example -- <scene>   loads "MainGame" on that scene id, wiping slot 0
 //
-// Commands: press <action> | release <action> | set <action> <x> [<y>] | click <object name> |
-//           frames <n> | quit
+// Commands: press <action> | release <action> | set <action> <x> [<y>] | click <object> |
+//           frames <n> | show [<object>] | quit
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
+using System.Threading;
 using IXNOREN;
 using IXNOREN.Game;
-using IXNOREN.Input;
+using IXNOREN.UI;
+using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
+using UnitySceneManager = UnityEngine.SceneManagement.SceneManager;
 
 namespace Example
 {
     public static class Program
     {
         private const int MaxStartFrames = 3600;
+        public const string TitleScreen = "TitleScreen";
+        public const string MainGame = "MainGame";
+
+        /// <summary>
+        /// The game scene that "MainGame" starts when the title loads it.
+        /// </summary>
+        public const string DefaultGameScene = "Meadow";
+
+        public const string GameManagerPrefabPath = "Prefabs/GameManager.prefab";
+        public const string GameGuiPrefabPath = "Gui/GameGui.prefab";
+
+        private static GameObject GameManagerPrefab;
+        private static string GameScene = DefaultGameScene;
+        private static bool ClearSaveSlot;
 
         public static int Main(string[] args)
         {
-            StartBootstrap(BuildGameManagerPrefab(), args.Length > 0 ? args[0] : null);
+            Start(args.Length > 0 ? args[0] : null);
 
             for (int i = 0; i < MaxStartFrames && EngineLoop.IsRunning && !(GameManager.Instance?.Ready ?? false); i++)
             {
-                EngineLoop.RunFrame();
+                RunFrames(1);
             }
             Console.WriteLine(GameManager.Instance != null && GameManager.Instance.Ready
                 ? "GameManager is ready."
                 : "GameManager did not become ready.");
 
-            Console.WriteLine("Commands: press <action> | release <action> | set <action> <x> [<y>] | click <object name> | frames <n> | quit");
+            Console.WriteLine("Commands: press <action> | release <action> | set <action> <x> [<y>] | click <object> | frames <n> | show [<object>] | quit");
             string line;
             while (EngineLoop.IsRunning && (line = Console.ReadLine()) != null)
             {
@@ -53,76 +74,70 @@ namespace Example
         }
 
         /// <summary>
-        /// The scene: the event system and the bootstrap, with its fields set as the scene would. With a
-        /// scene id, TestGameBootstrap starts play in that scene; without, MainMenuGameBootstrap.
+        /// Loads the first scene at the next frame: "TitleScreen", or with a scene id "MainGame" on that
+        /// scene, wiping save slot 0 as TestGameBootstrap does. The GameManager prefab is the content's.
         /// </summary>
-        public static GameBootstrapBase StartBootstrap(GameObject prefab, string sceneId)
+        public static void Start(string sceneId)
+        {
+            GameManagerPrefab = AssetFiles.Load<GameObject>(GameManagerPrefabPath);
+            InputSystem.AddDevice<Mouse>();
+            UnitySceneManager.sceneLoaded -= OnSceneLoaded;
+            UnitySceneManager.sceneLoaded += OnSceneLoaded;
+            GameScene = sceneId ?? DefaultGameScene;
+            ClearSaveSlot = sceneId != null;
+            UnitySceneManager.LoadScene(sceneId == null ? TitleScreen : MainGame);
+        }
+
+        /// <summary>
+        /// Builds the objects of the Unity scene that loaded: the event system, the bootstrap with the
+        /// GameManager prefab, and in "MainGame" the A* object and an instance of the game GUI.
+        /// </summary>
+        private static void OnSceneLoaded(UnityEngine.SceneManagement.Scene scene, UnityEngine.SceneManagement.LoadSceneMode mode)
         {
             new GameObject("EventSystem", typeof(EventSystem));
-            new GameObject("AstarPath", typeof(AstarPath));
             var bootstrapObject = new GameObject("Bootstrap");
             bootstrapObject.SetActive(false);
             GameBootstrapBase bootstrap;
-            if (sceneId != null)
+            if (scene.name == MainGame)
             {
+                new GameObject("AstarPath", typeof(AstarPath));
                 var testBootstrap = bootstrapObject.AddComponent<TestGameBootstrap>();
-                testBootstrap.StartScene = sceneId;
+                testBootstrap.StartScene = GameScene;
+                testBootstrap.ClearSaveSlot = ClearSaveSlot;
                 bootstrap = testBootstrap;
             }
             else
             {
                 bootstrap = bootstrapObject.AddComponent<MainMenuGameBootstrap>();
             }
-            bootstrap.GameManagerPrefab = prefab;
+            bootstrap.GameManagerPrefab = GameManagerPrefab;
             bootstrapObject.SetActive(true);
-            return bootstrap;
-        }
-
-        /// <summary>
-        /// The GameManager prefab: the GameManager (it adds the managers it requires), the managers it
-        /// looks up in its children, and the PlayerInput holding the game's input actions.
-        /// </summary>
-        public static GameObject BuildGameManagerPrefab()
-        {
-            GameObject prefab = EngineLoop.CreatePrefab("GameManager");
-
-            var playerInput = prefab.AddComponent<PlayerInput>();
-            playerInput.defaultActionMap = PlayerInputActionMap.Name;
-            playerInput.actions = BuildInputActions();
-
-            prefab.AddComponent<GameManager>();
-            prefab.AddComponent<IXNOREN.Audio.AudioManager>();
-            prefab.AddComponent<IXNOREN.World.Terraform.TerraformManager>();
-            prefab.AddComponent<IXNOREN.Combat.CombatManager>();
-            prefab.AddComponent<IXNOREN.World.WeatherProfileManager>();
-            prefab.AddComponent<IXNOREN.General.Rendering.EffectPrefabLookup>();
-
-            InputSystem.AddDevice<Mouse>();
-            return prefab;
-        }
-
-        /// <summary>
-        /// The input asset: one action map with an action for each name in PlayerInputActionMap.
-        /// </summary>
-        private static InputActionAsset BuildInputActions()
-        {
-            var asset = ScriptableObject.CreateInstance<InputActionAsset>();
-            InputActionMap map = asset.AddActionMap(PlayerInputActionMap.Name);
-            string[] valueActions = { PlayerInputActionMap.Move, PlayerInputActionMap.Point, PlayerInputActionMap.Look, PlayerInputActionMap.LookGamepad, PlayerInputActionMap.Scroll };
-
-            foreach (FieldInfo field in typeof(PlayerInputActionMap).GetFields(BindingFlags.Public | BindingFlags.Static))
+            if (scene.name == MainGame)
             {
-                if (field.Name == nameof(PlayerInputActionMap.Name))
-                {
-                    continue;
-                }
-                var actionName = (string)field.GetValue(null);
-                map.AddAction(actionName, valueActions.Contains(actionName) ? InputActionType.Value : InputActionType.Button);
+                UnityEngine.Object.Instantiate(AssetFiles.Load<GameObject>(GameGuiPrefabPath)).name = "GameGui";
             }
-            return asset;
+            // Later loads come from the game (the title's buttons): they keep the save.
+            GameScene = DefaultGameScene;
+            ClearSaveSlot = false;
         }
 
+        /// <summary>
+        /// Runs one typed command; an exception in its handler is logged, as Unity's event system logs
+        /// one, and the start goes on.
+        /// </summary>
         public static void RunCommand(string line)
+        {
+            try
+            {
+                RunCommandUnguarded(line);
+            }
+            catch (Exception exception)
+            {
+                Debug.LogException(exception);
+            }
+        }
+
+        private static void RunCommandUnguarded(string line)
         {
             string[] parts = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length == 0)
@@ -181,7 +196,10 @@ namespace Example
                     EngineLoop.RunFrame();
                     break;
                 case "frames":
-                    EngineLoop.RunFrames(int.TryParse(argument, out int count) ? count : 1);
+                    RunFrames(int.TryParse(argument, out int count) ? count : 1);
+                    break;
+                case "show":
+                    Console.WriteLine(argument.Length == 0 ? ShowScreen() : ShowObject(argument));
                     break;
                 case "quit":
                     Application.Quit();
@@ -191,6 +209,169 @@ namespace Example
                     Console.WriteLine($"Unknown command '{parts[0]}'.");
                     break;
             }
+        }
+
+        /// <summary>
+        /// Runs frames, which take far less than a real frame's time here: a frame that finds the
+        /// game's worker threads (saving, the database) busy gives them a millisecond.
+        /// </summary>
+        public static void RunFrames(int count)
+        {
+            for (int i = 0; i < count && EngineLoop.IsRunning; ++i)
+            {
+                EngineLoop.RunFrame();
+                if (GameManager.Instance?.Threads?.IsEmpty() == false)
+                {
+                    Thread.Sleep(1);
+                }
+            }
+        }
+
+        /// <summary>
+        /// What the screen shows: the Unity scene, the input mode, paused or not, the open screens top
+        /// first, then each visible text of the active objects.
+        /// </summary>
+        public static string ShowScreen()
+        {
+            GameManager game = GameManager.Instance;
+            IGuiScreen top = GuiManager.Instance.Screens.TopScreen;
+            IEnumerable<string> screens = AllObjects().Where(o => o.activeInHierarchy)
+                .SelectMany(o => o.GetComponents<GuiScreenBehaviour>())
+                .OrderBy(screen => screen == (object)top ? 0 : 1)
+                .Select(screen => screen.Id);
+            var lines = new List<string>
+            {
+                $"scene {UnitySceneManager.GetActiveScene().name} | mode {(game != null && game.Input != null ? game.Input.CurrentMode.ToString() : "-")} | paused {game != null && game.Paused} | screens {string.Join(", ", screens)}"
+            };
+            foreach (GameObject gameObject in AllObjects().Where(o => o.activeInHierarchy))
+            {
+                foreach (Component text in gameObject.GetComponents<Component>())
+                {
+                    string value = text is TMP_Text tmp ? tmp.text : text is UnityEngine.UI.Text ui ? ui.text : null;
+                    value = Regex.Replace(value ?? "", "<[^>]*>", "").Replace("\n", " / ").Trim();
+                    if (value.Length > 0)
+                    {
+                        lines.Add($"  {PathOf(gameObject)}: {value}");
+                    }
+                }
+            }
+            return string.Join(Environment.NewLine, lines);
+        }
+
+        /// <summary>
+        /// One object, found by name or path among all of the scene's, active or not: its active state,
+        /// world position and each component's serialized fields.
+        /// </summary>
+        public static string ShowObject(string name)
+        {
+            GameObject found = AllObjects().FirstOrDefault(o => o.name == name || PathOf(o) == name);
+            if (found == null)
+            {
+                return $"No object named '{name}'.";
+            }
+            var lines = new List<string> { $"{PathOf(found)} | active {found.activeSelf} (in hierarchy {found.activeInHierarchy}) | position {found.transform.position}" };
+            foreach (Component component in found.GetComponents<Component>())
+            {
+                bool enabled = !(component is Behaviour behaviour) || behaviour.enabled;
+                lines.Add($"  {component.GetType().Name}{(enabled ? "" : " (disabled)")}");
+                foreach ((string field, object value) in Fields(component))
+                {
+                    lines.Add($"    {field} = {Format(value, 0)}");
+                }
+            }
+            return string.Join(Environment.NewLine, lines);
+        }
+
+        /// <summary>
+        /// Every object of the scene, depth first from each root, parents before children.
+        /// </summary>
+        private static IEnumerable<GameObject> AllObjects()
+        {
+            IEnumerable<GameObject> Below(Transform transform)
+            {
+                yield return transform.gameObject;
+                foreach (Transform child in transform)
+                {
+                    foreach (GameObject gameObject in Below(child))
+                    {
+                        yield return gameObject;
+                    }
+                }
+            }
+            return UnitySceneManager.GetActiveScene().GetRootGameObjects().SelectMany(root => Below(root.transform)).ToList();
+        }
+
+        private static string PathOf(GameObject gameObject)
+        {
+            Transform parent = gameObject.transform.parent;
+            return parent == null ? gameObject.name : PathOf(parent.gameObject) + "/" + gameObject.name;
+        }
+
+        /// <summary>
+        /// The fields a component serializes (the game's: public, [SerializeField] and [OdinSerialize]
+        /// ones; the stand-ins': their public properties).
+        /// </summary>
+        private static IEnumerable<(string, object)> Fields(object target)
+        {
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+            Type type = target.GetType();
+            if (type.Assembly == typeof(UnityEngine.Object).Assembly)
+            {
+                foreach (PropertyInfo property in type.GetProperties(BindingFlags.Instance | BindingFlags.Public)
+                    .Where(p => p.DeclaringType != typeof(Component) && p.DeclaringType != typeof(UnityEngine.Object) && p.GetIndexParameters().Length == 0))
+                {
+                    object value;
+                    try
+                    {
+                        value = property.GetValue(target);
+                    }
+                    catch (TargetInvocationException)
+                    {
+                        continue;
+                    }
+                    yield return (property.Name, value);
+                }
+                yield break;
+            }
+            for (Type current = type; current != null && current.Assembly != typeof(UnityEngine.Object).Assembly && current != typeof(object); current = current.BaseType)
+            {
+                foreach (FieldInfo field in current.GetFields(flags))
+                {
+                    string name = field.Name.StartsWith("<") ? field.Name.Substring(1, field.Name.IndexOf('>') - 1) : field.Name;
+                    IEnumerable<string> attributes = field.CustomAttributes.Concat(current.GetProperty(name, flags)?.CustomAttributes ?? Enumerable.Empty<CustomAttributeData>()).Select(a => a.AttributeType.Name);
+                    bool odin = attributes.Contains("OdinSerializeAttribute");
+                    bool unity = field.IsPublic || attributes.Contains(nameof(SerializeField));
+                    if (!field.IsLiteral && !typeof(Delegate).IsAssignableFrom(field.FieldType) && (odin || (unity && !field.IsInitOnly && !field.IsNotSerialized)))
+                    {
+                        yield return (name, field.GetValue(target));
+                    }
+                }
+            }
+        }
+
+        private static string Format(object value, int depth)
+        {
+            switch (value)
+            {
+                case null:
+                    return "null";
+                case UnityEngine.Object obj:
+                    return obj == null ? "null (destroyed)" : $"{obj.name} ({obj.GetType().Name})";
+                case string text:
+                    return "\"" + text + "\"";
+                case float number:
+                    return number.ToString("0.###", CultureInfo.InvariantCulture);
+                case IDictionary dictionary:
+                    return "{" + string.Join(", ", dictionary.Keys.Cast<object>().Take(20).Select(key => $"{Format(key, depth + 1)}: {Format(dictionary[key], depth + 1)}")) + "}";
+                case IEnumerable items:
+                    return "[" + string.Join(", ", items.Cast<object>().Take(20).Select(item => Format(item, depth + 1))) + "]";
+            }
+            Type type = value.GetType();
+            if (type.IsPrimitive || type.IsEnum || type.Assembly == typeof(UnityEngine.Object).Assembly || depth > 1)
+            {
+                return Convert.ToString(value, CultureInfo.InvariantCulture);
+            }
+            return "{" + string.Join(", ", Fields(value).Select(field => $"{field.Item1}: {Format(field.Item2, depth + 1)}")) + "}";
         }
     }
 }

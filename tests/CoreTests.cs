@@ -84,9 +84,10 @@ namespace IXNOREN.Tests
         [Fact]
         public void NullSystemStallsTheChainLoggingOnEveryTickAndNeverBecomesReady()
         {
-            GameObject prefab = Example.Program.BuildGameManagerPrefab();
+            GameObject prefab = AssetFiles.Load<GameObject>(Example.Program.GameManagerPrefabPath);
             Object.DestroyImmediate(prefab.GetComponent<Audio.AudioManager>());
-            Example.Program.StartBootstrap(prefab, null);
+            Example.Program.Start(null);
+            EngineLoop.RunFrame();
             bool readyEvent = false;
             GameManager.Instance.GameManagerReadyEvent += () => readyEvent = true;
 
@@ -105,7 +106,7 @@ namespace IXNOREN.Tests
             GameManager game = StartGame();
             SaveManager saves = game.Saves;
 
-            Example.Program.StartBootstrap(Example.Program.BuildGameManagerPrefab(), null);
+            Example.Program.Start(null);
             EngineLoop.RunFrames(10);
 
             Assert.Same(game, GameManager.Instance);
@@ -117,7 +118,8 @@ namespace IXNOREN.Tests
         public void DelayedActionsCountFixedStepsAndWaitForReadiness()
         {
             EngineLoop.FrameTime = Time.fixedDeltaTime;
-            Example.Program.StartBootstrap(Example.Program.BuildGameManagerPrefab(), null);
+            Example.Program.Start(null);
+            EngineLoop.RunFrame();
             GameManager game = GameManager.Instance;
             int early = 0, counted = 0, atOnce = 0, forScene = 0;
             game.DelayedActions.Enqueue(() => early++, 1);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using IXNOREN.Database;
 using IXNOREN.Database.Models;
@@ -32,7 +33,6 @@ namespace IXNOREN.Tests
         public DatabaseTests()
         {
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-            ForgetSyncsOfThisRun();
             AddContent(EntityId);
         }
 
@@ -102,7 +102,7 @@ namespace IXNOREN.Tests
             database.TriggerDatabaseCreation();
 
             Assert.Single(Log.Messages, m => m == "Info: Beginning database creation ...");
-            Assert.Equal(new List<string> { "wolf" }, ReadIds("entity"));
+            Assert.Equal(new List<string> { "wolf" }, ReadIds("entity").Intersect(new[] { "wolf", "boar" }));
         }
 
         [Fact]
@@ -125,8 +125,9 @@ namespace IXNOREN.Tests
 
             Assert.Equal(wolfTid, EntityLookup.GetTid(EntityId));
             Assert.True(EntityLookup.GetTid("Boar") > wolfTid);
-            Assert.Equal(new List<string> { "wolf", "boar" }, ReadIds("entity"));
-            Assert.Single(ReadIds("scene"));
+            // The shipped content's ids are synced beside the test's.
+            Assert.Equal(new List<string> { "wolf", "boar" }, ReadIds("entity").Intersect(new[] { "wolf", "boar" }));
+            Assert.Single(ReadIds("scene"), SceneId.ToLowerInvariant());
         }
 
         [Fact]
@@ -206,18 +207,6 @@ namespace IXNOREN.Tests
             foreach (string entityId in entityIds)
             {
                 AddEntity<Entity>(entityId, 0, EntitySet.Unknown);
-            }
-        }
-
-        /// <summary>
-        /// DatabaseSync syncs a slot once per process; each test stands for a fresh run of the game.
-        /// </summary>
-        private static void ForgetSyncsOfThisRun()
-        {
-            var synced = (List<bool>)typeof(DatabaseSync).GetField("HasSyncedThisRun", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            for (int slot = 0; slot < synced.Count; slot++)
-            {
-                synced[slot] = false;
             }
         }
     }

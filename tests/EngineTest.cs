@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Threading;
+using IXNOREN.Database;
 using IXNOREN.Entities;
 using IXNOREN.UI;
 using UnityEngine;
@@ -15,10 +18,10 @@ using static IXNOREN.Tests.GameContent;
 namespace IXNOREN.Tests
 {
     /// <summary>
-    /// Base of the tests that run the game: each starts from an empty engine, an empty Addressables
-    /// catalog and an empty data folder, and collects the game's log. Starts the game as the start
-    /// does, or play in a scene made as the scene loader makes it, and drives it with the start's
-    /// typed commands.
+    /// Base of the tests that run the game: each starts from an empty engine, the Addressables
+    /// catalog holding the shipped content alone and an empty data folder, and collects the game's
+    /// log. Starts the game as the start does, or play in a scene made as the scene loader makes it,
+    /// and drives it with the start's typed commands.
     /// </summary>
     public abstract class EngineTest : IDisposable
     {
@@ -47,16 +50,29 @@ namespace IXNOREN.Tests
             EngineLoop.Reset();
             Addressables.Catalog.Clear();
             GameManager.Instance = null;
+            ForgetSyncsOfThisRun();
             Logger.AddListener(Log);
         }
 
         /// <summary>
-        /// Starts the game as the start does (with the start's GameManager prefab unless given one)
-        /// and runs frames until the GameManager is ready.
+        /// DatabaseSync syncs a slot once per process; each test stands for a fresh run of the game.
         /// </summary>
-        protected GameManager StartGame(string sceneId = null, GameObject gameManagerPrefab = null)
+        protected static void ForgetSyncsOfThisRun()
         {
-            Example.Program.StartBootstrap(gameManagerPrefab ?? Example.Program.BuildGameManagerPrefab(), sceneId);
+            var synced = (List<bool>)typeof(DatabaseSync).GetField("HasSyncedThisRun", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            for (int slot = 0; slot < synced.Count; slot++)
+            {
+                synced[slot] = false;
+            }
+        }
+
+        /// <summary>
+        /// Starts the game as the start does, on the shipped content (the title screen, or "MainGame"
+        /// on a scene id), and runs frames until the GameManager is ready.
+        /// </summary>
+        protected GameManager StartGame(string sceneId = null)
+        {
+            Example.Program.Start(sceneId);
             RunFramesUntil(() => GameManager.Instance != null && GameManager.Instance.Ready);
             return Game = GameManager.Instance;
         }
@@ -86,7 +102,8 @@ namespace IXNOREN.Tests
         }
 
         /// <summary>
-        /// A command of the start: "press X", "release X", "click Name", "frames N"; each runs a frame.
+        /// A command of the start: "press X", "release X", "click Name", "frames N", "show"; each but
+        /// "show" runs frames.
         /// </summary>
         protected static void Command(string line) => Example.Program.RunCommand(line);
 

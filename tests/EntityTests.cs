@@ -40,10 +40,10 @@ namespace IXNOREN.Tests
         public void DamageLowersHealthRaisesTheEventAndKillsTheEntityAtZero()
         {
             AddEntity<Entity>("Crate", 50);
-            AddEntity<Entity>("Rock", 0);
+            AddEntity<Entity>("Boulder", 0);
             Scene scene = StartInScene();
             Entity crate = Spawn("Crate");
-            Entity rock = Spawn("Rock", 1f);
+            Entity rock = Spawn("Boulder", 1f);
             var healthEvents = new List<float>();
             Game.Entities.Events.EntityHealthModifiedEvent += (guid, amount, modifier) => healthEvents.Add(amount);
 
@@ -72,10 +72,10 @@ namespace IXNOREN.Tests
             var defenses = (Dictionary<DamageType, DamageAndDefense>)typeof(EntityStats).GetField("DamageDefense", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(stats);
             defenses[DamageType.Fire] = new DamageAndDefense { DamageType = DamageType.Fire, DamageMultiplier = 0.5f };
             defenses[DamageType.Fall] = new DamageAndDefense { DamageType = DamageType.Fall, DamageMultiplier = 0f };
-            AddEntity<Entity>("Rock", 0);
+            AddEntity<Entity>("Boulder", 0);
             Scene scene = StartInScene();
             Entity crate = Spawn("Crate");
-            Entity rock = Spawn("Rock", 1f);
+            Entity rock = Spawn("Boulder", 1f);
             var healthEvents = new List<(Guid, float)>();
             Game.Entities.Events.EntityHealthModifiedEvent += (guid, amount, modifier) => healthEvents.Add((guid, amount));
 
@@ -108,7 +108,9 @@ namespace IXNOREN.Tests
             AddEntity<Entity>("CRATE", 70);
             StartInScene();
 
-            Assert.Equal(new List<string> { "crate" }, Game.Entities.EntityDictionary.GetAllIds());
+            List<string> ids = Game.Entities.EntityDictionary.GetAllIds();
+            Assert.Single(ids, "crate");
+            Assert.DoesNotContain("noid", ids);
             Assert.Equal(50f, Spawn("CrAtE").Stats.HealthBase);
             Assert.Contains("Error: EntityDictionary.AssignMappinFromResource resource labeled as entity missing Entity component.", Log.Messages);
             Assert.Contains("Error: EntityDictionary.AssignMappinFromResource resource labeled as entity missing ID.", Log.Messages);

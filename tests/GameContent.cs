@@ -13,10 +13,10 @@ using Labels = IXNOREN.Utils.Addressable.Labels;
 namespace IXNOREN.Tests
 {
     /// <summary>
-    /// The least content the tests' game needs, made as the game's prefabs hold it: prefabs in the
-    /// Addressables catalog under the labels their dictionaries load (scenes, entities, characters,
-    /// items, the player and its camera), the content a scene needs to load and bake its world, and
-    /// screens and buttons as the GUI prefabs hold them.
+    /// Content that the rules' tests need and the shipped content lacks, made as the game's prefabs
+    /// hold it: prefabs in the Addressables catalog under the labels their dictionaries load (scenes,
+    /// entities, characters, items, a player), a flat world of known heights, and screens and buttons
+    /// as the GUI prefabs hold them.
     /// </summary>
     internal static class GameContent
     {
@@ -101,27 +101,20 @@ namespace IXNOREN.Tests
         }
 
         /// <summary>
-        /// The player prefab and the camera the scene gives a spawned player.
+        /// A player prefab (the shipped camera follows it).
         /// </summary>
         public static PlayerEntity AddPlayer(string id = "Player", int inventorySize = 4)
         {
             var player = AddCharacter<PlayerEntity>(id, inventorySize);
             player.gameObject.tag = "Player";
-            GameObject camera = EngineLoop.CreatePrefab("PlayerCamera");
-            camera.AddComponent<Camera>();
-            camera.AddComponent<CameraController>();
-            EngineLoop.RegisterResource("Prefabs/General/PlayerCamera", camera);
             return player;
         }
 
         /// <summary>
-        /// A scene that loads as the game loads it: its world generator makes one flat zone and bakes
-        /// it, with one region, its terrain layer and texture, the terrain mesh template and material
-        /// the segments load, the player entity the loader spawns and the camera that follows it.
-        /// Returns the GameManager prefab to start it with (the start's, its layer manager holding the
-        /// terrain textures).
+        /// A scene whose world generator makes one flat zone (at 25 of 0..100, 64 units in 2 x 2
+        /// segments) of the shipped region and bakes it, for the rules that need known heights.
         /// </summary>
-        public static GameObject AddWorldScene(string id)
+        public static void AddWorldScene(string id)
         {
             GameObject generatorPrefab = EngineLoop.CreatePrefab("WorldGenerator");
             var generator = generatorPrefab.AddComponent<WorldGenerator>();
@@ -150,35 +143,10 @@ namespace IXNOREN.Tests
             sync.UpdateTerrainMeshes = true;
             zoneObject.AddComponent<WGBakeTerrainModule>();
 
-            var regionDescriptor = AddPrefab("Grassland", "Regions").AddComponent<RegionDescriptor>();
-            regionDescriptor.Id = "Grassland";
-            regionDescriptor.BaseLayerId = regionDescriptor.LowSteepnessLayerId = regionDescriptor.HighSteepnessLayerId = "Grass";
-            var layerView = AddPrefab("Grass", "TerrainLayers").AddComponent<TerrainLayerView>();
-            layerView.Descriptor.Id = "Grass";
-            layerView.Descriptor.SurfaceDescriptor.TerrainTextureId = "Grass";
-
-            GameObject meshTemplate = EngineLoop.CreatePrefab("TerrainMeshTemplate");
-            var mesh = meshTemplate.AddComponent<TerrainMesh>();
-            mesh.HighResolution = new GameObject("High", typeof(MeshFilter), typeof(MeshRenderer));
-            mesh.HighResolution.transform.SetParent(meshTemplate.transform);
-            mesh.LowResolution = new GameObject("Low", typeof(MeshFilter), typeof(MeshRenderer));
-            mesh.LowResolution.transform.SetParent(meshTemplate.transform);
-            EngineLoop.RegisterResource(TerrainMesh.PrefabTemplatePath, meshTemplate);
-            EngineLoop.RegisterResource("Materials/TerrainRFloat", new Material((Shader)null));
-
-            AddPlayer("Player/Default").IsStatic = false;
-
             Scene scene = AddScene(id, generatorPrefab);
             var wind = scene.gameObject.AddComponent<WindController>();
             wind.WindTrailPrefab = EngineLoop.CreatePrefab("WindTrail");
             wind.WindTrailPrefab.AddComponent<ParticleSystem>();
-
-            GameObject gameManager = Example.Program.BuildGameManagerPrefab();
-            var textures = gameManager.AddComponent<TerrainTextures>();
-            var texture = new Texture2D(4, 4);
-            textures.Textures.Add(new TerrainTexture { Id = "Grass", Albedo = texture, Normal = texture, Roughness = texture, Occlusion = texture, SlopeAdjustment = texture });
-            gameManager.GetComponent<TerrainLayerManager>().TerrainTextures = textures;
-            return gameManager;
         }
 
         /// <summary>

@@ -29,7 +29,7 @@ namespace IXNOREN.Tests
             Console.SetError(output);
             try
             {
-                Example.Program.StartBootstrap(null, null);
+                new GameObject("Bootstrap", typeof(Game.MainMenuGameBootstrap));
                 EngineLoop.RunFrames(10);
             }
             finally

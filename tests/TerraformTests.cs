@@ -167,7 +167,8 @@ namespace IXNOREN.Tests
 
         private GameManager LoadWorld()
         {
-            GameManager manager = StartGame("Meadow", AddWorldScene("Meadow"));
+            AddWorldScene(SceneId);
+            GameManager manager = StartGame(SceneId);
             RunFramesUntil(() => manager.Scenes.Main?.Ready == true);
             Assert.True(manager.Scenes.Main?.Ready);
             return manager;

@@ -26,7 +26,8 @@ namespace IXNOREN.Tests
 
             Assert.Equal(ResourceMapStatus.Ready, regions.Status);
             Assert.Same(forest, regions.GetPrefab("forest"));
-            Assert.Contains("Info: Loaded 1 resources from the following labels: Regions", Log.Messages);
+            // The shipped region beside the test's; the prefab without a descriptor is not loaded.
+            Assert.Contains("Info: Loaded 2 resources from the following labels: Regions", Log.Messages);
 
             Assert.False(regions.AssignMappings());
             Assert.True(regions.Populate());

@@ -1,51 +1,49 @@
 using System.IO;
+using System.Linq;
 using IXNOREN.SaveLoad;
 using IXNOREN.World;
+using Mono.Data.Sqlite;
 using UnityEngine;
 using Xunit;
-using static IXNOREN.Tests.GameContent;
 
 namespace IXNOREN.Tests
 {
     /// <summary>
-    /// Starting play in a scene: the scene loads through its stages, its world generates and the game
-    /// saves it; an unknown scene loads nothing.
+    /// Starting play in a scene from the start: the shipped "Meadow" loads through its stages, its
+    /// world generates, the game saves it and play begins with the HUD; an unknown scene loads nothing.
     /// </summary>
     public sealed class WorldTests : EngineTest
     {
         [Fact]
-        public void StartSceneLoadsGeneratesTheWorldAndSavesIt()
+        public void MeadowGeneratesSavesAndStartsPlayWithTheHud()
         {
-            GameManager manager = StartGame("Meadow", AddWorldScene("Meadow"));
-            string loadedId = null;
-            LoadStageType stageAtLoad = LoadStageType.NotStarted;
-            manager.Scenes.Events.SceneLoadedEvent += (id, isMain) =>
-            {
-                loadedId = isMain ? id : null;
-                stageAtLoad = manager.SceneLoader.CurrentStage;
-            };
+            GameManager manager = StartGame("Meadow");
+            RunFramesUntil(() => manager.Scenes.Main?.Ready == true);
+            Command("frames 60");
 
-            RunFramesUntil(() => loadedId != null);
+            string screen = Example.Program.ShowScreen();
+            Assert.StartsWith("scene MainGame | mode Game | paused False", screen);
+            Assert.Contains("GameGui/Hud/PlayerState/Health/Current: 100", screen);
+            Assert.Contains("GameGui/Hud/PlayerState/Stamina/Max: 100", screen);
+            Assert.DoesNotContain("LoadScreen", screen);
+            Assert.Equal(6, Log.Messages.Count(m => m.Contains("... Completed world generation module")));
+            Assert.Contains(Log.Messages, m => m.Contains("Finished loading scene 'Meadow'"));
 
-            Assert.Equal("Meadow", loadedId);
-            Assert.Equal(LoadStageType.Finished, stageAtLoad);
-            Assert.True(manager.Scenes.Main.Ready);
-            Assert.Same(manager.Scenes.Main, manager.Scenes.GetOrCreateScene("MEADOW"));
-
-            TerrainGrid terrain = manager.World.Terrain;
-            Assert.Equal(WorldDimensions, terrain.WorldDimensions);
-            Assert.Equal(2, terrain.TerrainsPerDimension);
-            Assert.Equal(4, terrain.ActiveTerrainCount());
-            Assert.All(terrain.GetTerrains(), segment => Assert.IsType<TerrainSegment>(segment));
-            Assert.Equal(25f, terrain.GetHeight(0, 0), 3);
-            Assert.Equal(25f, terrain.GetHeight(63, 40), 3);
-
-            SceneSection saved = SaveFile.Load(manager.Saves.GetSaveFilePath(0)).GetSceneSection("Meadow");
-            Assert.Equal(WorldDimensions, saved.Arda.WorldDimensions);
+            Assert.Equal(512, SaveFile.Load(manager.Saves.GetSaveFilePath(0)).GetSceneSection("Meadow").Arda.WorldDimensions);
             string sceneFolder = manager.Saves.GetSceneDirectory(0, "Meadow");
-            Assert.Equal(4, Directory.GetFiles(sceneFolder, "TerrainHeightData_*.raw").Length);
-            Assert.Equal(8, Directory.GetFiles(sceneFolder, "TerrainMesh_*.bin").Length);
-            Assert.DoesNotContain(Log.Messages, m => m.Contains("SQLite") || m.Contains("database command"));
+            Assert.Equal(256, Directory.GetFiles(sceneFolder, "TerrainHeightData_*.raw").Length);
+            Assert.Equal(256, Directory.GetFiles(sceneFolder, "Terrain_*_Grassland_Grass.raw").Length);
+
+            float clock = manager.Scenes.Main.Clock.TotalElapsed;
+            Command("frames 900");
+            Assert.True(manager.Scenes.Main.Clock.TotalElapsed > clock);
+            manager.Threads.Sync();
+            using var database = new SqliteConnection("Data Source=" + Path.Combine(Path.GetDirectoryName(manager.Saves.GetSaveFilePath(0)), "IXNOREN.db"));
+            database.Open();
+            Assert.Equal(1L, Scalar(database, "select count(*) from entity_instance i join entity e on e.entity_tid = i.entity_tid where e.entity_id = 'player/default'"));
+            Assert.True((long)Scalar(database, "select count(*) from entity_instance i join entity e on e.entity_tid = i.entity_tid where e.entity_id = 'rock'") > 5);
+            Assert.True((double)Scalar(database, "select clock_elapsed from scene where scene_id = 'meadow'") > clock);
+            Assert.Equal(0.5, (double)Scalar(database, "select wind_strength from scene where scene_id = 'meadow'"), 3);
         }
 
         [Fact]
@@ -60,6 +58,13 @@ namespace IXNOREN.Tests
             Assert.Null(manager.Scenes.Main);
             Assert.Null(manager.World);
             Assert.False(manager.Saves.DoesSceneDirectoryExist(0, "Nowhere"));
+        }
+
+        private static object Scalar(SqliteConnection database, string sql)
+        {
+            using SqliteCommand command = database.CreateCommand();
+            command.CommandText = sql;
+            return command.ExecuteScalar();
         }
     }
 }

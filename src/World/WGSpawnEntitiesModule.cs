@@ -237,7 +237,7 @@ namespace IXNOREN.World
         /// </summary>
         private (UniformPoissonSampler2D sampler, int spawnCount) PreparePoissonSampler(int regionMapKey, float minSpawnDistance, float maxSpawnDistance, float minSlope, float maxSlope, bool limitSpawnCount, int maxSpawns)
         {
-            UniformPoissonSampler2D poisson = new UniformPoissonSampler2D(Context.Rng, minSpawnDistance, maxSpawnDistance, Zone.ZoneDimensions, Zone.ZoneDimensions, Zone.OriginOffsetX, Zone.OriginOffsetZ);
+            UniformPoissonSampler2D poisson = new UniformPoissonSampler2D(Context.Rng, minSpawnDistance, maxSpawnDistance, Zone.ZoneDimensions, Zone.ZoneDimensions, Zone.OriginOffsetX, offsetY: Zone.OriginOffsetZ);
             poisson.Generate();
 
             // Filtering has to happen before the count is taken, or the count could index past the

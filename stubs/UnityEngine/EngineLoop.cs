@@ -19,7 +19,7 @@
 //                               After the quit, RunFrame does nothing.
 //   EngineLoop.RunFrames(n)     runs n frames, or fewer if the game quits.
 //   EngineLoop.Reset()          for tests: destroys every object now (OnDisable/OnDestroy), drops
-//                               pending destructions and registered resources, resets
+//                               pending destructions, registered resources and loaded assets, resets
 //                               Time, FrameTime and the scene, and runs again.
 //   EngineLoop.CreatePrefab(n)  a GameObject that stands for a prefab asset: it and what is parented
 //                               under it are not part of the scene (no messages, not found by
@@ -109,6 +109,7 @@ namespace UnityEngine
         {
             Shutdown();
             Resources.ClearRegistered();
+            AssetFiles.Clear();
             SceneManagement.SceneManager.Reset();
             Time.Reset();
             FrameSeconds = DefaultFrameTime;

@@ -1,8 +1,9 @@
 // Stand-in for UnityEngine's Resources: loads the game's files under src/Resources/, copied to the
 // program's output folder (AppContext.BaseDirectory/Resources). Load("Text/DatabaseSetup") finds
-// Resources/Text/DatabaseSetup.<any extension>; an image file (.png, .jpg) loads as a Texture2D,
-// any other file as a TextAsset. Assets the host registered with EngineLoop.RegisterResource come
-// first. A path with nothing there, or not of the asked type, gives null. Each file loads once.
+// Resources/Text/DatabaseSetup.<any extension>, read as AssetFiles reads each kind of file (a prefab,
+// a material, an image as a Texture2D, any other file as a TextAsset). Assets the host registered
+// with EngineLoop.RegisterResource come first. A path with nothing there, or not of the asked type,
+// gives null. Each file loads once.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,7 +16,6 @@ namespace UnityEngine
     public static class Resources
     {
         private static readonly Dictionary<string, Object> Registered = new Dictionary<string, Object>();
-        private static readonly Dictionary<string, Object> Loaded = new Dictionary<string, Object>();
 
         private static string Root => Path.Combine(AppContext.BaseDirectory, "Resources");
 
@@ -99,7 +99,6 @@ namespace UnityEngine
         internal static void ClearRegistered()
         {
             Registered.Clear();
-            Loaded.Clear();
         }
 
         private static string Normalize(string path)
@@ -109,29 +108,7 @@ namespace UnityEngine
 
         private static Object LoadFile(string file)
         {
-            if (Loaded.TryGetValue(file, out Object cached) && cached != null)
-            {
-                return cached;
-            }
-            Object asset;
-            byte[] bytes = File.ReadAllBytes(file);
-            string extension = Path.GetExtension(file).ToLowerInvariant();
-            if (extension == ".png" || extension == ".jpg" || extension == ".jpeg")
-            {
-                var texture = new Texture2D(2, 2);
-                if (!texture.LoadImage(bytes))
-                {
-                    return null;
-                }
-                asset = texture;
-            }
-            else
-            {
-                asset = new TextAsset(bytes);
-            }
-            asset.name = Path.GetFileNameWithoutExtension(file);
-            Loaded[file] = asset;
-            return asset;
+            return AssetFiles.LoadFile(file);
         }
     }
 }

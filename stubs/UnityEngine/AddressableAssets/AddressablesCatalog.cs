@@ -1,13 +1,18 @@
 // Host-side, not a Unity type: the catalog the Addressables stand-in loads from, in place of the
 // content catalog that Unity builds from the project's addressable groups.
 //
-// The host (or the game's content) fills it before the game loads:
+// At its first search it reads the project's catalog file, Content/catalog.json (AssetFiles), a list
+// of {"address": ..., "labels": [...], "file": path under Content/}; an entry's file is read when
+// its asset is first asked for. Tests may add their own entries:
 //   Addressables.Catalog.Add("Prefabs/Forest.prefab", forestScenePrefab, "Scene");
 // Each entry has a key (its address, also its location's PrimaryKey and InternalId), the asset, and
-// any number of labels. Loads find entries by key or label; an empty catalog finds nothing.
+// any number of labels. Loads find entries by key or label. Clear drops every entry; the next search
+// reads the catalog file again.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using UnityEngine.ResourceManagement.ResourceLocations;
 
 namespace UnityEngine.AddressableAssets
@@ -18,6 +23,7 @@ namespace UnityEngine.AddressableAssets
     public sealed class AddressablesCatalog
     {
         private readonly List<Entry> Entries = new List<Entry>();
+        private bool FileRead;
 
         /// <summary>
         /// Adds an asset under a key (its address) with the given labels.
@@ -33,12 +39,13 @@ namespace UnityEngine.AddressableAssets
                 throw new ArgumentNullException(nameof(asset));
             }
 
-            Entries.Add(new Entry(key, new HashSet<string>(labels ?? new string[0]), asset));
+            Entries.Add(new Entry(key, new HashSet<string>(labels ?? new string[0]), asset, null));
         }
 
         public void Clear()
         {
             Entries.Clear();
+            FileRead = false;
         }
 
         /// <summary>
@@ -48,16 +55,36 @@ namespace UnityEngine.AddressableAssets
         /// </summary>
         internal IEnumerable<Entry> Find(object key, Type type)
         {
-            return Entries.Where(entry => entry.Matches(key) && (type == null || type.IsInstanceOfType(entry.Asset)));
+            ReadFile();
+            return Entries.Where(entry => entry.Matches(key) && (type == null || entry.Holds(type))).ToList();
+        }
+
+        private void ReadFile()
+        {
+            string catalog = Path.Combine(AssetFiles.ContentRoot, "catalog.json");
+            if (FileRead || !File.Exists(catalog))
+            {
+                return;
+            }
+            FileRead = true;
+            foreach (JObject entry in JArray.Parse(File.ReadAllText(catalog)))
+            {
+                var labels = new HashSet<string>(entry["labels"]?.Select(label => (string)label) ?? new string[0]);
+                Entries.Add(new Entry((string)entry["address"], labels, null, Path.Combine(AssetFiles.ContentRoot, (string)entry["file"])));
+            }
         }
 
         internal sealed class Entry
         {
-            public Entry(string key, HashSet<string> labels, object asset)
+            private readonly object Added;
+            private readonly string File;
+
+            public Entry(string key, HashSet<string> labels, object asset, string file)
             {
                 Key = key;
                 Labels = labels;
-                Asset = asset;
+                Added = asset;
+                File = file;
                 Location = new ResourceLocationBase(key, key);
             }
 
@@ -65,9 +92,21 @@ namespace UnityEngine.AddressableAssets
 
             public HashSet<string> Labels { get; }
 
-            public object Asset { get; }
+            /// <summary>
+            /// The asset added, or the one read from the entry's file.
+            /// </summary>
+            public object Asset => Added ?? AssetFiles.LoadFile(File);
 
             public IResourceLocation Location { get; }
+
+            /// <summary>
+            /// True when the asset is of the type; a file's extension tells without reading it.
+            /// </summary>
+            public bool Holds(Type type)
+            {
+                Type fileType = File == null ? null : AssetFiles.AssetTypeOf(File);
+                return fileType != null ? type.IsAssignableFrom(fileType) : type.IsInstanceOfType(Asset);
+            }
 
             public bool Matches(object key)
             {

@@ -1,16 +1,23 @@
 // Stand-in for UnityEngine.SceneManagement's SceneManager. There are no scene files here: loading a
 // scene by name, at the start of the next frame as in Unity, destroys every GameObject not kept by
-// DontDestroyOnLoad and makes the named scene the active one.
+// DontDestroyOnLoad, makes the named scene the active one and raises sceneLoaded, where the host
+// (the start) builds the scene's contents.
+using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
 {
     /// <summary>
-    /// Loads scenes by name and tells which one is active.
+    /// Loads scenes by name and tells when one is loaded and which one is active.
     /// </summary>
     public static class SceneManager
     {
         private static Scene ActiveScene = new Scene(string.Empty);
         private static string PendingScene;
+
+        /// <summary>
+        /// Raised once a scene has been loaded.
+        /// </summary>
+        public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
         public static Scene GetActiveScene()
         {
@@ -44,11 +51,13 @@ namespace UnityEngine.SceneManagement
                 }
             }
             ActiveScene = new Scene(sceneName);
+            sceneLoaded?.Invoke(ActiveScene, LoadSceneMode.Single);
         }
 
         internal static void Reset()
         {
             PendingScene = null;
+            sceneLoaded = null;
             ActiveScene = new Scene(string.Empty);
         }
     }
