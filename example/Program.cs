@@ -260,7 +260,7 @@ namespace Example
 
         /// <summary>
         /// One object, found by name or path among all of the scene's, active or not: its active state,
-        /// world position and each component's serialized fields.
+        /// world position and each component's serialized fields and public auto-properties.
         /// </summary>
         public static string ShowObject(string name)
         {
@@ -309,7 +309,8 @@ namespace Example
 
         /// <summary>
         /// The fields a component serializes (the game's: public, [SerializeField] and [OdinSerialize]
-        /// ones; the stand-ins': their public properties).
+        /// ones, with the values of its public auto-properties; the stand-ins': their public
+        /// properties).
         /// </summary>
         private static IEnumerable<(string, object)> Fields(object target)
         {
@@ -338,10 +339,12 @@ namespace Example
                 foreach (FieldInfo field in current.GetFields(flags))
                 {
                     string name = field.Name.StartsWith("<") ? field.Name.Substring(1, field.Name.IndexOf('>') - 1) : field.Name;
-                    IEnumerable<string> attributes = field.CustomAttributes.Concat(current.GetProperty(name, flags)?.CustomAttributes ?? Enumerable.Empty<CustomAttributeData>()).Select(a => a.AttributeType.Name);
+                    PropertyInfo property = field.Name.StartsWith("<") ? current.GetProperty(name, flags) : null;
+                    IEnumerable<string> attributes = field.CustomAttributes.Concat(property?.CustomAttributes ?? Enumerable.Empty<CustomAttributeData>()).Select(a => a.AttributeType.Name);
                     bool odin = attributes.Contains("OdinSerializeAttribute");
                     bool unity = field.IsPublic || attributes.Contains(nameof(SerializeField));
-                    if (!field.IsLiteral && !typeof(Delegate).IsAssignableFrom(field.FieldType) && (odin || (unity && !field.IsInitOnly && !field.IsNotSerialized)))
+                    bool state = property?.GetMethod?.IsPublic == true;
+                    if (!field.IsLiteral && !typeof(Delegate).IsAssignableFrom(field.FieldType) && (odin || state || (unity && !field.IsInitOnly && !field.IsNotSerialized)))
                     {
                         yield return (name, field.GetValue(target));
                     }
