@@ -1,8 +1,9 @@
-// Stand-in for UnityEngine's AudioClip: a name and a length; holds no samples.
+// Stand-in for UnityEngine's AudioClip: a name and a length in seconds (which the content gives); holds
+// no samples.
 namespace UnityEngine
 {
     /// <summary>
-    /// No clip is loaded or made here, so its length is 0.
+    /// No clip is made here: the content loader creates one and sets its length.
     /// </summary>
     public sealed class AudioClip : Object
     {
@@ -11,6 +12,6 @@ namespace UnityEngine
         }
 
         /// <summary>The length in seconds.</summary>
-        public float length { get; }
+        public float length { get; private set; }
     }
 }
