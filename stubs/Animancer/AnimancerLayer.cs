@@ -1,5 +1,5 @@
-// Stand-in for Animancer's AnimancerLayer: a layer of states. Nothing is animated and no time
-// passes, so a layer's mask and fades change nothing here.
+// Stand-in for Animancer's AnimancerLayer: a layer of states. Nothing is animated, so a layer's mask
+// and fades change nothing here; its playing states' time advances (Advance, from AnimancerComponent).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -20,13 +20,15 @@ namespace Animancer
         }
 
         /// <summary>
-        /// Plays state on this layer and stops the others on it (the fade over fadeDuration ends at
-        /// once). Returns state.
+        /// Plays state on this layer (moving it from the layer it was on) and stops the others on it
+        /// (the fade over fadeDuration ends at once). Returns state.
         /// </summary>
         public AnimancerState Play(AnimancerState state, float fadeDuration)
         {
-            if (!States.Contains(state))
+            if (state.Layer != this)
             {
+                state.Layer?.States.Remove(state);
+                state.Layer = this;
                 States.Add(state);
             }
 
@@ -58,6 +60,17 @@ namespace Animancer
         /// </summary>
         public void StartFade(float targetWeight, float fadeDuration)
         {
+        }
+
+        /// <summary>
+        /// Moves the playing states on by deltaTime seconds.
+        /// </summary>
+        internal void Advance(float deltaTime)
+        {
+            foreach (var state in States)
+            {
+                state.Advance(deltaTime);
+            }
         }
 
         /// <summary>

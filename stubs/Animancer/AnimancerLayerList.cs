@@ -21,5 +21,16 @@ namespace Animancer
                 return Layers[index];
             }
         }
+
+        /// <summary>
+        /// Moves every layer's playing states on by deltaTime seconds.
+        /// </summary>
+        internal void Advance(float deltaTime)
+        {
+            foreach (var layer in Layers)
+            {
+                layer.Advance(deltaTime);
+            }
+        }
     }
 }
