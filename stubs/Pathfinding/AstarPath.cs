@@ -1,6 +1,6 @@
 // Stand-in for the A* Pathfinding Project's AstarPath component: holds the graphs, scans them, queues work
-// items and graph updates, and takes path requests. Scans and graph updates run the graphs' own code; the
-// path search itself is not done (plain): each path ends in Error with no points.
+// items and graph updates, and takes path requests. Scans and graph updates run the graphs' own code; a
+// path is searched over the graphs' nodes (see ABPath) in the next Update, then its callback is called.
 using System;
 using System.Collections.Generic;
 using Pathfinding;
@@ -55,8 +55,7 @@ public class AstarPath : MonoBehaviour
         while (PendingPaths.Count > 0)
         {
             var path = PendingPaths.Dequeue();
-            path.CompleteState = PathCompleteState.Error;
-            path.vectorPath = new List<Vector3>();
+            path.Search(data.graphs);
             path.callback?.Invoke(path);
         }
     }

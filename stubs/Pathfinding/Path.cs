@@ -27,6 +27,11 @@ namespace Pathfinding
         public PathCompleteState CompleteState { get; internal set; }
 
         /// <summary>
+        /// Searches graphs and sets CompleteState and vectorPath.
+        /// </summary>
+        internal abstract void Search(NavGraph[] graphs);
+
+        /// <summary>
         /// The length of vectorPath in world units; positive infinity when there is no vectorPath.
         /// </summary>
         public float GetTotalLength()
