@@ -2,8 +2,8 @@
 // with A* over the graphs' PointNodes: from the walkable node nearest the start to the one nearest the
 // end (each graph's GetNearest, within 100 world units, AstarPath's default), along outgoing connections
 // to walkable nodes, at the connections' costs, with the straight distance as heuristic. vectorPath is
-// the start point, the nodes' positions and the end point (Complete), or empty when there is no way
-// (Error).
+// the positions of the nodes it passes through (Complete; with no Seeker, no modifier moves its ends
+// to the start and end points), or empty when there is no way (Error).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -45,12 +45,10 @@ namespace Pathfinding
                 return;
             }
 
-            vectorPath.Add(startPoint);
             foreach (var node in nodes)
             {
                 vectorPath.Add((Vector3)node.position);
             }
-            vectorPath.Add(endPoint);
             CompleteState = PathCompleteState.Complete;
         }
 
