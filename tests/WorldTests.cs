@@ -26,7 +26,7 @@ namespace IXNOREN.Tests
             Assert.Contains("GameGui/Hud/PlayerState/Health/Current: 100", screen);
             Assert.Contains("GameGui/Hud/PlayerState/Stamina/Max: 100", screen);
             Assert.DoesNotContain("LoadScreen", screen);
-            Assert.Equal(6, Log.Messages.Count(m => m.Contains("... Completed world generation module")));
+            Assert.Equal(8, Log.Messages.Count(m => m.Contains("... Completed world generation module")));
             Assert.Contains(Log.Messages, m => m.Contains("Finished loading scene 'Meadow'"));
 
             Assert.Equal(512, SaveFile.Load(manager.Saves.GetSaveFilePath(0)).GetSceneSection("Meadow").Arda.WorldDimensions);
