@@ -26,8 +26,9 @@ namespace IXNOREN.Tests
 
             Assert.Equal(ResourceMapStatus.Ready, regions.Status);
             Assert.Same(forest, regions.GetPrefab("forest"));
-            // The shipped region beside the test's; the prefab without a descriptor is not loaded.
-            Assert.Contains("Info: Loaded 2 resources from the following labels: Regions", Log.Messages);
+            // The shipped regions beside the test's; the prefab without a descriptor is not loaded.
+            int labelled = Addressables.LoadResourceLocationsAsync("Regions").Result.Count;
+            Assert.Contains($"Info: Loaded {labelled - 1} resources from the following labels: Regions", Log.Messages);
 
             Assert.False(regions.AssignMappings());
             Assert.True(regions.Populate());
