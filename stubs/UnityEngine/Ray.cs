@@ -6,8 +6,8 @@ namespace UnityEngine
     /// </summary>
     public struct Ray
     {
-        private Vector3 Origin;
-        private Vector3 Direction;
+        internal Vector3 Origin;
+        internal Vector3 Direction;
 
         public Ray(Vector3 origin, Vector3 direction)
         {

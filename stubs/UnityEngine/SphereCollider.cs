@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine's SphereCollider: keeps its center and radius, gives its bounds and closest point.
-// Collides with nothing.
+// Stand-in for UnityEngine's SphereCollider: keeps its center and radius, gives its bounds and closest point, and
+// is swept against as a sphere (box queries see its box). Collides with nothing.
 namespace UnityEngine
 {
     /// <summary>
@@ -25,6 +25,11 @@ namespace UnityEngine
             Vector3 offset = position - worldCenter;
             float worldRadius = WorldRadius;
             return offset.magnitude <= worldRadius ? position : worldCenter + offset.normalized * worldRadius;
+        }
+
+        internal override bool Sweep(Vector3 origin, Vector3 direction, float radius, float maxDistance, out float distance, out Vector3 normal)
+        {
+            return CastSphere(origin, direction, maxDistance, transform.TransformPoint(center), WorldRadius + radius, out distance, out normal);
         }
 
         protected override Bounds LocalBounds()
