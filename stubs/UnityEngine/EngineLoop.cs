@@ -9,7 +9,9 @@
 //                                 2. Time advances by FrameTime;
 //                                 3. Start for the enabled MonoBehaviours that have not had it;
 //                                 4. as many fixed steps as the frame's time allows (fixedTime
-//                                    advancing by Time.fixedDeltaTime): FixedUpdate;
+//                                    advancing by Time.fixedDeltaTime): FixedUpdate, then the
+//                                    physics step (PhysicsStep: Rigidbodies move, trigger
+//                                    messages go out);
 //                                 5. Start for the ones enabled during the fixed steps;
 //                                 6. Update; 7. LateUpdate;
 //                                 8. the objects given to Object.Destroy whose time has come are
@@ -80,6 +82,7 @@ namespace UnityEngine
                 Time.FixedTimeExact += Time.fixedDeltaTime;
                 Time.InFixedStep = true;
                 Lifecycle.Broadcast(MonoBehaviour.Message.FixedUpdate);
+                PhysicsStep.Run(Time.fixedDeltaTime);
                 Time.InFixedStep = false;
             }
             Lifecycle.RunStarts();

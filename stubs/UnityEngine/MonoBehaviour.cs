@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine's MonoBehaviour: the base of the game's scripts. Its messages (Awake,
 // OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy) are found by reflection as
 // Unity finds them: instance methods of that name without parameters, public or not, declared on the
-// script's class or inherited.
+// script's class or inherited; the trigger messages (OnTriggerEnter, OnTriggerExit) likewise, with
+// one Collider parameter.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -27,6 +28,7 @@ namespace UnityEngine
 
         private static readonly int MessageCount = Enum.GetValues(typeof(Message)).Length;
         private static readonly Dictionary<Type, MethodInfo[]> MessageMethods = new Dictionary<Type, MethodInfo[]>();
+        private static readonly Dictionary<(Type, string), MethodInfo> ColliderMessageMethods = new Dictionary<(Type, string), MethodInfo>();
 
         internal bool AwakeSent;
         internal bool StartSent;
@@ -56,6 +58,27 @@ namespace UnityEngine
             catch (Exception exception)
             {
                 Debug.LogException(exception);
+            }
+        }
+
+        /// <summary>
+        /// Calls a message that takes the other collider (OnTriggerEnter, OnTriggerExit) if the script has
+        /// one; an exception is logged, as Unity does.
+        /// </summary>
+        internal void SendMessageNow(string name, Collider other)
+        {
+            MethodInfo method = FindColliderMessage(GetType(), name);
+            if (method == null)
+            {
+                return;
+            }
+            try
+            {
+                method.Invoke(this, new object[] { other });
+            }
+            catch (TargetInvocationException exception)
+            {
+                Debug.LogException(exception.InnerException);
             }
         }
 
@@ -103,6 +126,27 @@ namespace UnityEngine
                 }
                 MessageMethods[type] = methods;
                 return methods;
+            }
+        }
+
+        /// <summary>
+        /// The instance method of that name taking one Collider, on the most derived class that declares
+        /// one, below MonoBehaviour.
+        /// </summary>
+        private static MethodInfo FindColliderMessage(Type type, string name)
+        {
+            lock (ColliderMessageMethods)
+            {
+                if (!ColliderMessageMethods.TryGetValue((type, name), out MethodInfo method))
+                {
+                    const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+                    for (Type current = type; method == null && current != null && current != typeof(MonoBehaviour); current = current.BaseType)
+                    {
+                        method = current.GetMethod(name, flags, null, new[] { typeof(Collider) }, null);
+                    }
+                    ColliderMessageMethods[(type, name)] = method;
+                }
+                return method;
             }
         }
     }

@@ -2,7 +2,8 @@
 // scene, not a prefab asset) whose layer is in the mask, by each collider kind's shape (see Collider); triggers are
 // hit unless the query says QueryTriggerInteraction.Ignore (UseGlobal hits them, as Unity's default does). A ray does
 // not hit a collider it starts inside; a sweep that starts overlapping one hits it at distance 0, with a zero point
-// and the normal against the sweep, as Unity documents. "All" queries give their hits unsorted. Keeps gravity.
+// and the normal against the sweep, as Unity documents. "All" queries give their hits unsorted. Keeps gravity, which
+// the physics step (PhysicsStep) applies to Rigidbodies.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -12,7 +13,7 @@ namespace UnityEngine
         private const int DefaultRaycastLayers = ~(1 << 2);
         private const int AllLayers = ~0;
 
-        /// <summary>The gravity a simulation would apply; kept as set.</summary>
+        /// <summary>The acceleration the physics step gives to Rigidbodies that use gravity.</summary>
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
@@ -108,7 +109,7 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// The colliders the queries see: enabled, on a GameObject active in the scene whose layer
+        /// The colliders the queries and the physics step see: enabled, on a GameObject active in the scene whose layer
         /// is in layerMask; triggers unless queryTriggerInteraction is Ignore.
         /// </summary>
         internal static List<Collider> LiveColliders(int layerMask, QueryTriggerInteraction queryTriggerInteraction)
