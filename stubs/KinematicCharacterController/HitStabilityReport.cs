@@ -1,5 +1,5 @@
 // Stand-in for Kinematic Character Controller's HitStabilityReport: what the motor learns about a hit.
-// No hit is ever found here, so the report carries nothing the game reads.
+// The motor hands one to the ground-hit hooks; it carries nothing, as the game reads nothing from it.
 namespace KinematicCharacterController
 {
     /// <summary>
