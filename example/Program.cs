@@ -370,7 +370,7 @@ namespace Example
                     return "[" + string.Join(", ", items.Cast<object>().Take(20).Select(item => Format(item, depth + 1))) + "]";
             }
             Type type = value.GetType();
-            if (type.IsPrimitive || type.IsEnum || type.Assembly == typeof(UnityEngine.Object).Assembly || depth > 1)
+            if (type.IsPrimitive || type.IsEnum || type.Assembly == typeof(UnityEngine.Object).Assembly || type.Assembly == typeof(object).Assembly || depth > 1)
             {
                 return Convert.ToString(value, CultureInfo.InvariantCulture);
             }

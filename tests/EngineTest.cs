@@ -78,6 +78,17 @@ namespace IXNOREN.Tests
         }
 
         /// <summary>
+        /// Starts the game on a shipped scene as the start does ("-- Meadow") and runs frames until
+        /// the scene is loaded and play has begun.
+        /// </summary>
+        protected GameManager StartPlay(string sceneId = "Meadow")
+        {
+            GameManager manager = StartGame(sceneId);
+            RunFramesUntil(() => manager.Scenes.Main?.Ready == true && manager.Input.CurrentMode == IXNOREN.Input.InputMode.Game);
+            return manager;
+        }
+
+        /// <summary>
         /// Starts the game, then does what the scene loader does before generation: makes the scene
         /// from its prefab, sets it main, creates and syncs the save database, and lays out a world of
         /// 64 x 64 units in 2 x 2 segments (as WorldGenerator.Rebuild does) with no terrain.

@@ -40,10 +40,10 @@ namespace IXNOREN.Tests
         public void DamageLowersHealthRaisesTheEventAndKillsTheEntityAtZero()
         {
             AddEntity<Entity>("Crate", 50);
-            AddEntity<Entity>("Boulder", 0);
+            AddEntity<Entity>("Anvil", 0);
             Scene scene = StartInScene();
             Entity crate = Spawn("Crate");
-            Entity rock = Spawn("Boulder", 1f);
+            Entity rock = Spawn("Anvil", 1f);
             var healthEvents = new List<float>();
             Game.Entities.Events.EntityHealthModifiedEvent += (guid, amount, modifier) => healthEvents.Add(amount);
 
@@ -72,10 +72,10 @@ namespace IXNOREN.Tests
             var defenses = (Dictionary<DamageType, DamageAndDefense>)typeof(EntityStats).GetField("DamageDefense", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(stats);
             defenses[DamageType.Fire] = new DamageAndDefense { DamageType = DamageType.Fire, DamageMultiplier = 0.5f };
             defenses[DamageType.Fall] = new DamageAndDefense { DamageType = DamageType.Fall, DamageMultiplier = 0f };
-            AddEntity<Entity>("Boulder", 0);
+            AddEntity<Entity>("Anvil", 0);
             Scene scene = StartInScene();
             Entity crate = Spawn("Crate");
-            Entity rock = Spawn("Boulder", 1f);
+            Entity rock = Spawn("Anvil", 1f);
             var healthEvents = new List<(Guid, float)>();
             Game.Entities.Events.EntityHealthModifiedEvent += (guid, amount, modifier) => healthEvents.Add((guid, amount));
 

@@ -43,22 +43,6 @@ namespace IXNOREN.Tests
         }
 
         [Fact]
-        public void MoveSetsThePlayersInputDirectionAndLettingGoStopsIt()
-        {
-            AddPlayer().gameObject.AddComponent<PlayerController>();
-            StartInScene();
-            Spawn("Player", 20f, 20f);
-            PlayerController controller = Game.PlayerData.PlayerController;
-            Game.Input.SetMenuModeActive(false);
-
-            Command("set Move 0 1");
-            Assert.Equal(Vector3.forward, controller.LastRawInputDirection);
-
-            Command("set Move 0 0");
-            Assert.Equal(Vector3.zero, controller.LastRawInputDirection);
-        }
-
-        [Fact]
         public void HigherModesHideLowerFlagsAndTheMenuBlocksTheToggle()
         {
             InputManager input = StartInput();

@@ -17,9 +17,7 @@ namespace IXNOREN.Tests
         [Fact]
         public void MeadowGeneratesSavesAndStartsPlayWithTheHud()
         {
-            GameManager manager = StartGame("Meadow");
-            RunFramesUntil(() => manager.Scenes.Main?.Ready == true);
-            Command("frames 60");
+            GameManager manager = StartPlay();
 
             string screen = Example.Program.ShowScreen();
             Assert.StartsWith("scene MainGame | mode Game | paused False", screen);

@@ -1,5 +1,7 @@
 // Stand-in for UnityEngine.EventSystems' EventSystem: the current one, which the last one enabled becomes (or
-// which is set). Nothing is drawn, so its raycasts into the UI find nothing.
+// which is set), and its raycast into the UI. Nothing is drawn to hit-test here, so the host says what the
+// pointer is over (PointedObject, not Unity API: the start's "point" command sets it); RaycastAll gives that
+// object, when it is active, and its active parents, topmost first.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -8,10 +10,21 @@ namespace UnityEngine.EventSystems
     {
         public static EventSystem current { get; set; }
 
-        /// <summary>Empties raycastResults: nothing drawn, so nothing under the pointer.</summary>
+        /// <summary>Host-side: the UI object under the pointer, or null for none.</summary>
+        public static GameObject PointedObject { get; set; }
+
+        /// <summary>Fills raycastResults with the pointed object and its parents, nearest first.</summary>
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
             raycastResults.Clear();
+            if (PointedObject == null || !PointedObject.activeInHierarchy)
+            {
+                return;
+            }
+            for (Transform hit = PointedObject.transform; hit != null; hit = hit.parent)
+            {
+                raycastResults.Add(new RaycastResult { gameObject = hit.gameObject });
+            }
         }
 
         protected virtual void OnEnable()

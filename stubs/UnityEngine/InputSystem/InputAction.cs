@@ -6,8 +6,9 @@
 //   Release()        returns the value to its default (let go);
 //   SetValue(v)      sets a value action's value (e.g. a Vector2 for Move); its default lets go.
 // Pressing an action at rest raises started then performed; pressing a Value action again raises
-// performed again (a Button stays pressed); releasing it raises canceled. Only enabled actions
-// raise; a disabled action ignores them. Disabling an action in progress cancels it.
+// performed again (a Button stays pressed); releasing it raises canceled. A PassThrough action
+// raises performed on every change, its release too. Only enabled actions raise; a disabled
+// action ignores them. Disabling an action in progress cancels it.
 // Find an action by name with InputActionAsset.FindAction, e.g. on the PlayerInput's actions.
 using System;
 using UnityEngine.InputSystem.Utilities;
@@ -125,7 +126,7 @@ namespace UnityEngine.InputSystem
             }
 
             Value = value;
-            if (!IsInProgress)
+            if (!IsInProgress && type != InputActionType.PassThrough)
             {
                 Raise(InputActionPhase.Started);
             }
@@ -143,7 +144,11 @@ namespace UnityEngine.InputSystem
             }
 
             Value = null;
-            if (IsInProgress)
+            if (type == InputActionType.PassThrough)
+            {
+                Raise(InputActionPhase.Performed);
+            }
+            else if (IsInProgress)
             {
                 Raise(InputActionPhase.Canceled);
                 phase = InputActionPhase.Waiting;

@@ -3,11 +3,13 @@ namespace UnityEngine.InputSystem
 {
     /// <summary>
     /// Value: started when actuated, performed on each change, canceled back at default. Button:
-    /// started and performed when pressed, canceled when released.
+    /// started and performed when pressed, canceled when released. PassThrough: performed on every
+    /// change, back to default too, never started or canceled.
     /// </summary>
     public enum InputActionType
     {
         Value,
-        Button
+        Button,
+        PassThrough
     }
 }
