@@ -8,7 +8,7 @@
 //   dotnet run --project example -- <scene>   loads "MainGame" on that scene id, wiping slot 0
 //
 // Commands: press <action> | release <action> | set <action> <x> [<y>] | click <object> |
-//           frames <n> | show [<object>] | quit
+//           point [<object>] | drag <from> <to> | frames <n> | show [<object>] | quit
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,6 +19,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using IXNOREN;
 using IXNOREN.Game;
+using IXNOREN.Input;
 using IXNOREN.UI;
 using TMPro;
 using UnityEngine;
@@ -58,7 +59,7 @@ namespace Example
                 ? "GameManager is ready."
                 : "GameManager did not become ready.");
 
-            Console.WriteLine("Commands: press <action> | release <action> | set <action> <x> [<y>] | click <object> | frames <n> | show [<object>] | quit");
+            Console.WriteLine("Commands: press <action> | release <action> | set <action> <x> [<y>] | click <object> | point [<object>] | drag <from> <to> | frames <n> | show [<object>] | quit");
             string line;
             while (EngineLoop.IsRunning && (line = Console.ReadLine()) != null)
             {
@@ -195,6 +196,23 @@ namespace Example
                     }
                     EngineLoop.RunFrame();
                     break;
+                case "point":
+                    Point(argument);
+                    break;
+                case "drag":
+                    string[] ends = Regex.Matches(argument, "\"([^\"]*)\"|(\\S+)").Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Value).ToArray();
+                    if (ends.Length != 2)
+                    {
+                        Console.WriteLine("drag takes two objects: drag <from> <to> (quote a name with spaces).");
+                        return;
+                    }
+                    if (Point(ends[0]))
+                    {
+                        RunCommand("press " + PlayerInputActionMap.Click);
+                        Point(ends[1]);
+                        RunCommand("release " + PlayerInputActionMap.Click);
+                    }
+                    break;
                 case "frames":
                     RunFrames(int.TryParse(argument, out int count) ? count : 1);
                     break;
@@ -209,6 +227,26 @@ namespace Example
                     Console.WriteLine($"Unknown command '{parts[0]}'.");
                     break;
             }
+        }
+
+        /// <summary>
+        /// Points at an active object (by name or path; nothing when none is given): the UI raycast
+        /// finds it, the mouse moves to its position and the Point action gets that position.
+        /// </summary>
+        private static bool Point(string name)
+        {
+            GameObject target = name.Length == 0 ? null : GameObject.Find(name);
+            if (name.Length > 0 && target == null)
+            {
+                Console.WriteLine($"No active object named '{name}'.");
+                return false;
+            }
+            var position = target != null ? (Vector2)target.transform.position : new Vector2(-1f, -1f);
+            EventSystem.PointedObject = target;
+            Mouse.current?.position.SetValue(position);
+            GameManager.Instance?.UnityPlayerInput?.actions?.FindAction(PlayerInputActionMap.Point)?.SetValue(position);
+            EngineLoop.RunFrame();
+            return true;
         }
 
         /// <summary>
@@ -229,7 +267,8 @@ namespace Example
 
         /// <summary>
         /// What the screen shows: the Unity scene, the input mode, paused or not, the open screens top
-        /// first, then each visible text of the active objects.
+        /// first, then the visible slots of the icon grids (their item and count) and texts of the
+        /// active objects.
         /// </summary>
         public static string ShowScreen()
         {
@@ -245,6 +284,12 @@ namespace Example
             };
             foreach (GameObject gameObject in AllObjects().Where(o => o.activeInHierarchy))
             {
+                foreach (GuiIconButton slot in gameObject.GetComponents<GuiIconButton>())
+                {
+                    IGuiResource resource = slot.GuiView?.Resource;
+                    string count = resource is ItemGuiResource item ? $" x{item.Item?.Count}" : "";
+                    lines.Add($"  [slot] {gameObject.name}: {resource?.TooltipTitle ?? "empty"}{count}");
+                }
                 foreach (Component text in gameObject.GetComponents<Component>())
                 {
                     string value = text is TMP_Text tmp ? tmp.text : text is UnityEngine.UI.Text ui ? ui.text : null;

@@ -24,7 +24,8 @@ namespace IXNOREN.Tests
             Assert.Contains("GameGui/Hud/PlayerState/Health/Current: 100", screen);
             Assert.Contains("GameGui/Hud/PlayerState/Stamina/Max: 100", screen);
             Assert.DoesNotContain("LoadScreen", screen);
-            Assert.Equal(8, Log.Messages.Count(m => m.Contains("... Completed world generation module")));
+            int modules = AssetFiles.Load<GameObject>("Scenes/Meadow/WorldGenerator.prefab").GetComponentsInChildren<WGModuleBase>(true).Length;
+            Assert.Equal(modules, Log.Messages.Count(m => m.Contains("... Completed world generation module")));
             Assert.Contains(Log.Messages, m => m.Contains("Finished loading scene 'Meadow'"));
 
             Assert.Equal(512, SaveFile.Load(manager.Saves.GetSaveFilePath(0)).GetSceneSection("Meadow").Arda.WorldDimensions);

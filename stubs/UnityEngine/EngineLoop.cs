@@ -16,7 +16,8 @@
 //                                 6. Update; 7. LateUpdate;
 //                                 8. the objects given to Object.Destroy whose time has come are
 //                                    destroyed (OnDisable, OnDestroy);
-//                                 9. if Application.Quit was called: every GameObject is destroyed
+//                                 9. if Application.Quit was called: every GameObject is destroyed,
+//                                    the newest first,
 //                                    and IsRunning turns false.
 //                               After the quit, RunFrame does nothing.
 //   EngineLoop.RunFrames(n)     runs n frames, or fewer if the game quits.
@@ -32,6 +33,7 @@
 // Awake and OnEnable are not frame steps: they go out as soon as a MonoBehaviour is added to, or its
 // GameObject becomes, active; so the host builds its objects, then calls RunFrame.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -187,9 +189,12 @@ namespace UnityEngine
             IsRunning = false;
         }
 
+        /// <summary>
+        /// Destroys every root, the newest first, so what was made later goes before what it may use.
+        /// </summary>
         private static void DestroyAll()
         {
-            foreach (GameObject gameObject in GameObject.SceneObjects.ToArray())
+            foreach (GameObject gameObject in GameObject.SceneObjects.ToArray().Reverse())
             {
                 if (gameObject != null && gameObject.transform.parent == null)
                 {
