@@ -24,7 +24,9 @@
 // type is abstract or a base; an engine object as a reference: {"ref": "Child/Grandchild"} an object
 // of this prefab ("" the root), {"asset": "Items/Stone.prefab"} a file of Content/, {"resource":
 // "Materials/UI/IconButton"} what Resources.Load gives. A member whose type is a component takes that
-// component of the object referred to (of a prefab's root).
+// component of the object referred to (of a prefab's root); "component": "Full.Type.Name" beside the
+// path takes the component of that type where the member's type does not tell (a UnityEvent's
+// persistent call: its target and argument).
 // Members are set as Unity and Odin deserialize them: on the game's classes public fields,
 // [SerializeField] and [OdinSerialize] fields and auto-properties, private ones too; on the
 // stand-ins' own classes any settable property or field. A member that the data names and that is
@@ -429,9 +431,9 @@ namespace UnityEngine
                 {
                     throw new InvalidDataException($"A reference needs \"ref\", \"asset\" or \"resource\": {data}");
                 }
-                if (target is GameObject gameObject && typeof(Component).IsAssignableFrom(type))
+                if (target is GameObject gameObject && (typeof(Component).IsAssignableFrom(type) || data["component"] != null))
                 {
-                    target = gameObject.GetComponent(type);
+                    target = gameObject.GetComponent(data["component"] != null ? FindType((string)data["component"]) : type);
                 }
                 if (!type.IsInstanceOfType(target))
                 {
