@@ -1,86 +1,17 @@
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using IXNOREN.SaveLoad;
-using IXNOREN.UI;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
-using static IXNOREN.Tests.GameContent;
 
 namespace IXNOREN.Tests
 {
     /// <summary>
-    /// The GameManager's jobs: pause and resume, quitting, the start-up chain, delayed actions and
-    /// the options file.
+    /// The GameManager's jobs: the start-up chain, delayed actions and the options file.
     /// </summary>
     public sealed class CoreTests : EngineTest
     {
-        [Fact]
-        public void PauseMenuPausesInTheNextUpdateAndItsResumeButtonResumes()
-        {
-            GameManager game = StartGame();
-            AddScreen<PauseMenuScreen>();
-            AddButton<PauseResumeButton>("Resume");
-            var events = new List<string>();
-            game.PauseEvent += () => events.Add("pause");
-            game.ResumeEvent += () => events.Add("resume");
-
-            Command("press Pause");
-            Action("Pause").Release();
-            Assert.True(GuiManager.Instance.Screens.IsOpen("PauseMenu"));
-            Assert.False(game.Paused);
-            EngineLoop.RunFrame();
-            Assert.True(game.Paused);
-
-            Command("click Resume");
-            Assert.False(game.Paused);
-            Assert.Equal(new[] { "pause", "resume" }, events);
-
-            // Requests within one frame collapse into the last, which here changes nothing.
-            game.RequestPause(true);
-            game.RequestPause(false);
-            EngineLoop.RunFrame();
-            Assert.False(game.Paused);
-            Assert.Equal(2, events.Count);
-        }
-
-        [Fact]
-        public void SystemMenuQuitSavesShutsTheSystemsDownInReverseAndEndsTheLoop()
-        {
-            StartInScene();
-            GameManager game = Game;
-            // The world generation save that every later save builds on.
-            game.Saves.SaveGame(SaveAction.WorldGeneration);
-            AddButton<SystemMenuQuitButtonController>("Quit");
-            var saves = new List<SaveAction>();
-            game.Saves.Events.SaveTriggeredEvent += saves.Add;
-            EngineLoop.RunFrame();
-            int logStart = Log.Messages.Count;
-
-            Command("click Quit");
-            // Shutting down waits for the database commands, which run on the game's threads.
-            for (int i = 0; i < 100 && EngineLoop.IsRunning; i++)
-            {
-                game.Threads.Sync();
-                EngineLoop.RunFrame();
-            }
-
-            Assert.True(game.IsQuitting);
-            Assert.False(EngineLoop.IsRunning);
-            Assert.Equal(new[] { SaveAction.Runtime }, saves);
-            Assert.True(game.Database.CommandPool.IsEmpty);
-            string[] unloaded;
-            lock (Log.Messages)
-            {
-                unloaded = Log.Messages.Skip(logStart).Where(m => m.Contains("ResourceMapBase.UnloadAll"))
-                    .Select(m => m.Split('.').Last().TrimEnd(')')).ToArray();
-            }
-            Assert.Equal(9, unloaded.Length);
-            Assert.Equal(new[] { "WeatherProfileDictionary", "TerrainLayerDictionary", "RegionDictionary" }, unloaded.Take(3));
-            Assert.Equal(new[] { "ItemDictionary", "AbilityDictionary", "AudioDictionary", "SceneDictionary" }, unloaded.Skip(5));
-        }
-
         [Fact]
         public void NullSystemStallsTheChainLoggingOnEveryTickAndNeverBecomesReady()
         {

@@ -138,8 +138,9 @@ namespace IXNOREN.Tests
             // Lets the game's jobs (the database's among them) finish before the engine goes and the
             // data folder is emptied for the next test.
             Game?.Threads.Sync();
-            // Closes what is left open on the GUI singleton, which outlives the engine between tests.
-            if (EngineLoop.IsRunning && GameManager.Instance != null && GameManager.Instance.Input != null)
+            // Closes what is left open on the GUI singleton, which outlives the engine between tests
+            // (a game that quit has destroyed its objects, the screens too, but they are still open).
+            if (GameManager.Instance is { Input: { } })
             {
                 GuiManager.Instance.Screens.CloseAll();
             }

@@ -1,7 +1,12 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using IXNOREN.Input;
 using IXNOREN.SaveLoad;
 using IXNOREN.UI;
+using Mono.Data.Sqlite;
+using TMPro;
 using UnityEngine;
 using Xunit;
 using static IXNOREN.Tests.GameContent;
@@ -9,7 +14,8 @@ using static IXNOREN.Tests.GameContent;
 namespace IXNOREN.Tests
 {
     /// <summary>
-    /// Screens opened and closed through their hotkeys, CloseMenu and the menu buttons.
+    /// Screens opened and closed through their hotkeys and CloseMenu; the system menu of the shipped
+    /// game GUI and the menu buttons.
     /// </summary>
     public sealed class GuiTests : EngineTest
     {
@@ -80,9 +86,10 @@ namespace IXNOREN.Tests
         [Fact]
         public void HotkeysOpenNothingWhenDeadAndPauseOpensOnlyOverNoScreen()
         {
-            GameManager game = StartGame();
+            // The system menu of the shipped game GUI, while the scene loads behind the load screen.
+            GameManager game = StartGame("Meadow");
             ToolScreen tool = AddScreen<ToolScreen>();
-            PauseMenuScreen pause = AddScreen<PauseMenuScreen>();
+            var pause = (SystemMenuScreen)Screens.Get("PauseMenu");
 
             game.Input.SetMenuModeActive(false);
             game.Input.SetModeActive(InputMode.Dead, true);
@@ -126,6 +133,59 @@ namespace IXNOREN.Tests
         }
 
         [Fact]
+        public void PauseOpensTheSystemMenuWhoseButtonsShowOptionsResumeSaveAndQuit()
+        {
+            GameManager game = StartGame("Meadow");
+            LoadingTexts(game);
+            var saves = new List<SaveAction>();
+            game.Saves.Events.SaveTriggeredEvent += saves.Add;
+
+            Tap("Pause");
+            Assert.StartsWith("scene MainGame | mode Menu | paused True | screens PauseMenu", Example.Program.ShowScreen());
+            Command("click MenuOptions");
+            Assert.NotNull(GameObject.Find("GameGui/SystemMenu/Options/Menu/AudioOptions"));
+            Command("click MenuResume");
+            Assert.StartsWith("scene MainGame | mode Game | paused False | screens " + Environment.NewLine, Example.Program.ShowScreen());
+            // Pause requests within one frame collapse into the last, which here changes nothing.
+            game.RequestPause(true);
+            game.RequestPause(false);
+            Command("frames 1");
+            Assert.False(game.Paused);
+
+            Tap("Pause");
+            string saveFile = game.Saves.GetSaveFilePath(0);
+            File.Delete(saveFile);
+            float clock = game.Scenes.Main.Clock.TotalElapsed;
+            Command("click MenuSave");
+            Assert.NotNull(GameObject.Find("GameGui/SaveIndicator/Spinner"));
+            RunFramesUntil(() => game.Database.CommandPool.IsEmpty);
+            game.Threads.Sync();
+            Assert.Equal(new[] { SaveAction.Runtime }, saves);
+            Assert.NotNull(SaveFile.Load(saveFile).GetSceneSection("Meadow"));
+            using (var database = new SqliteConnection("Data Source=" + Path.Combine(Path.GetDirectoryName(saveFile), "IXNOREN.db")))
+            {
+                database.Open();
+                using SqliteCommand query = database.CreateCommand();
+                query.CommandText = "select clock_elapsed from scene where scene_id = 'meadow'";
+                Assert.Equal(clock, (double)query.ExecuteScalar(), 3);
+            }
+
+            int logStart = Log.Messages.Count;
+            Command("click MenuQuit");
+            RunFramesUntil(() => !EngineLoop.IsRunning);
+            Assert.Equal(new[] { SaveAction.Runtime, SaveAction.Runtime }, saves);
+            Assert.True(game.Database.CommandPool.IsEmpty);
+            string[] unloaded;
+            lock (Log.Messages)
+            {
+                unloaded = Log.Messages.Skip(logStart).Where(m => m.Contains("ResourceMapBase.UnloadAll"))
+                    .Select(m => m.Split('.').Last().TrimEnd(')')).ToArray();
+            }
+            Assert.Equal(new[] { "WeatherProfileDictionary", "TerrainLayerDictionary", "RegionDictionary", "EntityDictionary", "SpawnPoolDictionary",
+                "ItemDictionary", "AbilityDictionary", "AudioDictionary", "SceneDictionary" }, unloaded);
+        }
+
+        [Fact]
         public void TitleScreenQuitEndsTheGameWithoutSaving()
         {
             GameManager game = StartGame();
@@ -139,6 +199,25 @@ namespace IXNOREN.Tests
             Assert.False(EngineLoop.IsRunning);
             Assert.False(game.IsQuitting);
             Assert.Empty(saves);
+        }
+
+        /// <summary>
+        /// Runs frames until the scene has loaded and play has begun, and gives each text the load
+        /// screen showed, in order.
+        /// </summary>
+        private static List<string> LoadingTexts(GameManager game)
+        {
+            var texts = new List<string>();
+            RunFramesUntil(() =>
+            {
+                string text = GameObject.Find("GameGui/LoadScreen/Holder/LoadingText")?.GetComponent<TMP_Text>().text;
+                if (text != null && !texts.Contains(text))
+                {
+                    texts.Add(text);
+                }
+                return game.Scenes.Main?.Ready == true && game.Input.CurrentMode == InputMode.Game;
+            });
+            return texts;
         }
     }
 }
