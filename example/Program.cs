@@ -8,7 +8,7 @@
 //   dotnet run --project example -- <scene>   loads "MainGame" on that scene id, wiping slot 0
 //
 // Commands: press <action> | release <action> | set <action> <x> [<y>] | click <object> |
-//           frames <n> | show [<object>] | quit
+//           slide <object> <value> | choose <object> <index> | frames <n> | show [<object>] | quit
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -41,6 +41,7 @@ namespace Example
 
         public const string GameManagerPrefabPath = "Prefabs/GameManager.prefab";
         public const string GameGuiPrefabPath = "Gui/GameGui.prefab";
+        public const string TitleScreenGuiPrefabPath = "Gui/TitleScreenGui.prefab";
 
         private static GameObject GameManagerPrefab;
         private static string GameScene = DefaultGameScene;
@@ -58,7 +59,7 @@ namespace Example
                 ? "GameManager is ready."
                 : "GameManager did not become ready.");
 
-            Console.WriteLine("Commands: press <action> | release <action> | set <action> <x> [<y>] | click <object> | frames <n> | show [<object>] | quit");
+            Console.WriteLine("Commands: press <action> | release <action> | set <action> <x> [<y>] | click <object> | slide <object> <value> | choose <object> <index> | frames <n> | show [<object>] | quit");
             string line;
             while (EngineLoop.IsRunning && (line = Console.ReadLine()) != null)
             {
@@ -90,7 +91,8 @@ namespace Example
 
         /// <summary>
         /// Builds the objects of the Unity scene that loaded: the event system, the bootstrap with the
-        /// GameManager prefab, and in "MainGame" the A* object and an instance of the game GUI.
+        /// GameManager prefab, and in "MainGame" the A* object and an instance of the game GUI, in
+        /// "TitleScreen" an instance of the title GUI.
         /// </summary>
         private static void OnSceneLoaded(UnityEngine.SceneManagement.Scene scene, UnityEngine.SceneManagement.LoadSceneMode mode)
         {
@@ -115,6 +117,10 @@ namespace Example
             if (scene.name == MainGame)
             {
                 UnityEngine.Object.Instantiate(AssetFiles.Load<GameObject>(GameGuiPrefabPath)).name = "GameGui";
+            }
+            else
+            {
+                UnityEngine.Object.Instantiate(AssetFiles.Load<GameObject>(TitleScreenGuiPrefabPath)).name = "TitleScreenGui";
             }
             // Later loads come from the game (the title's buttons): they keep the save.
             GameScene = DefaultGameScene;
@@ -192,6 +198,30 @@ namespace Example
                     foreach (IPointerClickHandler handler in target.GetComponents<IPointerClickHandler>())
                     {
                         handler.OnPointerClick(eventData);
+                    }
+                    EngineLoop.RunFrame();
+                    break;
+                case "slide":
+                case "choose":
+                    // A person drags the slider's handle or picks the dropdown's entry: the control's
+                    // value changes and raises onValueChanged.
+                    int space = argument.LastIndexOf(' ');
+                    GameObject control = space < 0 ? null : GameObject.Find(argument.Substring(0, space));
+                    var slider = control?.GetComponent<UnityEngine.UI.Slider>();
+                    var dropdown = control?.GetComponent<TMP_Dropdown>();
+                    if (command == "slide" ? slider == null : dropdown == null)
+                    {
+                        Console.WriteLine($"No active {(command == "slide" ? "slider" : "dropdown")} in '{argument}'.");
+                        return;
+                    }
+                    string number = argument.Substring(space + 1);
+                    if (command == "slide")
+                    {
+                        slider.value = float.Parse(number, CultureInfo.InvariantCulture);
+                    }
+                    else
+                    {
+                        dropdown.value = int.Parse(number, CultureInfo.InvariantCulture);
                     }
                     EngineLoop.RunFrame();
                     break;

@@ -5,7 +5,6 @@ using IXNOREN.Input;
 using IXNOREN.Items;
 using IXNOREN.UI;
 using IXNOREN.World;
-using TMPro;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using Labels = IXNOREN.Utils.Addressable.Labels;
@@ -15,8 +14,8 @@ namespace IXNOREN.Tests
     /// <summary>
     /// Content that the rules' tests need and the shipped content lacks, made as the game's prefabs
     /// hold it: prefabs in the Addressables catalog under the labels their dictionaries load (scenes,
-    /// entities, characters, items, a player), a flat world of known heights, and screens and buttons
-    /// as the GUI prefabs hold them.
+    /// entities, characters, items, a player), a flat world of known heights, and screens as the GUI
+    /// prefabs hold them.
     /// </summary>
     internal static class GameContent
     {
@@ -157,14 +156,6 @@ namespace IXNOREN.Tests
             var screen = new GameObject(typeof(T).Name);
             screen.SetActive(false);
             return screen.AddComponent<T>();
-        }
-
-        public static T AddButton<T>(string name) where T : ButtonController
-        {
-            var go = new GameObject(name);
-            var button = go.AddComponent<T>();
-            button.Text = go.AddComponent<TextMeshProUGUI>();
-            return button;
         }
     }
 }

@@ -6,16 +6,18 @@ using IXNOREN.Input;
 using IXNOREN.SaveLoad;
 using IXNOREN.UI;
 using Mono.Data.Sqlite;
+using Newtonsoft.Json.Linq;
 using TMPro;
 using UnityEngine;
+using UnityEngine.AddressableAssets;
 using Xunit;
 using static IXNOREN.Tests.GameContent;
 
 namespace IXNOREN.Tests
 {
     /// <summary>
-    /// Screens opened and closed through their hotkeys and CloseMenu; the system menu of the shipped
-    /// game GUI and the menu buttons.
+    /// Screens opened and closed through their hotkeys and CloseMenu; the title screen, the system
+    /// menu and the options panels of the shipped GUI, driven with the start's commands.
     /// </summary>
     public sealed class GuiTests : EngineTest
     {
@@ -133,6 +135,45 @@ namespace IXNOREN.Tests
         }
 
         [Fact]
+        public void TitleNewGameLoadsMeadowBehindTheLoadScreenAndLoadGameNextRunLoadsTheSaveFromDisk()
+        {
+            string oldSave = Path.Combine(SaveFileNames.PersistentDataPath, "Saves", "Slot0", "Meadow");
+            Directory.CreateDirectory(oldSave);
+            GameManager game = StartGame();
+            Assert.Contains("TitleScreenGui/TitleNewGame: New Game", Example.Program.ShowScreen());
+
+            Command("click TitleNewGame");
+            Assert.False(Directory.Exists(oldSave));
+            List<string> stages = LoadingTexts(game);
+            Assert.Equal("Starting World Generation ...", stages[0]);
+            Assert.Contains(stages, text => text.StartsWith("Generating World ... (Plain) "));
+            Assert.Equal(new[] { "Saving ...", "Reading Database ...", "Populating World ...", "Building Paths ...", "Sync with Worker Threads ...", "Done!" }, stages.TakeLast(6));
+            Assert.StartsWith("scene MainGame | mode Game | paused False", Example.Program.ShowScreen());
+            Command("set Move 0 1");
+            Command("frames 60");
+            Command("set Move 0 0");
+            // Entities reach the database at most once a second.
+            Command("frames 90");
+            Vector3 saved = game.PlayerData.Player.transform.position;
+            game.Quit();
+            RunFramesUntil(() => !EngineLoop.IsRunning);
+
+            // The next run of the program.
+            EngineLoop.Reset();
+            Addressables.Catalog.Clear();
+            GameManager.Instance = null;
+            ForgetSyncsOfThisRun();
+            game = StartGame();
+            Command("click TitleLoadGame");
+            Assert.Equal(new[] { "Loading Scene from File ...", "Reading Database ..." }, LoadingTexts(game).Take(2));
+
+            Assert.Contains("Info: Loading scene 'Meadow' from disk ...", Log.Messages);
+            Vector3 loaded = game.PlayerData.Player.transform.position;
+            Assert.Equal(saved.x, loaded.x, 0.01);
+            Assert.Equal(saved.z, loaded.z, 0.01);
+        }
+
+        [Fact]
         public void PauseOpensTheSystemMenuWhoseButtonsShowOptionsResumeSaveAndQuit()
         {
             GameManager game = StartGame("Meadow");
@@ -186,19 +227,35 @@ namespace IXNOREN.Tests
         }
 
         [Fact]
-        public void TitleScreenQuitEndsTheGameWithoutSaving()
+        public void TitleOptionsSlidersAndDropdownsWriteOptionsJsonAndQuitEndsTheGameWithoutSaving()
         {
-            GameManager game = StartGame();
-            AddButton<TitleScreenQuitButton>("Quit");
             var saves = new List<SaveAction>();
-            game.Saves.Events.SaveTriggeredEvent += saves.Add;
-            EngineLoop.RunFrame();
+            StartGame().Saves.Events.SaveTriggeredEvent += saves.Add;
+            try
+            {
+                Command("click TitleOptions");
+                Command("click AudioOptions");
+                Command("slide MasterVolume 57");
+                Assert.Contains("TitleScreenGui/Options/Audio/MasterVolume/Value: 57", Example.Program.ShowScreen());
+                Command("click GraphicsOptions");
+                Command("choose GrassDensity 1");
+                // No "Off" entry here: the first is Low.
+                Command("choose StencilResolution 0");
 
-            Command("click Quit");
+                JObject options = JObject.Parse(File.ReadAllText(Path.Combine(SaveFileNames.PersistentDataPath, "Options.json")));
+                Assert.Equal(0.57f, (float)options["Audio"]["MasterVolume"]);
+                Assert.Equal("Low", (string)options["Graphics"]["GrassDensity"]);
+                Assert.Equal("Low", (string)options["Graphics"]["StencilResolution"]);
 
-            Assert.False(EngineLoop.IsRunning);
-            Assert.False(game.IsQuitting);
-            Assert.Empty(saves);
+                Command("click TitleQuit");
+                Assert.False(EngineLoop.IsRunning);
+                Assert.Empty(saves);
+            }
+            finally
+            {
+                GameOptions.Audio.CopyFrom(new AudioOptions());
+                GameOptions.Graphics.CopyFrom(new GraphicsOptions());
+            }
         }
 
         /// <summary>

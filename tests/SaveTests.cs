@@ -1,12 +1,9 @@
-using System.Collections.Generic;
 using System.IO;
 using IXNOREN.SaveLoad;
 using IXNOREN.SaveLoad.SaveObjects;
-using IXNOREN.UI;
 using Newtonsoft.Json;
 using UnityEngine;
 using Xunit;
-using static IXNOREN.Tests.GameContent;
 
 namespace IXNOREN.Tests
 {
@@ -20,35 +17,6 @@ namespace IXNOREN.Tests
         /// As the save file holds it: the JSON keeps the path, the data is read from its own file.
         /// </summary>
         private static T ThroughSaveFile<T>(T saved) => JsonConvert.DeserializeObject<T>(JsonConvert.SerializeObject(saved));
-
-        [Fact]
-        public void SaveButtonFillsTheSlotAndNewGameEmptiesIt()
-        {
-            StartInScene();
-            GameManager game = Game;
-            // The world generation save that every later save builds on.
-            game.Saves.SaveGame(SaveAction.WorldGeneration);
-            AddButton<SystemMenuSaveButtonController>("Save");
-            AddButton<TitleScreenNewGameButton>("NewGame").NewGameScene = "TitleScreen";
-            var saves = new List<SaveAction>();
-            game.Saves.Events.SaveTriggeredEvent += saves.Add;
-            EngineLoop.RunFrame();
-
-            Command("click Save");
-            game.Threads.Sync();
-
-            Assert.Equal(new[] { SaveAction.Runtime }, saves);
-            Assert.False(game.Saves.IsSlotOpen(0));
-            Assert.NotNull(SaveFile.Load(game.Saves.GetSaveFilePath(0)).GetSceneSection(SceneId.ToUpperInvariant()));
-            var nextStart = new SaveManager();
-            nextStart.Populate();
-            Assert.False(nextStart.IsSlotOpen(0));
-            Assert.True(nextStart.IsSlotOpen(1));
-
-            Command("click NewGame");
-            Assert.True(game.Saves.IsSlotOpen(0));
-            Assert.False(Directory.Exists(Path.Combine(SaveFileNames.PersistentDataPath, "Saves", "Slot0")));
-        }
 
         [Fact]
         public void UnreadableSaveLeavesItsSlotOpenAndOutOfRangeSlotsAreIgnored()

@@ -10,7 +10,8 @@ namespace IXNOREN.Tests
 {
     /// <summary>
     /// Starting play in a scene from the start: the shipped "Meadow" loads through its stages, its
-    /// world generates, the game saves it and play begins with the HUD; an unknown scene loads nothing.
+    /// world generates, the game saves it and play begins with the HUD; an unknown scene loads nothing
+    /// and the title screen tells why in a message box.
     /// </summary>
     public sealed class WorldTests : EngineTest
     {
@@ -47,12 +48,17 @@ namespace IXNOREN.Tests
         }
 
         [Fact]
-        public void UnknownSceneIdLogsTheFailureFallsBackToTheTitleScreenAndLoadsNoWorld()
+        public void UnknownSceneIdFallsBackToTheTitleScreenWithAMessageBoxAndLoadsNoWorld()
         {
             GameManager manager = StartGame("Nowhere");
             EngineLoop.RunFrames(120);
 
-            Assert.Equal("TitleScreen", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            string screen = Example.Program.ShowScreen();
+            Assert.StartsWith("scene TitleScreen | mode Menu", screen);
+            Assert.Matches("TitleScreenGui/MessageBox_[-0-9a-f]+/Title: Scene Loading Failed", screen);
+            Assert.Contains("/Message: Failed to get or create scene 'Nowhere'", screen);
+            Command("click MessageBoxClose");
+            Assert.Null(Object.FindObjectOfType<IXNOREN.UI.MessageBox>());
             Assert.Equal(LoadStageType.NotStarted, manager.SceneLoader.CurrentStage);
             Assert.Contains("Error: Failed to load scene 'Nowhere': no scene prefab found.", Log.Messages);
             Assert.Null(manager.Scenes.Main);
