@@ -205,13 +205,13 @@ namespace Example
                 case "choose":
                     // A person drags the slider's handle or picks the dropdown's entry: the control's
                     // value changes and raises onValueChanged.
-                    int space = argument.LastIndexOf(' ');
-                    GameObject control = space < 0 ? null : GameObject.Find(argument.Substring(0, space));
+                    int space = Math.Max(argument.LastIndexOf(' '), 0);
+                    GameObject control = GameObject.Find(argument.Substring(0, space));
                     var slider = control?.GetComponent<UnityEngine.UI.Slider>();
                     var dropdown = control?.GetComponent<TMP_Dropdown>();
                     if (command == "slide" ? slider == null : dropdown == null)
                     {
-                        Console.WriteLine($"No active {(command == "slide" ? "slider" : "dropdown")} in '{argument}'.");
+                        Console.WriteLine($"No active {(command == "slide" ? "slider" : "dropdown")} named '{argument.Substring(0, space)}'.");
                         return;
                     }
                     string number = argument.Substring(space + 1);
