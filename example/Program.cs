@@ -8,7 +8,8 @@
 //   dotnet run --project example -- <scene>   loads "MainGame" on that scene id, wiping slot 0
 //
 // Commands: press <action> | release <action> | set <action> <x> [<y>] | click <object> |
-//           point [<object>] | drag <from> <to> | frames <n> | show [<object>] | quit
+//           point [<object>] | drag <from> <to> | slide <object> <value> | choose <object> <index> |
+//           frames <n> | show [<object>] | quit
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -42,6 +43,7 @@ namespace Example
 
         public const string GameManagerPrefabPath = "Prefabs/GameManager.prefab";
         public const string GameGuiPrefabPath = "Gui/GameGui.prefab";
+        public const string TitleScreenGuiPrefabPath = "Gui/TitleScreenGui.prefab";
 
         private static GameObject GameManagerPrefab;
         private static string GameScene = DefaultGameScene;
@@ -59,7 +61,7 @@ namespace Example
                 ? "GameManager is ready."
                 : "GameManager did not become ready.");
 
-            Console.WriteLine("Commands: press <action> | release <action> | set <action> <x> [<y>] | click <object> | point [<object>] | drag <from> <to> | frames <n> | show [<object>] | quit");
+            Console.WriteLine("Commands: press <action> | release <action> | set <action> <x> [<y>] | click <object> | point [<object>] | drag <from> <to> | slide <object> <value> | choose <object> <index> | frames <n> | show [<object>] | quit");
             string line;
             while (EngineLoop.IsRunning && (line = Console.ReadLine()) != null)
             {
@@ -91,7 +93,8 @@ namespace Example
 
         /// <summary>
         /// Builds the objects of the Unity scene that loaded: the event system, the bootstrap with the
-        /// GameManager prefab, and in "MainGame" the A* object and an instance of the game GUI.
+        /// GameManager prefab, and in "MainGame" the A* object and an instance of the game GUI, in
+        /// "TitleScreen" an instance of the title GUI.
         /// </summary>
         private static void OnSceneLoaded(UnityEngine.SceneManagement.Scene scene, UnityEngine.SceneManagement.LoadSceneMode mode)
         {
@@ -116,6 +119,10 @@ namespace Example
             if (scene.name == MainGame)
             {
                 UnityEngine.Object.Instantiate(AssetFiles.Load<GameObject>(GameGuiPrefabPath)).name = "GameGui";
+            }
+            else
+            {
+                UnityEngine.Object.Instantiate(AssetFiles.Load<GameObject>(TitleScreenGuiPrefabPath)).name = "TitleScreenGui";
             }
             // Later loads come from the game (the title's buttons): they keep the save.
             GameScene = DefaultGameScene;
@@ -212,6 +219,30 @@ namespace Example
                         Point(ends[1]);
                         RunCommand("release " + PlayerInputActionMap.Click);
                     }
+                    break;
+                case "slide":
+                case "choose":
+                    // A person drags the slider's handle or picks the dropdown's entry: the control's
+                    // value changes and raises onValueChanged.
+                    int space = Math.Max(argument.LastIndexOf(' '), 0);
+                    GameObject control = GameObject.Find(argument.Substring(0, space));
+                    var slider = control?.GetComponent<UnityEngine.UI.Slider>();
+                    var dropdown = control?.GetComponent<TMP_Dropdown>();
+                    if (command == "slide" ? slider == null : dropdown == null)
+                    {
+                        Console.WriteLine($"No active {(command == "slide" ? "slider" : "dropdown")} named '{argument.Substring(0, space)}'.");
+                        return;
+                    }
+                    string number = argument.Substring(space + 1);
+                    if (command == "slide")
+                    {
+                        slider.value = float.Parse(number, CultureInfo.InvariantCulture);
+                    }
+                    else
+                    {
+                        dropdown.value = int.Parse(number, CultureInfo.InvariantCulture);
+                    }
+                    EngineLoop.RunFrame();
                     break;
                 case "frames":
                     RunFrames(int.TryParse(argument, out int count) ? count : 1);
