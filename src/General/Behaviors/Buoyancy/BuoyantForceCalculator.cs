@@ -98,10 +98,10 @@ namespace IXNOREN.General.Behaviors.Buoyancy {
 					continue;
 				}
 
-				// Projects velocity onto the triangle plane; the friction acts along the surface,
-				// scaled by speed squared.
+				// Projects velocity onto the triangle plane; the friction acts along the surface
+				// against the motion, scaled by speed squared.
 				Vector3 surfaceFriction = Vector3.Cross(t.Normal, Vector3.Cross(t.Velocity, t.Normal)).normalized;
-				Vector3 frictionDirection = t.Speed * surfaceFriction;
+				Vector3 frictionDirection = -t.Speed * surfaceFriction;
 				// DistanceAlong adds up to double friction on triangles toward the min-z end of
 				// the mesh.
 				Vector3 friction = 0.5f * fluidDensity * (frictionDirection * frictionDirection.magnitude) * t.Area * ResistanceCoefficient * (1f + t.DistanceAlong);
@@ -121,11 +121,11 @@ namespace IXNOREN.General.Behaviors.Buoyancy {
 				Vector3 drag;
 
 				// Faces moving into the water get pressure drag against the normal; faces moving
-				// away get suction drag, whose negative dot product also points it back.
+				// away get suction drag along the normal, which also points it back.
 				if (t.DotVelocityNormal > 0f) {
 					drag = -(buoyancy.PressureDragLinear * t.Speed + buoyancy.PressureDragQuadratic * t.Speed * t.Speed) * t.Area * t.DotVelocityNormal * buoyancy.PressureDragFallOff * t.Normal;
 				} else {
-					drag = (buoyancy.SuctionDragLinear * t.Speed + buoyancy.SuctionDragQuadratic * t.Speed * t.Speed) * t.Area * t.DotVelocityNormal * buoyancy.SuctionDragFallOff * t.Normal;
+					drag = (buoyancy.SuctionDragLinear * t.Speed + buoyancy.SuctionDragQuadratic * t.Speed * t.Speed) * t.Area * -t.DotVelocityNormal * buoyancy.SuctionDragFallOff * t.Normal;
 				}
 
 				AddForce(drag, t);

@@ -97,9 +97,9 @@ namespace IXNOREN.General.Behaviors.Buoyancy {
 
 		public void UpdateVelocity(Vector3 meshVelocity, Vector3 meshAngularVelocity) {
 			VelocityPrev = Velocity;
-			// Point velocity of a rigid body. ToCenter runs from the centroid to the center, so
-			// this uses the opposite lever arm of the usual form.
-			Velocity = meshVelocity + Vector3.Cross(meshAngularVelocity, ToCenter);
+			// Point velocity of a rigid body. ToCenter runs from the centroid to the center, so it
+			// is negated to give the lever arm from the center.
+			Velocity = meshVelocity + Vector3.Cross(meshAngularVelocity, -ToCenter);
 			// Zero velocity gives a zero direction and a zero dot product, so no slamming and
 			// pressure falls to the suction branch with zero force.
 			VelocityDirection = Velocity.normalized;
