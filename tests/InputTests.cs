@@ -1,7 +1,7 @@
 using System.Collections.Generic;
+using System.Globalization;
+using System.Text.RegularExpressions;
 using IXNOREN.Input;
-using IXNOREN.UI;
-using static IXNOREN.Tests.GameContent;
 using UnityEngine;
 using Xunit;
 
@@ -65,20 +65,24 @@ namespace IXNOREN.Tests
         }
 
         [Fact]
-        public void DevDisplayTogglesItsPanelWhenToggleDevDisplayIsReleased()
+        public void ToggleDevDisplayShowsTheFrameTimePositionZoneRegionAndMovementStateAndHidesThem()
         {
-            StartGame();
-            var display = new GameObject("DevDisplay").AddComponent<DevDisplay>();
-            display.DisplayPanel = new GameObject("Panel");
-            display.DisplayPanel.SetActive(false);
-            EngineLoop.RunFrame();
-
+            StartPlay();
             Command("press ToggleDevDisplay");
-            Assert.False(display.DisplayPanel.activeSelf);
+            Assert.DoesNotContain("DevDisplay", Example.Program.ShowScreen());
             Command("release ToggleDevDisplay");
-            Assert.True(display.DisplayPanel.activeSelf);
+            Command("set Move 0 1");
+            Command("frames 60");
+
+            string screen = Example.Program.ShowScreen();
+            Assert.Matches("DevDisplay/Panel/FrameStats: FPS: 60.00 / MS:  16.67 / FC:  [0-9]+", screen);
+            // The display refreshes every half second, so it shows where the player ran through.
+            Match position = Regex.Match(screen, @"DevDisplay/Panel/PositionStats: Pos: \(256\.00, [0-9.]+, ([0-9.]+)\) / Zon: Plain / Reg: Grassland");
+            Assert.True(position.Success);
+            Assert.InRange(float.Parse(position.Groups[1].Value, CultureInfo.InvariantCulture), 257f, Game.PlayerData.Player.transform.position.z);
+            Assert.Contains("DevDisplay/Panel/MovementState: Base State:  Running / Arms State:  ArmsIdle", screen);
             Tap("ToggleDevDisplay");
-            Assert.False(display.DisplayPanel.activeSelf);
+            Assert.DoesNotContain("DevDisplay", Example.Program.ShowScreen());
         }
     }
 }

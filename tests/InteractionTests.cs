@@ -1,4 +1,5 @@
 using System;
+using IXNOREN.Audio;
 using IXNOREN.Entities;
 using IXNOREN.Entities.State.Character;
 using IXNOREN.Entities.Vehicles;
@@ -41,6 +42,7 @@ namespace IXNOREN.Tests
             Look(53.1f, 22.5f);
             Tap("Interact");
             Assert.True(flame.activeSelf);
+            Assert.Contains(Game.Audio.GetComponentsInChildren<SingleShotAudioSource>(), sound => sound.name == "Single Shot Audio - Effects/TorchIgnite");
             Tap("Interact");
             Assert.False(flame.activeSelf);
 
