@@ -61,8 +61,9 @@ namespace IXNOREN.Tests
         public void PauseBuildsAndButtonsPlayTheInterfaceSoundsTheGameManagerNames()
         {
             StartGame();
-            var button = new GameObject("Button", typeof(RectTransform)).AddComponent<ButtonController>();
+            var button = new GameObject("SoundTestButton", typeof(RectTransform)).AddComponent<ButtonController>();
             button.Text = new GameObject("Label", typeof(RectTransform)).AddComponent<TextMeshProUGUI>();
+            button.ButtonId = "";
             Command("frames 1");
 
             Game.RequestPause(true);
@@ -72,7 +73,7 @@ namespace IXNOREN.Tests
             Game.Build.Events.TriggerOnBuildableBuildFailed("Foundation", Vector3.zero);
             Game.Build.Events.TriggerOnBuildableBuilt("Foundation", Guid.NewGuid(), Vector3.zero);
             button.OnPointerEnter(new PointerEventData(EventSystem.current));
-            Command("click Button");
+            Command("click SoundTestButton");
 
             // The GUI singleton outlives the engine between tests and keeps the earlier tests'
             // controllers subscribed to its button events, so a sound may play more than once.
