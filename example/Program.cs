@@ -267,8 +267,8 @@ namespace Example
 
         /// <summary>
         /// What the screen shows: the Unity scene, the input mode, paused or not, the open screens top
-        /// first, then the visible slots of the icon grids (their item and count) and texts of the
-        /// active objects.
+        /// first, then the visible slots of the icon grids (what each holds: an item and its count, a
+        /// buildable, a build set, a terraform mode) and texts of the active objects.
         /// </summary>
         public static string ShowScreen()
         {
@@ -288,7 +288,8 @@ namespace Example
                 {
                     IGuiResource resource = slot.GuiView?.Resource;
                     string count = resource is ItemGuiResource item ? $" x{item.Item?.Count}" : "";
-                    lines.Add($"  [slot] {gameObject.name}: {resource?.TooltipTitle ?? "empty"}{count}");
+                    string title = resource is TerraformGuiResource terraform ? $"{terraform.TerraformMode}" : resource?.TooltipTitle ?? resource?.GetResourceId();
+                    lines.Add($"  [slot] {gameObject.name}: {title ?? "empty"}{count}");
                 }
                 foreach (Component text in gameObject.GetComponents<Component>())
                 {
@@ -304,24 +305,29 @@ namespace Example
         }
 
         /// <summary>
-        /// One object, found by name or path among all of the scene's, active or not: its active state,
-        /// world position and each component's serialized fields and public auto-properties.
+        /// The objects of that name or path among all of the scene's, active or not (each of them when
+        /// several share the name): its active state, world position and each component's serialized
+        /// fields and public auto-properties.
         /// </summary>
         public static string ShowObject(string name)
         {
-            GameObject found = AllObjects().FirstOrDefault(o => o.name == name || PathOf(o) == name);
-            if (found == null)
+            List<GameObject> found = AllObjects().Where(o => o.name == name || PathOf(o) == name).ToList();
+            if (found.Count == 0)
             {
                 return $"No object named '{name}'.";
             }
-            var lines = new List<string> { $"{PathOf(found)} | active {found.activeSelf} (in hierarchy {found.activeInHierarchy}) | position {found.transform.position}" };
-            foreach (Component component in found.GetComponents<Component>())
+            var lines = new List<string>();
+            foreach (GameObject gameObject in found)
             {
-                bool enabled = !(component is Behaviour behaviour) || behaviour.enabled;
-                lines.Add($"  {component.GetType().Name}{(enabled ? "" : " (disabled)")}");
-                foreach ((string field, object value) in Fields(component))
+                lines.Add($"{PathOf(gameObject)} | active {gameObject.activeSelf} (in hierarchy {gameObject.activeInHierarchy}) | position {gameObject.transform.position}");
+                foreach (Component component in gameObject.GetComponents<Component>())
                 {
-                    lines.Add($"    {field} = {Format(value, 0)}");
+                    bool enabled = !(component is Behaviour behaviour) || behaviour.enabled;
+                    lines.Add($"  {component.GetType().Name}{(enabled ? "" : " (disabled)")}");
+                    foreach ((string field, object value) in Fields(component))
+                    {
+                        lines.Add($"    {field} = {Format(value, 0)}");
+                    }
                 }
             }
             return string.Join(Environment.NewLine, lines);
