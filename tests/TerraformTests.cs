@@ -11,47 +11,14 @@ using static IXNOREN.Tests.GameContent;
 namespace IXNOREN.Tests
 {
     /// <summary>
-    /// Terraforming the loaded scene's world (flat at 25 of 0..100, 64 cells in 2 x 2 segments): the
-    /// action on the aimed ground, its operations and shape, and the terrain heights they rest on.
+    /// Terraforming rules on a test world with known heights (flat at 25 of 0..100, 64 cells in 2 x 2
+    /// segments): the raise limit, the operations and their shape, and the terrain heights they rest
+    /// on. The player's terraform job on the shipped Meadow is in BuildingTests.
     /// </summary>
     public sealed class TerraformTests : EngineTest
     {
         [Fact]
-        public void TerraformActionRaisesLowersAndFlattensTheAimedGroundAndRaisesItsEvents()
-        {
-            GameManager manager = LoadWorld();
-            TerrainGrid terrain = manager.World.Terrain;
-            var done = new List<(TerraformMode, int)>();
-            var failed = new List<(TerraformMode, bool)>();
-            manager.World.Events.TerraformEvent += (mode, changes) => done.Add((mode, changes.Count));
-            manager.World.Events.TerraformFailedEvent += (mode, outOfRange, steep, blocked, source) => failed.Add((mode, outOfRange));
-            TerraformTarget target = manager.Terraform.PlayerTarget;
-            target.SetContraints(flattenMaxDelta: 20f, raiseMaxDelta: 20f, raiseLowerAmount: 10f);
-
-            Act(manager, TerraformMode.Raise, 20, 20);
-            Assert.Equal(35f, terrain.GetHeight(20, 20), 3);
-            Assert.Equal(35f, terrain.GetHeight(21, 19), 3);
-            Assert.Equal(25f, terrain.GetHeight(22, 20), 3);
-            Assert.Equal(25f, terrain.GetHeight(18, 20), 3);
-
-            Act(manager, TerraformMode.Lower, 20, 20);
-            Assert.Equal(25f, terrain.GetHeight(20, 20), 3);
-            Assert.Equal(25f, terrain.GetHeight(21, 19), 3);
-
-            Act(manager, TerraformMode.Raise, 20, 20);
-            Act(manager, TerraformMode.Flatten, 22, 20);
-            Assert.Equal(25f, terrain.GetHeight(21, 20), 3);
-            Assert.Equal(35f, terrain.GetHeight(20, 20), 3);
-
-            target.ClearPosition();
-            manager.Terraform.OnTerraformAction(target);
-
-            Assert.Equal(new[] { (TerraformMode.Raise, 9), (TerraformMode.Lower, 9), (TerraformMode.Raise, 9), (TerraformMode.Flatten, 9) }, done);
-            Assert.Equal(new[] { (TerraformMode.Flatten, true) }, failed);
-        }
-
-        [Fact]
-        public void SteepGroundFailsTheActionAndLeavesTheTerrain()
+        public void RaisingGroundThatSpansMoreThanTheToolsLimitFailsAsTooSteepAndLeavesIt()
         {
             GameManager manager = LoadWorld();
             TerrainGrid terrain = manager.World.Terrain;
@@ -67,9 +34,8 @@ namespace IXNOREN.Tests
             terrain.SetWorldHeight(21, 20, 35f);
 
             Act(manager, TerraformMode.Raise, 20, 20);
-            Act(manager, TerraformMode.Flatten, 20, 20);
 
-            Assert.Equal(new[] { TerraformMode.Raise, TerraformMode.Flatten }, steep);
+            Assert.Equal(new[] { TerraformMode.Raise }, steep);
             Assert.Equal(35f, terrain.GetHeight(21, 20), 3);
             Assert.Equal(25f, terrain.GetHeight(20, 20), 3);
         }
