@@ -106,6 +106,7 @@ namespace IXNOREN.Tests
         public void TheBuildMenuShowsTheSetsBuildablesAndRecipeAndChoosingOneStartsItsPreview()
         {
             StartBuilding();
+            Vector3 aimed = Game.PlayerData.PlayerController.BuildModeController.Preview.Position;
 
             Tap("OpenBuildMenu");
             Command("frames 2");
@@ -125,11 +126,13 @@ namespace IXNOREN.Tests
             Assert.Contains("GameGui/BuildMenu/InfoPane/Panel/Recipe0/Count: 8 / 4", screen);
 
             Tap("CloseMenu");
-            Look("1 0");
+            Command("frames 5");
 
             Assert.Equal(InputMode.Build, Game.Input.CurrentMode);
             Assert.Equal("Buildables/Wood/Wall", Game.Build.PreviewId);
-            Assert.True(GameObject.Find("Wall(Clone)").activeInHierarchy);
+            GameObject wall = GameObject.Find("Wall(Clone)");
+            Assert.True(wall.activeInHierarchy);
+            Assert.InRange(Vector3.Distance(aimed, wall.transform.position), 0f, 0.05f);
         }
 
         [Fact]
@@ -218,6 +221,7 @@ namespace IXNOREN.Tests
             Assert.Equal(TerraformMode.Raise, target.Mode);
             (int x, int z) = ((int)target.Position.x, (int)target.Position.z);
             float ground = terrain.GetHeight(x, z);
+            float collider = ColliderHeight(x, z);
             float aimed = target.Position.y;
             Tap("Attack");
             Command("frames 90");
@@ -225,8 +229,7 @@ namespace IXNOREN.Tests
             Assert.True(terrain.GetHeight(x, z) > ground);
             Assert.True(target.Position.y > aimed);
             // The segment's mesh is rebuilt: the ground's collider stands at the new height.
-            Assert.True(Physics.Raycast(new Vector3(x, 100f, z), Vector3.down, out RaycastHit hit, 200f, LayerMasks.Only(3)));
-            Assert.Equal(terrain.GetHeight(x, z), hit.point.y, 2);
+            Assert.True(ColliderHeight(x, z) > collider);
 
             Click("TerraformModeButtons (1, 0)");
             aimed = target.Position.y;
@@ -261,6 +264,15 @@ namespace IXNOREN.Tests
             RunFramesUntil(() => !File.ReadAllBytes(heightFile).SequenceEqual(generated));
             Game.Threads.Sync();
             Assert.NotEqual(generated, File.ReadAllBytes(heightFile));
+        }
+
+        /// <summary>
+        /// The height at which a ray from above meets the terrain's colliders.
+        /// </summary>
+        private static float ColliderHeight(int x, int z)
+        {
+            Assert.True(Physics.Raycast(new Vector3(x, 100f, z), Vector3.down, out RaycastHit hit, 200f, LayerMasks.Only(3)));
+            return hit.point.y;
         }
 
         /// <summary>

@@ -72,8 +72,8 @@ namespace IXNOREN.Input {
 
         public override void OnFixedUpdate() {
             // The target query and preview update run only when the camera or preview rotation or
-            // the chosen piece has changed.
-            if(!RequiresBuildTargetUpdate()) {
+            // the chosen piece has changed, and once OnUpdate has made the preview's instance.
+            if(Preview.PreviewInstance == null || !RequiresBuildTargetUpdate()) {
                 return;
             }
 
