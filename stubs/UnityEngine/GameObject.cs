@@ -123,6 +123,10 @@ namespace UnityEngine
             }
             ActiveSelf = value;
             Lifecycle.RefreshHierarchy(this);
+            if (!value)
+            {
+                PhysicsStep.DropDeactivated();
+            }
         }
 
         #region AddComponent

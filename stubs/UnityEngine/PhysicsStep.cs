@@ -3,7 +3,8 @@
 // the scene (Rigidbody.Integrate), then sends the trigger messages: a pair of live colliders, one of them a
 // trigger and at least one under a Rigidbody (not the same one), whose world bounds start overlapping gets
 // OnTriggerEnter, and OnTriggerExit when they stop; a pair ends without a message when one of its colliders
-// is destroyed, disabled or deactivated, as in Unity.
+// is destroyed, disabled or deactivated, as in Unity (a deactivated one at once: active again before the next
+// step, it enters afresh).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -60,6 +61,15 @@ namespace UnityEngine
                     Send("OnTriggerEnter", first, second);
                 }
             }
+        }
+
+        /// <summary>
+        /// Ends, without a message, the pairs whose collider is no longer in an active hierarchy: Unity takes a
+        /// deactivated collider out of the physics scene when it is deactivated, not at the next step.
+        /// </summary>
+        internal static void DropDeactivated()
+        {
+            Overlapping.RemoveAll(pair => pair.Item1 == null || pair.Item2 == null || !pair.Item1.gameObject.activeInHierarchy || !pair.Item2.gameObject.activeInHierarchy);
         }
 
         private static void Send(string message, Collider first, Collider second)
