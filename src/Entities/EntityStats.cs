@@ -147,11 +147,14 @@ namespace IXNOREN.Entities
 			// Clearing the dynamic modifiers restores full health and stamina. Fixed modifiers are
 			// kept.
 			LifeState = EntityLifeState.Alive;
+			// The events carry the amounts restored, as other stat changes carry theirs.
+			float healthRestored = -HealthDynamicModifier.Value;
+			float staminaRestored = -StaminaDynamicModifier.Value;
 			HealthDynamicModifier.Value = 0;
 			StaminaDynamicModifier.Value = 0;
 			
-			Systems.Entities.Events.TriggerGlobalEntityStatModifiedEvent(EntityGuid, StatType.Health, 0);
-			Systems.Entities.Events.TriggerGlobalEntityStatModifiedEvent(EntityGuid, StatType.Stamina, 0);
+			Systems.Entities.Events.TriggerGlobalEntityStatModifiedEvent(EntityGuid, StatType.Health, healthRestored);
+			Systems.Entities.Events.TriggerGlobalEntityStatModifiedEvent(EntityGuid, StatType.Stamina, staminaRestored);
 		}
 		
 

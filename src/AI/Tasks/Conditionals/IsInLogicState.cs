@@ -22,9 +22,12 @@ namespace IXNOREN.AI.Tasks.Conditionals
         private CharacterStateMachine LegStateMachine;
         private CharacterStateMachine ArmStateMachine;
 
-        public override void OnAwake()
+        /// <summary>
+        /// Reads the machines when the task starts, as the base resolves Character in OnStart.
+        /// </summary>
+        public override void OnStart()
         {
-            base.OnAwake();
+            base.OnStart();
             // Without a character AllStateMachines stays null and every update fails.
             if (Character == null)
             {

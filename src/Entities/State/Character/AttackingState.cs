@@ -39,8 +39,9 @@ namespace IXNOREN.Entities.State.Character
             Context.IsAttacking = true;
 
             // The animation is created once and reused on later attacks; its finish callback ends
-            // the state.
-            AttackAnimation = AttackAnimation ?? CharacterAnimator.CreateAnimation(AnimationKey.AttackOneHandedSlash, OnAttackAnimationFinished);
+            // the state, as does its weight dropping to zero when another animation on its layer
+            // (a stagger) stops it before it can finish.
+            AttackAnimation = AttackAnimation ?? CharacterAnimator.CreateAnimation(AnimationKey.AttackOneHandedSlash, OnAttackAnimationFinished, OnAttackAnimationFinished);
             CharacterAnimator.Play(AttackAnimation, layer: CharacterLayer.Arms);
 
             // The same clip is also played on the base layer only when the legs are idle, so it
