@@ -229,6 +229,7 @@ namespace IXNOREN.Entities {
                     TriggerEvent.OnCollision => CollisionThreshold <= collisionMangitude,
                     TriggerEvent.OnStruck => true,
                     TriggerEvent.OnChildDestroy => true,
+                    TriggerEvent.OnDeath => true,
                     TriggerEvent.OnTriggerEnter => true,
                     _ => false
                 };

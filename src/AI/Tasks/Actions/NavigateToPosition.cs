@@ -126,7 +126,7 @@ namespace IXNOREN.AI.Tasks.Actions
         /// Defaults to Failure, unlike FollowTarget's helper. It checks for a null controller
         /// because it is also used when the controller is missing.
         /// </summary>
-        private TaskStatus Finished(TaskStatus status = TaskStatus.Failure)
+        protected TaskStatus Finished(TaskStatus status = TaskStatus.Failure)
         {
             IsNavigating = false;
             

@@ -26,16 +26,17 @@ namespace IXNOREN.AI.Tasks.Actions
         public override TaskStatus OnUpdate()
         {
             // Don't allow AI to pathfind towards a position forever (e.g. player ran far away)
+            // Giving up stops the character as the base's own failures do.
             if ((Time.time - FollowStartTime) > MaxFollowTime)
             {
-                return TaskStatus.Failure;
+                return Finished();
             }
             
             // Confirm we have a target object to pathfind towards and move along a path to reach
             var target = AIContext.TargetObject;
             if (target == null)
             {
-                return TaskStatus.Failure;
+                return Finished();
             }
             
             // Use a fresh vector so that target object's reference on AI memory is not accidentally changed
