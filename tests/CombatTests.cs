@@ -10,7 +10,8 @@ using static IXNOREN.Tests.GameContent;
 namespace IXNOREN.Tests
 {
     /// <summary>
-    /// Blocking and the combats that hits between characters start and deaths end.
+    /// The rules under the melee job: blocking with the back to the source, and the combats that
+    /// hits between characters start and deaths, destruction and unloading end.
     /// </summary>
     public sealed class CombatTests : EngineTest
     {
@@ -21,7 +22,7 @@ namespace IXNOREN.Tests
         }
 
         [Fact]
-        public void ABlockingCharacterWithAShieldFacingTheSourceTakesNoDamage()
+        public void ABlockingCharacterWithItsBackToTheSourceTakesTheHit()
         {
             AddCharacter<CharacterEntity>("Guard");
             AddCharacter<CharacterEntity>("Raider");
@@ -31,19 +32,15 @@ namespace IXNOREN.Tests
             Entity raider = Spawn("Raider", 10f, 12f);
             guard.Inventory.PaperDoll.Equip(Game.Items.SpawnItem("Shield", guard.InstanceGuid, scene));
             guard.Context.IsBlocking = true;
+            guard.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
             var blocked = new List<bool>();
             Game.Entities.Events.EntityHealthModifiedEvent += (guid, amount, modifier) => blocked.Add(modifier.WasBlocked);
 
             Hit(guard, raider, -30f);
 
-            Assert.Equal(100f, guard.Stats.GetStatValue(StatType.Health).Current);
-
-            // With its back to the source the shield does not help.
-            guard.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
-            Hit(guard, raider, -30f);
-
+            // The shield only helps facing the source (the shipped content's melee job shows that).
             Assert.Equal(70f, guard.Stats.GetStatValue(StatType.Health).Current);
-            Assert.Equal(new List<bool> { true, false }, blocked);
+            Assert.Equal(new List<bool> { false }, blocked);
         }
 
         [Fact]

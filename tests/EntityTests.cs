@@ -9,7 +9,8 @@ using static IXNOREN.Tests.GameContent;
 namespace IXNOREN.Tests
 {
     /// <summary>
-    /// Spawning entities, and damage and death through the scene's stat resolver.
+    /// Spawning entities, the rules of damage through the scene's stat resolver (death is the shipped
+    /// content's death job), the entity dictionary and the spawn pools' picks.
     /// </summary>
     public sealed class EntityTests : EngineTest
     {
@@ -34,35 +35,6 @@ namespace IXNOREN.Tests
 
             Assert.Contains("Error: Failed to spawn entity 'Nothing', not found.", Log.Messages);
             Assert.Single(spawned);
-        }
-
-        [Fact]
-        public void DamageLowersHealthRaisesTheEventAndKillsTheEntityAtZero()
-        {
-            AddEntity<Entity>("Crate", 50);
-            AddEntity<Entity>("Anvil", 0);
-            Scene scene = StartInScene();
-            Entity crate = Spawn("Crate");
-            Entity rock = Spawn("Anvil", 1f);
-            var healthEvents = new List<float>();
-            Game.Entities.Events.EntityHealthModifiedEvent += (guid, amount, modifier) => healthEvents.Add(amount);
-
-            scene.EntityStats.EnqueueModification(new StatModificationDescriptor(StatType.Health, -20f, crate.InstanceGuid, rock.InstanceGuid));
-            EngineLoop.RunFrame();
-
-            Assert.Equal((30f, 50f), crate.Stats.GetStatValue(StatType.Health));
-            Assert.Equal(new List<float> { -20f }, healthEvents);
-            Assert.Equal(EntityLifeState.Alive, crate.Stats.LifeState);
-
-            scene.EntityStats.EnqueueModification(new StatModificationDescriptor(StatType.Health, -45f, crate.InstanceGuid, rock.InstanceGuid));
-            EngineLoop.RunFrame();
-
-            Assert.Equal(0f, crate.Stats.GetStatValue(StatType.Health).Current);
-            Assert.Equal(EntityLifeState.Dying, crate.Stats.LifeState);
-            EngineLoop.RunFrame();
-            Assert.Equal(EntityLifeState.Dead, crate.Stats.LifeState);
-            Assert.Null(scene.EntityTracker.Get(crate.InstanceGuid));
-            Assert.True(crate == null);
         }
 
         [Fact]

@@ -119,8 +119,9 @@ namespace IXNOREN.Entities
             if (player.IsFirstSpawn)
             {
                 // Only the first spawn makes a point, so later scene spawns do not pile up
-                // duplicates.
-                Systems.Entities.SpawnEntity("Player/RespawnPoint", player.transform.position, player.transform.rotation, Vector3.one, Scene);
+                // duplicates. The scene loader places the player after this event, so the point is
+                // made a tick later, where the player stands.
+                Systems.DelayedActions.Enqueue(() => Systems.Entities.SpawnEntity("Player/RespawnPoint", player.transform.position, player.transform.rotation, Vector3.one, Scene), 1);
             }
         }
 
