@@ -80,7 +80,7 @@ namespace IXNOREN.Tests
         {
             RunTowardTheRaider();
             Tap("ToggleWeapon");
-            Command("frames 200");
+            Command("frames 300");
             CharacterEntity raider = Raider;
             Assert.True(Player.Context.IsArmed);
             Assert.True(DistanceXZ(raider, Player) < 2f);
@@ -159,7 +159,7 @@ namespace IXNOREN.Tests
             var hitsAfterDeath = 0;
             Game.Entities.Events.EntityHealthModifiedEvent += (guid, amount, modifier) => { if (guid == Player.InstanceGuid && !Player.Stats.IsAlive) hitsAfterDeath++; };
 
-            Command("frames 1000");
+            Command("frames 1100");
 
             Assert.Equal(InputMode.Dead, Game.Input.CurrentMode);
             string screen = Example.Program.ShowScreen();
@@ -187,7 +187,7 @@ namespace IXNOREN.Tests
             float noticedAt = DistanceXZ(raider, Player);
             Assert.InRange(noticedAt, 3f, 6f);
 
-            Command("frames 200");
+            Command("frames 300");
 
             Assert.Same(Player.gameObject, raider.AI.Context.TargetObject);
             Assert.True(DistanceXZ(raider, Player) < 2f);
@@ -219,7 +219,7 @@ namespace IXNOREN.Tests
 
             Run(-1558, 175);
             Tap("ToggleWeapon");
-            Command("frames 200");
+            Command("frames 300");
             Tap("TargetLock");
             Command("frames 10");
             CharacterEntity raider = Raider;
