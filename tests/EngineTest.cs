@@ -158,7 +158,29 @@ namespace IXNOREN.Tests
             Logger.RemoveListener(Log);
             EngineLoop.Reset();
             Addressables.Catalog.Clear();
+            StopWorkers(GameManager.Instance?.Threads);
             GameManager.Instance = null;
+        }
+
+        /// <summary>
+        /// The game never stops its worker threads (a process runs one game); the tests run many, so
+        /// each test's workers are cancelled and woken to end.
+        /// </summary>
+        private static void StopWorkers(Utils.ThreadPool threads)
+        {
+            if (threads == null)
+            {
+                return;
+            }
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            ((CancellationTokenSource)typeof(Utils.ThreadPool).GetField("Cancellation", flags).GetValue(threads)).Cancel();
+            foreach (Utils.ThreadWorker worker in (Utils.ThreadWorker[])typeof(Utils.ThreadPool).GetField("Workers", flags).GetValue(threads) ?? new Utils.ThreadWorker[0])
+            {
+                lock (worker.MonitorLock)
+                {
+                    Monitor.PulseAll(worker.MonitorLock);
+                }
+            }
         }
     }
 }
