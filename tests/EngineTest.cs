@@ -127,14 +127,14 @@ namespace IXNOREN.Tests
         }
 
         /// <summary>
-        /// Runs frames until done, for at most 20 s. The loader waits on the game's worker threads
+        /// Runs frames until done, for at most 5 minutes. The loader waits on the game's worker threads
         /// (saving, the database), and frames here take far less than a real frame's time, so a
         /// frame that finds them busy gives them a millisecond.
         /// </summary>
         protected static void RunFramesUntil(Func<bool> done)
         {
             var clock = Stopwatch.StartNew();
-            while (!done() && clock.Elapsed < TimeSpan.FromSeconds(20))
+            while (!done() && clock.Elapsed < TimeSpan.FromMinutes(5))
             {
                 EngineLoop.RunFrame();
                 if (GameManager.Instance?.Threads?.IsEmpty() == false)

@@ -92,8 +92,8 @@ namespace IXNOREN.Tests
             Command("frames 60");
             Command("set Move 0 0");
             Command("frames 240");
-            float heading = boat.transform.rotation.eulerAngles.y;
-            Assert.InRange(heading, 20f, 90f);
+            float heading = boat.transform.rotation.eulerAngles.y.WrapAngle();
+            Assert.InRange(heading, -90f, -10f);
             Assert.True(boat.CurrentSpeed < 0.5f);
             Assert.Equal(4f, boat.transform.position.y, 1);
 

@@ -16,9 +16,8 @@ namespace IXNOREN.Entities.Vehicles
 			float rudderDelta = UpdateRudderPosition(direction);
 			UpdateRudderRotation(rudderDelta);
 
-			// The torque is pushed at the rudder's position, and a positive rudder position turns
-			// the opposite way.
-			return transform.right * rudderModifier * -RudderPosition * MaxTorque;
+			// The torque is pushed at the rudder's position.
+			return transform.right * rudderModifier * RudderPosition * MaxTorque;
 		}
 
 		private float UpdateRudderPosition(float direction)
