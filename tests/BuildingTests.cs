@@ -240,8 +240,8 @@ namespace IXNOREN.Tests
             }
             Assert.True(target.Position.y < aimed);
 
-            // Flattening on the pit's edge finds the ground too steep and leaves it.
-            Look("0 40");
+            // Flattening on the pit's west edge, where the ground rises, finds it too steep and leaves it.
+            Look("-200 160");
             Click("TerraformModeButtons (2, 0)");
             float[] pit = Heights(terrain, target);
             Tap("Attack");
