@@ -61,6 +61,7 @@ namespace IXNOREN.AI.Tasks.Actions
             
             LastVisibilityCheck = 0f;
             LastTimeVisible = 0f;
+            IsPathEnded = false;
             // Seeds visibility from the shared context until the first raycast replaces it.
             IsTargetVisible = AIContext.IsTargetInSight ?? false;
             TargetPosition = GetCurrentTargetPosition();
@@ -138,7 +139,7 @@ namespace IXNOREN.AI.Tasks.Actions
 
             // Back up while facing the target
             Controller.SetLookDirection(toTargetDir, Vector3.up);
-            Controller.SetInputDirection(-toTargetDir);
+            Controller.SetInputDirection(Vector3.back);
             Controller.SetIsRunning(false);
 
             return TaskStatus.Running;
