@@ -41,7 +41,7 @@ namespace IXNOREN.AI.Tasks.Actions
             // roughly 18 degrees of error.
             float threshold = 1f - DotThreshold;
 
-            Vector3 directionToTarget = d.normalized.xnz();
+            Vector3 directionToTarget = d.xnz().normalized;
             Vector3 myLookDir = BaseEntity.transform.forward.xnz();
 
             if (Vector3.Dot(directionToTarget, myLookDir) >= threshold)
