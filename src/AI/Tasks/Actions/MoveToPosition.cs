@@ -41,12 +41,14 @@ namespace IXNOREN.AI.Tasks.Actions
             var targetPosition = AIContext.TargetPosition;
             if (targetPosition == null)
             {
+                Controller.SetInputDirection(Vector3.zero);
                 return TaskStatus.Failure;
             }
             
             // Quit early if target position is out of the playable/world bounds
             if (!Systems.World.IsPositionInBoundsAndInMemory(targetPosition.Value.x, targetPosition.Value.z, Character.InMemoryRange))
             {
+                Controller.SetInputDirection(Vector3.zero);
                 return TaskStatus.Failure;
             }
             
