@@ -39,6 +39,7 @@ namespace IXNOREN.AI.Tasks.Conditionals
             
             // Only subscribed when the stat exists; with no Stats or no such stat the task never
             // succeeds.
+            BaseEntity.Stats.LocalEntityStatModifiedEvent -= OnLocalEntityStatModified;
             BaseEntity.Stats.LocalEntityStatModifiedEvent += OnLocalEntityStatModified;
         }
 
