@@ -20,8 +20,10 @@ namespace IXNOREN.AI.Tasks.Conditionals
         {
             base.OnStart();
 
-            // Subscribes on each start, so a task that starts again without being destroyed gets
-            // extra handlers.
+            // Subscribes on each start; removing first keeps a single handler when the task starts
+            // again without being destroyed.
+            Systems.Combat.Events.CombatStartedEvent -= OnCombatStarted;
+            Systems.Combat.Events.CombatEndedEvent -= OnCombatEnded;
             Systems.Combat.Events.CombatStartedEvent += OnCombatStarted;
             Systems.Combat.Events.CombatEndedEvent += OnCombatEnded;
         }
