@@ -35,7 +35,7 @@ namespace IXNOREN.Animation
         {
             AnimationClip clip;
             // Null-valued entries count as missing here, like absent keys.
-            if (AnimationClips.TryGetValue(key, out clip) && !(clip is null))
+            if (AnimationClips.TryGetValue(key, out clip) && clip != null)
             {
                 return clip;
             }
@@ -186,7 +186,7 @@ namespace IXNOREN.Animation
             {
                 // A null clip falls back to the T-pose, so new entries are never null when the
                 // load succeeds.
-                AnimationClips[key] = clip ?? GetTPose();
+                AnimationClips[key] = clip != null ? clip : GetTPose();
             }
         }
     }
