@@ -219,7 +219,7 @@ namespace IXNOREN.Animation
                     animation.ZeroWeightCallback.Invoke(animation);
                     animation.CanZeroWeightCallbackBeInvoked = false;
                 }
-                else
+                else if (!animation.State.Weight.IsZero())
                 {
                     animation.CanZeroWeightCallbackBeInvoked = true;
                 }
