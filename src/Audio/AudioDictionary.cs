@@ -89,13 +89,14 @@ namespace IXNOREN.Audio
         private List<AudioDictionaryData> AudioList = new List<AudioDictionaryData>();
 
         /// <summary>
-        /// Looks the id up as given, without lowercasing, so mixed case ids return -1.
+        /// Looks the id up lowercased, so lookups ignore case; unknown ids return -1.
         /// </summary>
         public int GetKey(string layerId)
         {
-            if (AudioMap.ContainsKey(layerId))
+            string id = layerId.ToLower();
+            if (AudioMap.ContainsKey(id))
             {
-                return AudioMap[layerId].Key;
+                return AudioMap[id].Key;
             }
             return -1;
         }
