@@ -127,7 +127,7 @@ namespace IXNOREN.Build
             if(FindTargetViaBoxCast(playerCamera, preview, raycastHit))
             {
                 // The boxcast is fed the failed ray's hit, which is default, so it falls back to
-                // Target.BuildableGo and the zero point.
+                // Target.BuildableGo and casts along the camera's view.
                 return true;
             }
 
@@ -367,9 +367,8 @@ namespace IXNOREN.Build
 
             Vector3 originCenterGlobal = playerCamera.transform.position;
 
-            // With a default hit the point is zero, so direction runs from the camera to the world
-            // origin.
-            Vector3 direction = raycastHit.point - originCenterGlobal;
+            // The failed ray gives no usable point, so the cast follows the camera's view direction.
+            Vector3 direction = playerCamera.transform.forward;
 
             Vector3 targetCenter = preview.Center;
             // The preview centre is rotated into world space so it can be subtracted from the hit
@@ -382,7 +381,7 @@ namespace IXNOREN.Build
             // The descriptor modifier scales the box per axis before the cast.
             extents = MathUtils.Multiply(extents, preview.SharedDescriptor.BuildExtentsModifier);
 
-            List<RaycastHit> boxcastedHits = PhysicsUtils.BoxCastAllOrdered(originCenterGlobal, raycastHit.point, extents, rotation, 
+            List<RaycastHit> boxcastedHits = PhysicsUtils.BoxCastAllOrdered(originCenterGlobal, originCenterGlobal + (direction * MaxBuildDistance), extents, rotation, 
                                                                         LayerMasks.ExceptPlayerVolumeRaycast,
                                                                         /*queryTriggersIgnored*/true,
                                                                         /*queryTriggersHits*/true);
