@@ -71,8 +71,8 @@ namespace IXNOREN.Tests
 
             Hit(guard, raider, -80f);
 
-            // Each hit starts a combat of its own; the death ends both.
-            Assert.Equal(new List<CombatEndReason> { CombatEndReason.Died, CombatEndReason.Died }, ended);
+            // Repeated hits from the same attacker keep one combat; the death ends it.
+            Assert.Equal(new List<CombatEndReason> { CombatEndReason.Died }, ended);
             Assert.False(Game.Combat.Tracker.IsEntityInCombat(guard.InstanceGuid));
             Assert.False(Game.Combat.Tracker.IsEntityInCombat(raider.InstanceGuid));
         }

@@ -295,11 +295,15 @@ namespace IXNOREN.Combat
         }
         
         /// <summary>
-        /// Always creates a new combat, even if these two entities are already fighting, so
-        /// repeated hits between them add further combats.
+        /// Returns the existing combat when entityA is already fighting entityB on side B;
+        /// otherwise creates a new combat.
         /// </summary>
         public TrackedCombat StartCombatBetween(Guid entityA, Guid entityB, Guid initiator)
         {
+            TrackedCombat? existing = GetCombatBetween(entityA, entityB);
+            if (existing != null)
+                return existing;
+
             TrackedCombat combat = new TrackedCombat(entityA, entityB, initiator);
             // Registered before the entity lists are updated and before the started event, so
             // handlers can look it up.
