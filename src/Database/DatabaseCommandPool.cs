@@ -19,7 +19,7 @@ namespace IXNOREN.Database
         /// <summary>
         /// Empty only when both buffers are, including commands still owned by a running job.
         /// </summary>
-        public bool IsEmpty => CommandQueue.FrontBuffer.IsEmpty && CommandQueue.BackBuffer.IsEmpty;
+        public bool IsEmpty => !IsProcessingCommandQueue && CommandQueue.FrontBuffer.IsEmpty && CommandQueue.BackBuffer.IsEmpty;
 
         public void EnqueueCommand(DatabaseCommandBase command)
         {
