@@ -61,7 +61,7 @@ namespace IXNOREN.Database
 		{
 			// The one command object and its four parameters are reused for every segment, and
 			// only the x and z values change between runs.
-			SqliteCommand command = context.DbConnection.CreateCommand();
+			using SqliteCommand command = context.DbConnection.CreateCommand();
 			command.CommandText = CommandSql;
 			SqliteParameter sceneIdParameter = command.CreateAndAddParameter("@scene_id");
 			SqliteParameter distanceParameter = command.CreateAndAddParameter("@in_memory_distance");
