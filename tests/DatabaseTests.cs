@@ -19,8 +19,8 @@ namespace IXNOREN.Tests
     /// <summary>
     /// The save database through the running game: creation of the slot's file, the sync of the
     /// lookup tables from the dictionaries, and the entity and item instance commands on that file.
-    /// The commands write floats into their SQL with the current culture, so these tests run under
-    /// the invariant culture, as a game with a '.' decimal separator does.
+    /// They run under a culture with a decimal comma, as on a German machine: the commands write
+    /// floats into their SQL with a decimal point all the same.
     /// </summary>
     public sealed class DatabaseTests : EngineTest
     {
@@ -32,7 +32,7 @@ namespace IXNOREN.Tests
 
         public DatabaseTests()
         {
-            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             AddContent(EntityId);
         }
 

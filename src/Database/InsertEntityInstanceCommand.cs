@@ -53,8 +53,8 @@ namespace IXNOREN.Database
 		public override string CreateQuery()
 		{
 			// Values are written into the SQL text as they are. IsPersistent is written as the
-			// text of a C# bool, and floats use the current culture's formatting.
-			return
+			// text of a C# bool, and floats use invariant culture formatting.
+			return FormattableString.Invariant(
 				$@"
                 INSERT OR IGNORE INTO entity_instance 
                    (
@@ -97,7 +97,7 @@ namespace IXNOREN.Database
                         {Scale.z}, 
                         {IsPersistent},
                         1
-                   );";
+                   );");
 		}
 	}
 }
