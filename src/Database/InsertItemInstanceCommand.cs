@@ -72,7 +72,7 @@ namespace IXNOREN.Database
 			// No world_segment_distance_tid is written. The segment query's distance filter
 			// compares against whatever the table stores for it.
 			return
-				$@"
+				FormattableString.Invariant($@"
                 INSERT OR IGNORE INTO item_instance
                     (
                         guid,
@@ -112,7 +112,7 @@ namespace IXNOREN.Database
                         {Rotation.z},
                         {Rotation.w},
                         {ShouldSparkle}
-                    );";
+                    );");
 		}
 	}
 }
