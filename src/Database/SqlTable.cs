@@ -182,7 +182,7 @@ namespace IXNOREN.Database
                                 var underlyingType = Nullable.GetUnderlyingType(prop.PropertyType);
                                 // Guid is handled apart because Convert.ChangeType cannot make a
                                 // Guid from a string.
-                                if (prop.PropertyType == typeof(Guid))
+                                if ((underlyingType ?? prop.PropertyType) == typeof(Guid))
                                 {
                                     if (Guid.TryParse(strValue, out var guid))
                                     {
@@ -231,7 +231,12 @@ namespace IXNOREN.Database
                     string colName = dbRecord.GetName(idx);
                     string typeName = dbRecord.GetDataTypeName(idx);
                     string value = dbRecord.IsDBNull(idx) ? null : dbRecord.GetValue(idx).ToString();
-                    Columns[colName] = new SqlColumn(idx, colName, typeName, value);
+                    string key = colName;
+                    for (int n = 1; Columns.ContainsKey(key); n++)
+                    {
+                        key = $"{colName}_{n}";
+                    }
+                    Columns[key] = new SqlColumn(idx, colName, typeName, value);
                 }
 
                 RowCount = 1;
@@ -242,8 +247,8 @@ namespace IXNOREN.Database
         {
             for (int idx = 0; idx < record.FieldCount; idx++)
             {
-                // Assumes every later row has the same column names as the first row.
-                Columns[record.GetName(idx)].Rows.Add(record.IsDBNull(idx) ? null : record.GetValue(idx).ToString());
+                // Assumes every later row has the same columns as the first row.
+                Columns.Values.First(c => c.Index == idx).Rows.Add(record.IsDBNull(idx) ? null : record.GetValue(idx).ToString());
             }
 
             RowCount += 1;
