@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 
 namespace IXNOREN.Database
@@ -24,9 +25,9 @@ namespace IXNOREN.Database
 
         public override string CreateQuery()
         {
-            // The date and float are formatted with the current culture, so the stored text
-            // follows the machine's locale settings.
-            return string.Format(CommandSql, DateTime.Now, ElapsedTimePlayed);
+            // The date keeps the current culture, as InsertMetadataCommand writes it; the float
+            // uses the invariant culture, so the SQL keeps a decimal point.
+            return string.Format(CommandSql, DateTime.Now, ElapsedTimePlayed.ToString(CultureInfo.InvariantCulture));
         }
 
     }
