@@ -43,9 +43,9 @@ namespace IXNOREN.Database
 
         public override string CreateQuery()
         {
-            // Floats are inserted with the current culture's formatting; a culture with a decimal
-            // comma would produce invalid SQL.
-            return string.Format(CommandSql, ClockElapsed, ClockRate, WindDirX, WindDirZ, WindSpeed, WindStrength, SceneTid);
+            // Floats are inserted with invariant culture formatting so the SQL always uses a decimal
+            // point, whatever the machine's culture.
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, CommandSql, ClockElapsed, ClockRate, WindDirX, WindDirZ, WindSpeed, WindStrength, SceneTid);
         }
     }
 }
