@@ -76,10 +76,9 @@ namespace IXNOREN.Entities
     public sealed class DisintegrateDeathEffect : CharacterDeathEffectBase
     {
         /// <summary>
-        /// The material is static and is overwritten by each new instance, so every instance uses
-        /// the material that was assigned last.
+        /// Each instance keeps the material it was given, or loads the default in Setup.
         /// </summary>
-        private static Material DisintegrateMaterial = null;
+        private Material DisintegrateMaterial = null;
         private ObjectMaterialOverride MaterialOverride = null;
         private float Rate = 10f;
 
@@ -93,7 +92,7 @@ namespace IXNOREN.Entities
         {
             if (DisintegrateMaterial == null)
             {
-                DisintegrateMaterial = DisintegrateMaterial ?? Resources.Load("Materials/Effects/Disintegrate") as Material;
+                DisintegrateMaterial = Resources.Load("Materials/Effects/Disintegrate") as Material;
                 if (DisintegrateMaterial == null)
                 {
                     return false;
@@ -183,8 +182,8 @@ namespace IXNOREN.Entities
             HasDied = true;
             RagdollDeathEffect?.Start();
 
-            // The dissolve starts straight away unless it is set to wait for the ragdoll.
-            if (!DisintergateAfterRagdollStop)
+            // The dissolve starts straight away unless it is set to wait for a ragdoll that is set up.
+            if (!DisintergateAfterRagdollStop || RagdollDeathEffect == null)
             {
                 DisintegrateDeathEffect?.Start();
             }
