@@ -44,13 +44,18 @@ namespace IXNOREN.Entities
         public Texture2D FootstepTrailTexture;
 
         /// <summary>
-        /// Subscribes with no matching unsubscribe in this class.
+        /// Subscribes here; OnDestroy unsubscribes.
         /// </summary>
         protected override void Start()
         {
             base.Start();
 
             Systems.Entities.Events.CharacterFootstepEvent += OnCharacterFootstep;
+        }
+
+        private void OnDestroy()
+        {
+            Systems.Entities.Events.CharacterFootstepEvent -= OnCharacterFootstep;
         }
 
         private void OnCharacterFootstep(System.Guid entityId, Vector3 positionWS, SurfaceMaterial surface, bool isUnderwater)
