@@ -60,12 +60,13 @@ namespace IXNOREN.Entities
                 IsEntityPersistent = entity.IsPersistent,
                 InMemoryRange = entity.InMemoryRange
             };
-            // BuildType is not set here; it is filled in only by EntityDictionaryData.Refresh.
+            // Build fields are set here and also re-read by EntityDictionaryData.Refresh.
             BuildableDescriptor buildable = go.GetComponent<BuildableDescriptor>();
             if (buildable != null)
             {
                 metadata.IsBuildable = true;
                 metadata.BuildSet = buildable.Set;
+                metadata.BuildType = buildable.BuildType;
             }
 
             // Keys are lowercased so lookups ignore case, e.g. "Crate" and "crate" map to the same
