@@ -100,7 +100,7 @@ namespace IXNOREN.Entities
         private void OnEntityDestroyed(Entity entity, string sceneId)
         {
             if (entity == null) { return; }
-            EntitySceneMap.Remove(entity.InstanceGuid);
+            if (EntitySceneMap.TryGetValue(entity.InstanceGuid, out string mappedSceneId) && mappedSceneId == sceneId) { EntitySceneMap.Remove(entity.InstanceGuid); }
         }
 
         private void OnPlayerSpawned(Entity entity, string sceneId)
