@@ -167,6 +167,12 @@ namespace IXNOREN.Entities
             {
                 EntityTriggerEvent te = TriggerQueue.Dequeue();
 
+                // The trigger's object may have been destroyed since the event was queued.
+                if (te.Trigger == null)
+                {
+                    continue;
+                }
+
                 Entity triggeringEntity = Systems.Entities.GetEntity(te.EntityGuid);
                 // The entity owning the trigger is looked up from the collider's parents; it may
                 // be null.
