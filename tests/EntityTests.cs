@@ -38,7 +38,7 @@ namespace IXNOREN.Tests
         }
 
         [Fact]
-        public void HealthClampsToCapacityTakesPercentOfBaseAndDefensesAndNeedsATrackedSource()
+        public void HealthClampsToCapacityTakesPercentOfBaseAndDefensesWithOrWithoutATrackedSource()
         {
             var stats = AddEntity<Entity>("Crate", 50).GetComponent<EntityStats>();
             var defenses = (Dictionary<DamageType, DamageAndDefense>)typeof(EntityStats).GetField("DamageDefense", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(stats);
@@ -65,10 +65,11 @@ namespace IXNOREN.Tests
             }
             EngineLoop.RunFrame();
 
-            // Full health stays full, a hit with no source and a hit the entity is immune to change
-            // nothing, 10% of 50 takes 5, fire at half takes 10; the rock has no health at all.
-            Assert.Equal(35f, crate.Stats.GetStatValue(StatType.Health).Current);
-            Assert.Equal(new List<(Guid, float)> { (crate.InstanceGuid, 0f), (crate.InstanceGuid, 0f), (crate.InstanceGuid, -5f), (crate.InstanceGuid, -10f), (crate.InstanceGuid, 0f) }, healthEvents);
+            // Full health stays full, a hit with no source takes its 20, a hit the entity is immune
+            // to changes nothing, 10% of 50 takes 5, fire at half takes 10; the rock has no health
+            // at all.
+            Assert.Equal(15f, crate.Stats.GetStatValue(StatType.Health).Current);
+            Assert.Equal(new List<(Guid, float)> { (crate.InstanceGuid, 0f), (crate.InstanceGuid, -20f), (crate.InstanceGuid, -5f), (crate.InstanceGuid, -10f), (crate.InstanceGuid, 0f) }, healthEvents);
         }
 
         [Fact]

@@ -1,8 +1,9 @@
 namespace IXNOREN.Entities
 {
     /// <summary>
-    /// DamageMultiplier scales damage of DamageType and FlatModifier adds to it. For example, 10
-    /// base ×1.5 +2 gives 17 if applied in that order.
+    /// DamageMultiplier scales damage of DamageType and FlatModifier is added to the (negative)
+    /// health change, so a positive value takes that much off. For example, 10 base ×1.5 with 2
+    /// gives 13 if applied in that order.
     /// </summary>
     public struct DamageAndDefense
     {

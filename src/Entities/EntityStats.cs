@@ -332,7 +332,7 @@ namespace IXNOREN.Entities
 		
 			var sourceEntity = Systems.Entities.GlobalEntityTracker.Get(modifier.SourceEntity);
 			var sourceItem = Systems.Items.GlobalItemTracker.Get(modifier.SourceItem);
-			// With no tracked source entity, adjustedAmount stays 0, so the hit changes nothing.
+			// With no tracked source entity, only the damage type's defense applies.
 			if (sourceEntity != null && sourceItem != null)
 			{
 				if (!AdjustEntityItemBasedDamage(modifier, sourceEntity, sourceItem, out adjustedAmount))
@@ -340,7 +340,7 @@ namespace IXNOREN.Entities
 					return false;
 				}
 			}
-			else if (sourceEntity != null)
+			else
 			{
 				if (!AdjustEntityBasedDamage(modifier, sourceEntity, out adjustedAmount))
 				{
@@ -369,9 +369,9 @@ namespace IXNOREN.Entities
 			finalAmount = modifier.Amount;
 			if (DamageDefense.TryGetValue(modifier.DamageType, out var matchingDefense))
 			{
-				// Example: -20 with multiplier 0.5 and flat 3 gives -13. A flat value of 10 or
+				// Example: -20 with multiplier 0.5 and flat 3 gives -7. A flat value of 10 or
 				// more cancels the hit completely.
-				finalAmount = (finalAmount * matchingDefense.DamageMultiplier) + (-matchingDefense.FlatModifier);
+				finalAmount = (finalAmount * matchingDefense.DamageMultiplier) + matchingDefense.FlatModifier;
 			}
 		
 			return finalAmount < 0f;
@@ -390,7 +390,7 @@ namespace IXNOREN.Entities
 			// For item hits the weapon's damage type is used, not the descriptor's DamageType.
 			if (DamageDefense.TryGetValue(((WeaponItem)item).DamageType, out var matchingDefense))
 			{
-				finalAmount = (finalAmount * matchingDefense.DamageMultiplier) + (-matchingDefense.FlatModifier);
+				finalAmount = (finalAmount * matchingDefense.DamageMultiplier) + matchingDefense.FlatModifier;
 			}
 
 			return finalAmount < 0f;
