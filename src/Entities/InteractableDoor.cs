@@ -55,6 +55,10 @@ namespace IXNOREN.Entities
             if (State.Value != DoorState.Closed)
             {
                 float progress = Mathf.Clamp01(TransitionElapsed.Value / OpenRate);
+                if (State.Value == DoorState.ClosingFromOut || State.Value == DoorState.ClosingFromIn)
+                {
+                    progress -= 1f;
+                }
                 SetDoorRotation(progress);
             }
         }
