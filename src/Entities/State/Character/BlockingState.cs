@@ -123,8 +123,8 @@ namespace IXNOREN.Entities.State.Character {
     }
 
     private void OnBlockHitAnimationDone( TrackedAnimation finishedAnimation ) {
-      // A hit finishing after the block was released does nothing.
-      if ( !Context.IsBlocking ) {
+      // A hit finishing after the block was released only needs the base idle refresh below.
+      if ( !Context.IsBlocking && !Context.IsBaseIdle ) {
         return;
       }
 
