@@ -39,11 +39,11 @@ namespace IXNOREN.Entities.State.Character {
 
 			CharacterAnimator.Play(SwimmingAnimation, 0.2f, CharacterLayer.Base);
 			// Feet float while swimming, so grounding stays off until the state exits.
-			CharacterAnimator.InverseKinematics.DisableFootGrounding();
+			CharacterAnimator.InverseKinematics?.DisableFootGrounding();
 		}
 
 		public override void OnStateExit(int nextState) {
-			CharacterAnimator.InverseKinematics.EnableFootGrounding();
+			CharacterAnimator.InverseKinematics?.EnableFootGrounding();
 		}
 
 		public override void OnStateUpdate() {
