@@ -44,9 +44,9 @@ namespace IXNOREN.Entities {
                 t.Parent = this;
             }
             foreach (TriggeredOnEvent t in EventTriggers) {
-                // firstSpawn is passed as wasLoaded, so OnSpawn triggers fire only when it is
-                // false.
-                TriggerIf(t, TriggerEvent.OnSpawn, null, wasLoaded: firstSpawn);
+                // wasLoaded is the inverse of firstSpawn, so OnSpawn triggers fire only on the
+                // first spawn.
+                TriggerIf(t, TriggerEvent.OnSpawn, null, wasLoaded: !firstSpawn);
             }
         }
 
