@@ -55,11 +55,11 @@ namespace IXNOREN.Entities.Vehicles
 			base.Start();
 			
 			PlayerInputInterceptor = new BoatInputInterceptor(this);
-			Rigidbody = Rigidbody ?? GetComponentInChildren<Rigidbody>();
-			Buoyancy = Buoyancy ?? GetComponentInChildren<MeshBuoyancy>();
-			Propulsion = Propulsion ?? GetComponentInChildren<BoatPropulsion>();
-			Rudder = Rudder ?? GetComponentInChildren<BoatRudder>();
-			ImpactSpray = ImpactSpray ?? GetComponentInChildren<BoatImpactSpray>();
+			Rigidbody = Rigidbody != null ? Rigidbody : GetComponentInChildren<Rigidbody>();
+			Buoyancy = Buoyancy != null ? Buoyancy : GetComponentInChildren<MeshBuoyancy>();
+			Propulsion = Propulsion != null ? Propulsion : GetComponentInChildren<BoatPropulsion>();
+			Rudder = Rudder != null ? Rudder : GetComponentInChildren<BoatRudder>();
+			ImpactSpray = ImpactSpray != null ? ImpactSpray : GetComponentInChildren<BoatImpactSpray>();
 
 			// This loop plays all the time. Its volume callback silences it below
 			// AudioMovementMinSpeed or when out of water.
