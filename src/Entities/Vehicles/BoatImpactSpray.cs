@@ -95,9 +95,10 @@ namespace IXNOREN.Entities.Vehicles
 			ParticleEmissionPoint nearestPoint = null;
 			foreach (var emissionPoint in EmissionPoints)
 			{
-				// Distance is measured on XZ only. Point positions are local and offset by world
-				// position alone, so the boat's rotation is ignored.
-				float calculatedDistanceSqrd = MathUtils.DistanceSq(position.x, position.z, emissionPoint.Position.x + transform.position.x, emissionPoint.Position.z + transform.position.z);
+				// Distance is measured on XZ only. Point positions are local and are transformed
+				// to world space, so the boat's rotation is taken into account.
+				Vector3 worldPoint = transform.TransformPoint(emissionPoint.Position);
+				float calculatedDistanceSqrd = MathUtils.DistanceSq(position.x, position.z, worldPoint.x, worldPoint.z);
 				if (calculatedDistanceSqrd < minimumDistanceSqrd)
 				{
 					minimumDistanceSqrd = calculatedDistanceSqrd;
