@@ -251,11 +251,11 @@ namespace IXNOREN.General.Behaviors.Buoyancy {
 		}
 
 		/// <summary>
-		/// Sorts the three vertices by depth, highest first. Ties fall to the later branches, so
+		/// Sorts the three vertices by depth, highest first. Ties fall to the earlier branches, so
 		/// equal depths still yield a full ordering.
 		/// </summary>
 		private void GetHMLPoints(in Vector3 p0, in Vector3 p1, in Vector3 p2, float depth0, float depth1, float depth2, out Vector3 high, out float highDepth, out Vector3 medium, out float mediumDepth, out Vector3 low, out float lowDepth) {
-			if (depth0 > depth1 && depth0 > depth2) {
+			if (depth0 >= depth1 && depth0 >= depth2) {
 				high = p0;
 				highDepth = depth0;
 
@@ -270,7 +270,7 @@ namespace IXNOREN.General.Behaviors.Buoyancy {
 					low = p1;
 					lowDepth = depth1;
 				}
-			} else if (depth1 > depth0 && depth1 > depth2) {
+			} else if (depth1 >= depth0 && depth1 >= depth2) {
 				high = p1;
 				highDepth = depth1;
 
