@@ -44,6 +44,12 @@ namespace UnityEngine
 
         public T GetComponent<T>() => Owner.GetComponent<T>();
 
+        public bool TryGetComponent<T>(out T component)
+        {
+            component = Owner.GetComponent<T>();
+            return component != null;
+        }
+
         public T GetComponentInChildren<T>(bool includeInactive = false) => Owner.GetComponentInChildren<T>(includeInactive);
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Owner.GetComponentsInChildren<T>(includeInactive);

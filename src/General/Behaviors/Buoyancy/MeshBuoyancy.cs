@@ -94,8 +94,11 @@ namespace IXNOREN.General.Behaviors.Buoyancy
         {
             // Both references fall back to components on this object; if either is still missing,
             // or the mesh is unreadable, the component removes itself.
-            ReferenceMesh = ReferenceMesh ?? GetComponent<Mesh>();
-            Rigidbody = Rigidbody ?? GetComponent<Rigidbody>();
+            if (ReferenceMesh == null && TryGetComponent(out MeshFilter meshFilter))
+            {
+                ReferenceMesh = meshFilter.sharedMesh;
+            }
+            Rigidbody = Rigidbody != null ? Rigidbody : GetComponent<Rigidbody>();
 
             if (ReferenceMesh == null || Rigidbody == null)
             {
