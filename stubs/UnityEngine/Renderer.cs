@@ -63,6 +63,9 @@ namespace UnityEngine
             set => BoundsOverride = value;
         }
 
+        /// <summary>Lets bounds follow the renderer again after a value was set.</summary>
+        public void ResetBounds() => BoundsOverride = null;
+
         /// <summary>The box of what is drawn, in the transform's space: an empty box at its origin unless a kind knows its mesh.</summary>
         protected virtual Bounds LocalBounds()
         {

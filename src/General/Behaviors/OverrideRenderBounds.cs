@@ -17,6 +17,7 @@ namespace IXNOREN.General.Behaviors
 		{
 			// Applied every frame so the override stays in place. Fields that are not overridden
 			// keep the renderer's current values.
+			Renderer.ResetBounds();
 			Bounds bounds = Renderer.bounds;
 			if (OverrideCenter) bounds.center = CenterOverride;
 			if (OverrideExtents) bounds.extents = ExtentsOverride;
