@@ -16,7 +16,7 @@ namespace IXNOREN.General.Behaviors {
 
 		/// <summary>
 		/// A weaker shake never replaces a stronger one already running; otherwise the old
-		/// component is destroyed and a new one takes the descriptor.
+		/// component is destroyed and a new one takes a copy of the descriptor.
 		/// </summary>
 		public static void Apply(GameObject toShake, ShakeDescriptor descriptor) {
 			if (toShake == null) {
@@ -30,10 +30,22 @@ namespace IXNOREN.General.Behaviors {
 					return;
 				}
 
+				existing.transform.position -= existing.CachedTranslationDelta;
+				existing.transform.rotation = Quaternion.Euler(existing.transform.rotation.eulerAngles - existing.CachedRotationalDelta);
+				existing.enabled = false;
 				Destroy(existing);
 			}
 
-			toShake.AddComponent<Shake>().Descriptor = descriptor;
+			toShake.AddComponent<Shake>().Descriptor = new ShakeDescriptor {
+				Strength = descriptor.Strength,
+				StrengthExponent = descriptor.StrengthExponent,
+				Speed = descriptor.Speed,
+				FallOffRate = descriptor.FallOffRate,
+				TranslationalShake = descriptor.TranslationalShake,
+				RotationalShake = descriptor.RotationalShake,
+				MaxTranslationalShake = descriptor.MaxTranslationalShake,
+				MaxRotationalShake = descriptor.MaxRotationalShake
+			};
 		}
 
 		/// <summary>
