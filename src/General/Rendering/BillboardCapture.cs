@@ -89,7 +89,7 @@ namespace IXNOREN.General.Rendering
         /// </summary>
         private void OnCameraRendered(ScriptableRenderContext context, Camera camera)
         {
-            if (!CameraReady)
+            if (!CameraReady || camera != CaptureCamera)
                 return;
 
             //Copy rendered camera and resize the copy
