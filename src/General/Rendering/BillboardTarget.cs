@@ -176,7 +176,7 @@ namespace IXNOREN.General.Rendering
                 a, b, c, d,
                 e, f, g, h,
                 i, j, k, l,
-                m, n, o, o // Include a dummy vertice so the sub-mesh includes a quad
+                m, n, o, k // Reversed ZY quad reuses k as its fourth corner
             };
 
             // Each group of four UVs picks one atlas quadrant; V runs 0 to 1 bottom to top, so y
