@@ -13,18 +13,16 @@ public sealed class PreventFarPlaneClipping : IXNORENBehaviour
   public bool PreventNearPlaneClipping;
 
   private MeshRenderer Renderer;
-  private Bounds OriginalBounds;
   private bool AreBoundsModified;
 
   /// <summary>
-  /// Captured once here and restored after every camera.
+  /// The renderer is found once here; the bounds override is cleared after every camera.
   /// </summary>
   private void Start()
   {
     RenderPipelineManager.beginCameraRendering += BeginCameraRendering;
     RenderPipelineManager.endCameraRendering += OnCameraRendered;
     Renderer = GetComponent<MeshRenderer>();
-    OriginalBounds = Renderer.bounds;
   }
 
   private void OnDestroy()
@@ -66,6 +64,6 @@ public sealed class PreventFarPlaneClipping : IXNORENBehaviour
   {
     if (!AreBoundsModified) return;
     AreBoundsModified = false;
-    Renderer.bounds = OriginalBounds;
+    Renderer.ResetBounds();
   }
 }
