@@ -31,7 +31,7 @@ public static class RenderScreenQuad
       Graphics.ExecuteCommandBuffer(commandBuffer);
     }
     TextureUtils.Copy(source, destination);
-    source.Release();
+    RenderTexture.ReleaseTemporary(source);
     return destination;
   }
 }
