@@ -75,8 +75,11 @@ namespace IXNOREN.Input
             var yInvert = fromMouse && Controller.InvertY ||
                           !fromMouse && Controller.InvertYGamepad ? -1 : 1;
 
-            var inputYaw = delta.x * horizontalSensitivity;
-            var inputPitch = delta.y * verticalSensitivity * yInvert;
+            // Held gamepad input is a rate, tuned per frame at 60 frames a second, so it is scaled
+            // by frame time.
+            var timeScale = fromMouse ? 1f : Time.deltaTime * 60f;
+            var inputYaw = delta.x * horizontalSensitivity * timeScale;
+            var inputPitch = delta.y * verticalSensitivity * yInvert * timeScale;
 
             Controller.Yaw += inputYaw;
             Controller.Pitch += inputPitch;
@@ -126,11 +129,11 @@ namespace IXNOREN.Input
 
             // get the rotation towards player focus
             var intermediateRotation = Quaternion.Lerp(Controller.transform.rotation, desiredRotation, Mathf.Clamp01(Time.deltaTime / Controller.FollowSpeed));
-            // Euler pitch comes back in 0..360, so looking upward can read near 360 before the
-            // clamp.
+            // Euler pitch comes back in 0..360, so looking upward can read near 360; it is wrapped
+            // to -180..180 before the clamp.
             var euler = intermediateRotation.eulerAngles;
             Controller.Yaw = euler.y;
-            Controller.Pitch = euler.x;
+            Controller.Pitch = euler.x.WrapAngle();
 
             // lock pitch within bounds
             Controller.Pitch = Mathf.Clamp(Controller.Pitch, Controller.MinPitch, Controller.MaxPitch);
