@@ -258,5 +258,23 @@ namespace IXNOREN.Tests
             Swing(5);
             Assert.True(Player.Context.IsAttacking);
         }
+
+        [Fact]
+        public void AttackHeldPastTheSwingsEndAndReleasedStartsNoSecondSwing()
+        {
+            StartPlay();
+            Tap("ToggleWeapon");
+            Command("frames 30");
+            Command("press Attack");
+            Command("frames 5");
+            Assert.True(Player.Context.IsAttacking);
+            Command("frames 90");
+            Assert.False(Player.Context.IsAttacking);
+
+            Command("release Attack");
+            Command("frames 2");
+
+            Assert.False(Player.Context.IsAttacking);
+        }
     }
 }

@@ -111,6 +111,7 @@ namespace IXNOREN.Input
         /// </summary>
         protected override void OnInputAttack(InputAction.CallbackContext context)
         {
+            if (!context.performed) return;
             if (Character.Context.IsAttacking) return;
 
             if (!Character.Context.IsMoving)
