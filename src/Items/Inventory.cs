@@ -115,9 +115,10 @@ namespace IXNOREN.Items
 
                 if(loaded == null)
                 {
-                    // A single item that fails to load ends the whole load, so the records after
-                    // it are not added.
-                    return;
+                    // A single item that fails to load is skipped, and the records after it are
+                    // still added.
+                    Logger.Error($"Failed to load item '{record.guid}' ({record.item_id}) for inventory of '{Entity.InstanceGuid}'");
+                    continue;
                 }
 
                 // Puts the item back in its saved slot; if that slot is missing or taken, it goes
@@ -163,8 +164,8 @@ namespace IXNOREN.Items
 
             if(Slots.Count > size)
             {
-                // Shrinks from the end. Items in removed slots leave the inventory without the
-                // leave event and without being unequipped.
+                // Shrinks from the end. Items in removed slots leave the inventory and are
+                // unequipped.
                 int index = Slots.Count - 1;
                 while(Slots.Count > size)
                 {
@@ -378,7 +379,12 @@ namespace IXNOREN.Items
             }
 
             Item removed = slot.Item;
-            // An equipped item is not unequipped on this path, unlike in Remove(Item).
+            // An equipped item is unequipped on this path, as in Remove(Item).
+            if(removed != null && removed.IsEquipped)
+            {
+                PaperDoll.Unequip(removed.EquippedTo);
+            }
+
             slot.RemoveItem();
 
             // Removal due to destruction raises only the slot update, not the leave event.
@@ -494,10 +500,15 @@ namespace IXNOREN.Items
                 return;
             }
 
-            // The target slot is overwritten without a check, so an item already there loses its
-            // slot. No enter or leave event is raised, only slot updates.
+            // An item already in the target slot moves into the moved item's old slot. No enter
+            // or leave event is raised, only slot updates.
+            Item displaced = newSlot.Item;
             itemSlot.RemoveItem();
             newSlot.SetItem(item);
+            if(displaced != null)
+            {
+                itemSlot.SetItem(displaced);
+            }
         }
 
         /// <summary>
