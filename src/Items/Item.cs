@@ -229,8 +229,8 @@ namespace IXNOREN.Items
 
         private Vector3 GetDropLocation(Guid inventoryOwner, GameObject proxyGo)
         {
-            // Falls back to looking up inventoryOwner when no owner is set; the later lines still
-            // read EntityOwner directly.
+            // Falls back to looking up inventoryOwner when no owner is set; the later lines read
+            // that resolved owner.
             var owner = EntityOwner ?? Systems.Entities.GetEntity(inventoryOwner);
             if (owner == null)
             {
@@ -242,11 +242,11 @@ namespace IXNOREN.Items
             var ownerPos = owner.transform.position + new Vector3(0f, 1f, 0f);
             // Forward is flattened to the XZ plane before scaling, so the two-unit offset stays
             // horizontal even when the owner is tilted.
-            var forwardAdjustment = new Vector3(EntityOwner.transform.forward.x, 0f, EntityOwner.transform.forward.z).normalized * 2f;
+            var forwardAdjustment = new Vector3(owner.transform.forward.x, 0f, owner.transform.forward.z).normalized * 2f;
 
             var desiredPosition = ownerPos + forwardAdjustment;
 
-            var gotBoundsA = PhysicsUtils.CalculateEnvelopingBox(EntityOwner.gameObject, out var ownerBounds, false);
+            var gotBoundsA = PhysicsUtils.CalculateEnvelopingBox(owner.gameObject, out var ownerBounds, false);
             var gotBoundsB = PhysicsUtils.CalculateEnvelopingBox(proxyGo, out var proxyBounds, false);
 
             if (gotBoundsA && gotBoundsB)
@@ -269,21 +269,21 @@ namespace IXNOREN.Items
 
                 // Sides are tried in order forward, right, left, back; the first with no obstacle
                 // wins.
-                if (GetDropLocationInDirection(ref ownerBounds, ref proxyBounds, EntityOwner.transform.forward, ref desiredPosition))
+                if (GetDropLocationInDirection(ref ownerBounds, ref proxyBounds, owner.transform.forward, ref desiredPosition))
                     return desiredPosition;
 
-                if (GetDropLocationInDirection(ref ownerBounds, ref proxyBounds, EntityOwner.transform.right, ref desiredPosition))
+                if (GetDropLocationInDirection(ref ownerBounds, ref proxyBounds, owner.transform.right, ref desiredPosition))
                     return desiredPosition;
 
-                if (GetDropLocationInDirection(ref ownerBounds, ref proxyBounds, -EntityOwner.transform.right, ref desiredPosition))
+                if (GetDropLocationInDirection(ref ownerBounds, ref proxyBounds, -owner.transform.right, ref desiredPosition))
                     return desiredPosition;
 
-                if (GetDropLocationInDirection(ref ownerBounds, ref proxyBounds, -EntityOwner.transform.forward, ref desiredPosition))
+                if (GetDropLocationInDirection(ref ownerBounds, ref proxyBounds, -owner.transform.forward, ref desiredPosition))
                     return desiredPosition;
 
                 // Last resort: the upward result is used whether or not the raycast hit, since its
                 // return value is ignored.
-                GetDropLocationInDirection(ref ownerBounds, ref proxyBounds, EntityOwner.transform.up, ref desiredPosition);
+                GetDropLocationInDirection(ref ownerBounds, ref proxyBounds, owner.transform.up, ref desiredPosition);
                 return desiredPosition;
             }
 
