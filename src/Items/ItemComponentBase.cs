@@ -6,12 +6,9 @@ namespace IXNOREN.Items
     public abstract class ItemComponentBase : IXNORENBehaviour, IItemEventHandler
     {
         /// <summary>
-        /// A new GUID is returned on each read, so two reads never compare equal.
+        /// A GUID generated once per instance and returned on every read.
         /// </summary>
-        public Guid InstanceGuid
-        {
-            get => Guid.NewGuid();
-        }
+        public Guid InstanceGuid { get; } = Guid.NewGuid();
         
         public Guid OwnerEntityId { get; private set; }
 
