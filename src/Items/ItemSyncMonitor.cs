@@ -35,9 +35,11 @@ namespace IXNOREN.Items
 
         ~ItemSyncMonitor()
         {
-            if (MonitoredItem?.Systems?.Items != null)
+            // Read once: the finalizer thread can run while the game manager is replaced.
+            var items = MonitoredItem?.Systems?.Items;
+            if (items != null)
             {
-                MonitoredItem.Systems.Items.Events.InventorySlotUpdatedEvent -= OnInventorySlotUpdated;
+                items.Events.InventorySlotUpdatedEvent -= OnInventorySlotUpdated;
             }
         }
 
@@ -87,6 +89,10 @@ namespace IXNOREN.Items
 
         public void OnDestruction()
         {
+            if (MonitoredItem?.Systems?.Items != null)
+            {
+                MonitoredItem.Systems.Items.Events.InventorySlotUpdatedEvent -= OnInventorySlotUpdated;
+            }
         }
 
         public void OnEnterInventory(Guid ownerInstanceGuid, int inventorySlotIndex)
@@ -128,6 +134,13 @@ namespace IXNOREN.Items
         /// </summary>
         private void OnInventorySlotUpdated(InventorySlot slot, InventorySlot.UpdateAction action)
         {
+            // A destroyed or unloaded item's monitor lets go of the event here.
+            if (MonitoredItem == null)
+            {
+                OnDestruction();
+                return;
+            }
+
             // Every monitor receives every slot event, so it filters for the slot holding its own
             // item. IsOpen is checked first so that an empty slot's Item is never read.
             if (slot.IsOpen ||
