@@ -73,7 +73,9 @@ namespace IXNOREN
             if (toInteractable != TargettedInteractable)
                 AlertOnHoverEnter(toInteractable, toInteractableGo);
 
-            if (toInteractable != null)
+            if (toInteractable != null && toInteractable != ProximityInteractable)
+                AlertOnProximityExit();
+            else if (toInteractable != null)
                 ProximityInteractable = null;
 
             InteractableHoverChangeEvent?.Invoke(fromInteractable, toInteractable, toInteractableGo);
