@@ -149,7 +149,7 @@ namespace IXNOREN.SaveLoad
                 data.Submeshes[i] = new MeshBinaryFileSubmesh
                 {
                     Topology = (int)Mesh.GetTopology(i),
-                    Indices = Mesh.GetTriangles(i)
+                    Indices = Mesh.GetIndices(i)
                 };
             }
             
@@ -171,6 +171,7 @@ namespace IXNOREN.SaveLoad
             Mesh.SetVertices(deserializedData.Vertices);
             Mesh.SetNormals(deserializedData.Normals);
             Mesh.SetUVs(0, deserializedData.UVs);
+            Mesh.subMeshCount = deserializedData.Submeshes.Length;
             for (int i = 0; i < deserializedData.Submeshes.Length; i++)
             {
                 // The submesh index i matches the order in which submeshes were written.
