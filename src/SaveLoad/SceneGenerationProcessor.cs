@@ -38,7 +38,7 @@ namespace IXNOREN.SaveLoad
                 do
                 {
                     yield return false;
-                } while (Parent.WorldGenerator.Status.Status == IXNOREN.World.WorldGenerationStatus.Generating);
+                } while (Parent.WorldGenerator != null && Parent.WorldGenerator.Status.Status == IXNOREN.World.WorldGenerationStatus.Generating);
 
                 while (!Parent.Wait())
                 {
@@ -133,7 +133,7 @@ namespace IXNOREN.SaveLoad
                 if (Parent.WorldGenerator == null)
                 {
                     Logger.Error($"Scene '{Parent.WorkingScene.Id}' world generator prefab missing WorldGenerator component.");
-                    // Leaves WorldGenerator null, which the later Status checks dereference.
+                    // Leaves WorldGenerator null, so the later Status check does not wait on it.
                     UnityEngine.Object.Destroy(go);
                     return;
                 }
