@@ -11,8 +11,7 @@ namespace IXNOREN.SaveLoad
         {
             public SceneUpdateProcessor(SceneLoader parent, bool waitForNear, bool waitForMedium, bool waitForFar) : base(parent) 
             {
-                // False skips waiting for that distance; the medium value is stored but never
-                // awaited.
+                // False skips waiting for that distance.
                 WaitingForEntitiesNear = waitForNear;
                 WaitingForEntitiesMedium = waitForMedium;
                 WaitingForEntitiesFar = waitForFar;
@@ -25,7 +24,7 @@ namespace IXNOREN.SaveLoad
                 do
                 {
                     yield return false;
-                } while (this.WaitingForEntitiesNear || this.WaitingForEntitiesFar);
+                } while (this.WaitingForEntitiesNear || this.WaitingForEntitiesMedium || this.WaitingForEntitiesFar);
 
                 // Goes straight to Finished without HandleFinished, so the timer, event
                 // subscription and scene flags are left as they were.
