@@ -125,6 +125,14 @@ namespace IXNOREN.Tests
             Assert.Contains("GameGui/BuildMenu/InfoPane/Panel/Recipe0/Name: Plank", screen);
             Assert.Contains("GameGui/BuildMenu/InfoPane/Panel/Recipe0/Count: 8 / 4", screen);
 
+            // Pointing at another buildable shows its own recipe while the pointer stays.
+            Command("point BuildableGrid (0, 0)");
+            Command("frames 2");
+            screen = Example.Program.ShowScreen();
+            Assert.Contains("GameGui/BuildMenu/InfoPane/Panel/Name: Wooden Foundation", screen);
+            Assert.Contains("GameGui/BuildMenu/InfoPane/Panel/Recipe0/Count: 8 / 3", screen);
+            Command("point");
+
             Tap("CloseMenu");
             Command("frames 5");
 

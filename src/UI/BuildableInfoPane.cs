@@ -37,10 +37,18 @@ namespace IXNOREN.UI
             Systems.Gui.Events.GuiIconButtonHoverEndEvent        += OnGuiIconButtonHoverEnded;
         }
 
+        private void OnDestroy()
+        {
+            Systems.Gui.Events.BuildableResourceInvokedEvent     -= OnBuildableResourceInvoked;
+            Systems.Gui.Events.GuiIconButtonHoverStartEvent      -= OnGuiIconButtonHoverStarted;
+            Systems.Gui.Events.GuiIconButtonHoverEndEvent        -= OnGuiIconButtonHoverEnded;
+        }
+
         private void FixedUpdate()
         {
             // Recipe can change due to inventory changes.
-            UpdateRecipeRows( Systems.Build.BuildableDescriptors.GetSharedDescriptor(LastInvokedBuildable) );
+            var buildableId = LastHoveredBuildable?.GuiView?.Resource is BuildableGuiResource hovered ? hovered.BuildableId : LastInvokedBuildable;
+            UpdateRecipeRows( Systems.Build.BuildableDescriptors.GetSharedDescriptor(buildableId) );
         }
 
         private void OnBuildableResourceInvoked( BuildableGuiResource trigger, BuildSet set, string buildableId )
