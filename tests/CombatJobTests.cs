@@ -166,6 +166,13 @@ namespace IXNOREN.Tests
             Assert.Contains("GameGui/Hud/PlayerState/Health/Current: 0", screen);
             Assert.Contains("GameGui/DeathScreen/Holder/Message: You have died.", screen);
 
+            // Another character's death while the screen runs leaves it running.
+            var villager = GameObject.Find("Villager(Clone)").GetComponent<CharacterEntity>();
+            villager.Stats.EnqueueModification(new StatModificationDescriptor(StatType.Health, -1000f, villager.InstanceGuid, Raider.InstanceGuid));
+            Command("frames 3");
+            Assert.False(villager.Stats.IsAlive);
+            Assert.Contains("GameGui/DeathScreen/Holder/Message: You have died.", Example.Program.ShowScreen());
+
             RunFramesUntil(() => Game.Input.CurrentMode == InputMode.Game);
             Assert.InRange(Vector3.Distance(Player.transform.position, GameObject.Find("RespawnPoint(Clone)").transform.position), 0f, 1f);
             Command("frames 200");

@@ -100,6 +100,15 @@ namespace IXNOREN.UI
             return true;
         }
 
+        private void OnDestroy()
+        {
+            if(HasRunOnce == true)
+            {
+                Systems.Entities.Events.CharacterDeathEvent -= OnCharacterDeath;
+                Systems.Entities.Events.PlayerRespawnEvent -= OnPlayerRespawn;
+            }
+        }
+
         private void HandleWait(float sinceState)
         {
             if (sinceState >= WaitTime)
@@ -182,10 +191,14 @@ namespace IXNOREN.UI
 
         private void OnCharacterDeath(Guid entityId, bool isPlayer)
         {
+            if(isPlayer == false)
+            {
+                return;
+            }
+
             // Alpha is reset before showing the screen so no frame shows it fully opaque.
             FadeElements(0);
-            // Non-player deaths hide the holder, which leaves Update idle even though State is set
-            // to Wait.
+            // Only player deaths reach this point, so the holder is shown.
             ScreenHolder.SetActive(isPlayer);
             HasTriggeredRespawn = false;
             State = ScreenState.Wait;
