@@ -66,27 +66,33 @@ namespace IXNOREN.UI
                 }
             }
             
+            // The authored alphas are read at setup, so nothing is written before it.
+            if(IsSetup == false)
+            {
+                return;
+            }
+
             // Update opacity
             if(Button?.Text != null)
             {
                 // Lerps from 0 up to the authored alpha; halfway through a 0.5 s fade a target of
                 // 0.8 gives 0.4.
-                Button.Text.color.SetA(Mathf.Lerp(0, ButtonTextColorA, progress));
+                Button.Text.color = Button.Text.color.SetA(Mathf.Lerp(0, ButtonTextColorA, progress));
             }
             
             if(Button?.Background != null)
             {
-                Button.Background.color.SetA(Mathf.Lerp(0, ButtonBackgroundColorA, progress));
+                Button.Background.color = Button.Background.color.SetA(Mathf.Lerp(0, ButtonBackgroundColorA, progress));
             }
 
             if(Text != null)
             {
-                Text.color.SetA(Mathf.Lerp(0, TextColorA, progress));
+                Text.color = Text.color.SetA(Mathf.Lerp(0, TextColorA, progress));
             }
 
             if(Image != null)
             {
-                Image.color.SetA(Mathf.Lerp(0, ImageColorA, progress));
+                Image.color = Image.color.SetA(Mathf.Lerp(0, ImageColorA, progress));
             }
         }
     }
