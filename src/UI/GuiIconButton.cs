@@ -411,8 +411,8 @@ namespace IXNOREN.UI
 
         /// <summary>
         /// Onto an occupied watcher, the drag tries combine first, then swap; if neither is allowed
-        /// it does nothing and the source keeps its resource. Onto an empty or non-watcher target,
-        /// the resource moves and the source view is cleared.
+        /// it does nothing and the source keeps its resource. Onto an empty target that accepts drops,
+        /// the resource moves and the source view is cleared; otherwise InvalidTargetAction decides.
         /// </summary>
         protected void OnDragTransfer(IDragonDrop destination)
         {
@@ -435,8 +435,12 @@ namespace IXNOREN.UI
                 }
             }
 
+            bool accepted = destination is IGuiWatcher && destination.DropBehavior == DropBehaviorType.Allowed;
             UpdateWatcher(destination);
-            GuiView.Clear(true);
+            if (accepted)
+            {
+                GuiView.Clear(true);
+            }
         }
 
         protected void OnDragTransferInGroupShareOutOfGroup(IDragonDrop destination)
@@ -506,7 +510,7 @@ namespace IXNOREN.UI
 
             var proxySource = (GuiIconButton)source;
             ActiveImage = proxySource.ActiveImage;
-            IconTint.a = 0.75f;
+            ActiveTint.a = 0.75f;
             BackgroundTint.a = 0.0f;
             BorderTint.a = 0.0f;
 
