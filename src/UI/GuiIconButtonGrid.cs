@@ -200,6 +200,11 @@ namespace IXNOREN.UI
 
         public void ClearAllViews()
         {
+            if (ButtonRows == null)
+            {
+                return;
+            }
+
             foreach (GuiIconButtonRow row in ButtonRows)
             {
                 row.ClearAllViews();
