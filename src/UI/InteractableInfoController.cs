@@ -52,6 +52,12 @@ namespace IXNOREN.UI
             Text.text = string.Empty;
         }
 
+        private void OnDestroy()
+        {
+            PlayerInteractableHandler.InteractableHoverChangeEvent -= OnInteractableHoverChange;
+            PlayerInteractableHandler.InteractableProximityChangeEvent -= OnInteractableProximityChange;
+        }
+
         // We need the updated transform numbers here for the size changes
         private void Update()
         {
