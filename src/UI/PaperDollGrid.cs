@@ -40,6 +40,12 @@ namespace IXNOREN.UI
             Systems.Items.Events.ItemUnequippedEvent += OnItemUnequipped;
         }
 
+        private void OnDestroy()
+        {
+            Systems.Items.Events.ItemEquippedEvent -= OnItemEquipped;
+            Systems.Items.Events.ItemUnequippedEvent -= OnItemUnequipped;
+        }
+
 
         // --------------------------------------------------------------------------------------------------------------------
         // METHODS
