@@ -43,6 +43,15 @@ namespace IXNOREN.UI
             IsRegistered = true;
         }
 
+        private void OnDestroy()
+        {
+            if (!IsRegistered)
+                return;
+
+            Systems.Saves.Events.SaveTriggeredEvent -= OnSave;
+            IsRegistered = false;
+        }
+
         private void OnSave( SaveAction action )
         {
             if (action == SaveAction.WorldGeneration)
