@@ -10,6 +10,7 @@ namespace IXNOREN.UI
         public TerraformMode TerraformMode { get; private set; }
         public void Initialize(TerraformMode terraformMode, UnityEngine.Texture2D icon)
         {
+            TerraformMode = terraformMode;
             // GuiView must already be set, so this only works after the grid has bound the views.
             GuiView.SetResource(new TerraformGuiResource(terraformMode, icon));
         }
