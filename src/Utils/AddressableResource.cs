@@ -1,3 +1,4 @@
+using System.Threading;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.ResourceManagement.AsyncOperations;
@@ -16,6 +17,8 @@ namespace IXNOREN.Utils
         public T Resource;
 
         private AsyncOperationHandle<T> Handle;
+
+        private readonly SynchronizationContext Context = SynchronizationContext.Current;
 
         public bool Ready => Handle.IsValid();
 
@@ -36,7 +39,7 @@ namespace IXNOREN.Utils
 
         ~AddressableResource()
         {
-            Unload();
+            Context?.Post(_ => Unload(), null);
         }
 
         public void SetResourceAndHandle(T resource, AsyncOperationHandle<T> handle)
