@@ -40,6 +40,7 @@ namespace IXNOREN.Utils
                 Elements.Add(data[i]);
                 // Null entries start as empty slots, so indices of the input list are preserved.
                 Occupied.Add(data[i] != null);
+                if (data[i] != null) { ++Count; }
             }
         }
 
