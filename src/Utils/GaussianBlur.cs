@@ -44,8 +44,8 @@ namespace IXNOREN.Utils
             float[,] blurArray = new float[width, height];
 
             // Integer division: when width or height is not a multiple of subdivisions, the last
-            // rows and columns stay 0. For example, width 10 with 3 subdivisions gives slices of
-            // 3, so columns 9 and up are not written. Subdivisions must be at least 1.
+            // tile in each row and column also covers the remaining rows and columns.
+            // Subdivisions must be at least 1.
             int sliceX = width / subdivisions;
             int sliceY = height / subdivisions;
 
@@ -57,8 +57,8 @@ namespace IXNOREN.Utils
                     job.Kernel = Kernel;
                     job.Width = width;
                     job.Height = height;
-                    job.SliceX = sliceX;
-                    job.SliceY = sliceY;
+                    job.SliceX = (x == subdivisions - 1) ? width - sliceX * x : sliceX;
+                    job.SliceY = (y == subdivisions - 1) ? height - sliceY * y : sliceY;
                     job.StartX = sliceX * x;
                     job.StartY = sliceY * y;
                     job.Source = data;
