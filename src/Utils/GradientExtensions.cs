@@ -6,6 +6,16 @@ namespace IXNOREN.Utils
 {
     public static class GradientExtensions
     {
+        // Unity's documented maximum of color keys and of alpha keys per gradient.
+        private const int MaxGradientKeys = 8;
+
+        private static T[] LimitKeys<T>(List<T> keys, System.Func<T, float> time)
+        {
+            var sorted = keys.OrderBy(time).ToList();
+            if (sorted.Count <= MaxGradientKeys) return sorted.ToArray();
+            return Enumerable.Range(0, MaxGradientKeys)
+                .Select(i => sorted[i * (sorted.Count - 1) / (MaxGradientKeys - 1)]).ToArray();
+        }
         /// <summary>
         /// Builds a new gradient from the source's keys, so later edits to either gradient leave
         /// the other unchanged.
@@ -78,8 +88,8 @@ namespace IXNOREN.Utils
             // Finalize
             var f_gradient = new Gradient();
             // Unity limits how many keys a gradient holds. Two gradients with many keys at
-            // different times can together go over that limit.
-            f_gradient.SetKeys(colorKeys.ToArray(), alphaKeys.ToArray());
+            // different times can together go over that limit, so evenly spaced keys are kept.
+            f_gradient.SetKeys(LimitKeys(colorKeys, k => k.time), LimitKeys(alphaKeys, k => k.time));
 
             return f_gradient;
         }
