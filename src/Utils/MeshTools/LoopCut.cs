@@ -70,7 +70,7 @@ namespace IXNOREN.Utils.MeshTools {
                 // Clamp keeps the blend weight within 0..1.
                 var t = Mathf.Clamp01 (distance / Vector3.Distance (p0, p1)); // interpolate value between v0 and v1
 
-                var n = (n0 * t + n1 * (1f - t)).normalized;
+                var n = (n0 * (1f - t) + n1 * t).normalized;
 
                 Points.Add (new LoopCutPoint (p.Value, n));
             }
@@ -259,7 +259,7 @@ namespace IXNOREN.Utils.MeshTools {
             // Local distance is measured from A, otherwise from the loop start; clamping returns
             // an endpoint outside the edge. Example: DistanceToA 3, Length 2, distance 4 gives t
             // 0.5.
-            var t = Mathf.Clamp01((isLocalSpace ? distance : distance - DistanceToA) / Length);
+            var t = Length > 0f ? Mathf.Clamp01((isLocalSpace ? distance : distance - DistanceToA) / Length) : 0f;
 
             return new LoopCutPoint (Vector3.Lerp(A.Position, B.Position, t), Vector3.Lerp(A.Normal, B.Normal, t).normalized);
         }
