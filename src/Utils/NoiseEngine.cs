@@ -42,12 +42,10 @@ namespace IXNOREN.Utils
             var totalWidth                      = stepSizeX * steps;
             var totalHeight                     = stepSizeY * steps;
 
-            var subNoiseWidth                   = totalWidth / subdivisions;
-            var subNoiseHeight                  = totalHeight / subdivisions;
-            // Integer division. When steps is not a multiple of subdivisions, the last rows and
-            // columns are never written and keep 0. For example, steps 100 with 3 subdivisions
-            // fills 99 per side. Subdivisions 0 divides by zero.
-            var subSteps                        = steps / subdivisions;
+            // Rounded up. When steps is not a multiple of subdivisions, the last block is moved
+            // back so it ends on the grid edge and overlaps its neighbour. For example, steps 100
+            // with 3 subdivisions uses blocks of 34. Subdivisions 0 divides by zero.
+            var subSteps                        = (steps + subdivisions - 1) / subdivisions;
 
             for(var y = 0; y < subdivisions; ++y) {
                 for(var x = 0; x < subdivisions; ++x) {
@@ -60,10 +58,10 @@ namespace IXNOREN.Utils
                         TotalWidth              = totalWidth,
                         TotalHeight             = totalHeight,
                         Steps                   = subSteps,
-                        StartX                  = x * subSteps,
-                        StartY                  = y * subSteps,
-                        OffsetX                 = xOffset + subNoiseWidth * x,
-                        OffsetY                 = yOffset + subNoiseHeight * y,
+                        StartX                  = Mathf.Min(x * subSteps, steps - subSteps),
+                        StartY                  = Mathf.Min(y * subSteps, steps - subSteps),
+                        OffsetX                 = xOffset + stepSizeX * Mathf.Min(x * subSteps, steps - subSteps),
+                        OffsetY                 = yOffset + stepSizeY * Mathf.Min(y * subSteps, steps - subSteps),
                         StepSizeX               = stepSizeX,
                         StepSizeY               = stepSizeY,
                         Tileable                = this.Tileable,
@@ -125,8 +123,8 @@ namespace IXNOREN.Utils
 
                     // We need to normalize our coordinate within its total width and height first
                     // then we scale it to our tile periods.
-                    float s         = dx / TotalWidth;
-                    float t         = dy / TotalHeight;
+                    float s         = MathUtils.Fract(dx / TotalWidth);
+                    float t         = MathUtils.Fract(dy / TotalHeight);
 
                     // A point halfway across, e.g. dx 1.28 of 2.56, gives s 0.5, which is 2 with
                     // TilePeriod 4.
