@@ -516,8 +516,8 @@ namespace IXNOREN.Utils
         }
 
         /// <summary>
-        /// A point counts as inside only if rays cast from it in all six axis directions hit the
-        /// collider within maxDistance. One miss returns false.
+        /// A point counts as inside only if rays cast back toward it from maxDistance away along
+        /// all six axis directions hit the collider before reaching it. One miss returns false.
         /// </summary>
         public static bool IsPointInCollider(Collider collider, Vector3 point, float maxDistance = 1000f)
         {
@@ -533,7 +533,7 @@ namespace IXNOREN.Utils
 
             for (var i = 0; i < origins.Length; ++i)
             {
-                if (!collider.Raycast(new Ray(point, origins[i]), out _, maxDistance))
+                if (!collider.Raycast(new Ray(point + origins[i] * maxDistance, -origins[i]), out _, maxDistance))
                 {
                     return false;
                 }
