@@ -246,6 +246,9 @@ namespace IXNOREN.Utils
         public static float[,,] Generate3D(int dimensions, SimplexNoise simplex, WorleyNoise worley, int seed, float mix, float distortion, float simplexPeriod, bool normalized, ThreadPool threads)
         {
             float[,,] noise = new float[dimensions, dimensions, dimensions];
+            worley.Seed = seed;
+            worley.Tiled = true;
+            simplex.Seed = seed;
 
             // The grid is cut into 4 blocks per axis, 64 jobs in all. Each job owns a cube of
             // localDimensions cells, so no two jobs write the same cell of the shared array.
@@ -332,9 +335,9 @@ namespace IXNOREN.Utils
                 // Reset on every run so the range reflects only this run.
                 MinValue = 1;
                 MaxValue = 0;
-                // Each pass is skipped when its weight in the blend is zero: Mix 0 leaves plain
-                // Worley, and Mix 1 skips the Worley pass.
-                if (Mix < 1f)
+                // Each pass is skipped when it is not needed: Mix 0 leaves plain Worley, and
+                // Mix 1 without distortion skips the Worley pass.
+                if (Mix < 1f || Distortion != 0f)
                 {
                     Generate3DWorley();
                 }
@@ -347,8 +350,8 @@ namespace IXNOREN.Utils
 
             private void Generate3DWorley()
             {
-                // Both passes call SetMinMax, so when both run the range also covers the Worley
-                // values from before blending.
+                // The Worley pass records the range only when the Simplex pass will not run, so
+                // the range covers only final values.
                 float increment = 1f / TotalDimensions;
                 for (int k = OffsetZ; k < OffsetZ + LocalDimensions; k++)
                 {
@@ -361,7 +364,8 @@ namespace IXNOREN.Utils
                             float z = increment * k;
 
                             Noise[i, j, k] = Worley.GetValue(x, y, z);
-                            SetMinMax(Noise[i, j, k]);
+                            if (Mix <= 0f)
+                                SetMinMax(Noise[i, j, k]);
                         }
                     }
                 }
