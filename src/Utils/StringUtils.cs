@@ -3,8 +3,7 @@ namespace IXNOREN.Utils
     public static class StringUtils
     {
         /// <summary>
-        /// Allows ASCII letters and the listed URL punctuation. Digits and '%' are not in the list,
-        /// so they return false.
+        /// Allows ASCII letters, digits and the listed URL punctuation, including '%'.
         /// </summary>
         public static bool IsValidUrlCharacter(char c)
         {
@@ -62,6 +61,17 @@ namespace IXNOREN.Utils
                 case 'x':
                 case 'y':
                 case 'z':
+                case '0':
+                case '1':
+                case '2':
+                case '3':
+                case '4':
+                case '5':
+                case '6':
+                case '7':
+                case '8':
+                case '9':
+                case '%':
                 case '!':
                 case '#':
                 case '$':
