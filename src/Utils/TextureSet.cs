@@ -39,7 +39,7 @@ namespace IXNOREN.Utils
 
       public bool TryGetIndex(string name, out int index)
       {
-         if (!string.IsNullOrEmpty(name) && textures.TryGetValue(name, out var record))
+         if (name != null && textures.TryGetValue(name, out var record))
          {
             index = record.index;
             return true;
