@@ -441,12 +441,11 @@ namespace IXNOREN.Utils
       }
 
       /// <summary>
-      /// Transposes while reading alpha, so the result is indexed [y, x]; a non-square image needs
-      /// a transposed destination size.
+      /// Transposes while reading alpha, so the result is indexed [y, x] and sized [height, width].
       /// </summary>
       public static float[,] TextureFloatArrayAFlip(Texture2D image)
       {
-         float[,] floatArray = new float[image.width, image.height];
+         float[,] floatArray = new float[image.height, image.width];
          Color[] src = image.GetPixels(0, 0, image.width, image.height);
          for (int y = 0; y < image.height; y++)
          {
@@ -476,9 +475,8 @@ namespace IXNOREN.Utils
       {
          int width = heightmap.GetLength(0);
          int height = heightmap.GetLength(1);
-         // The buffer is allocated [height, width] but written [x, y], so it only lines up for
-         // square heightmaps.
-         var tempMap = new float[height, width];
+         // The buffer is allocated and written [x, y], matching the heightmap layout.
+         var tempMap = new float[width, height];
          for (int y = 0; y < height; y++)
          {
             for (int x = 0; x < width; x++)
@@ -493,7 +491,7 @@ namespace IXNOREN.Utils
       {
          int width = heightmap.GetLength(0);
          int height = heightmap.GetLength(1);
-         var tempMap = new float[height, width];
+         var tempMap = new float[width, height];
          for (int y = 0; y < height; y++)
          {
             for (int x = 0; x < width; x++)
@@ -706,15 +704,15 @@ namespace IXNOREN.Utils
       public static void FillFloatArrayFromRFloatTexture(this Texture2D source, float[,] destination, ThreadPool threads)
       {
          var sourceArrayRef = new NativeArrayFloatRef() { Width = source.width, Height = source.height, Data = source.GetRawTextureData<float>() };
-         // Splits into an 8x8 grid of tiles; sizes not divisible by 8 leave the trailing rows and
-         // columns unfilled, e.g. 100 gives step 12 and covers only 96.
+         // Splits into an 8x8 grid of tiles; the last row and column of tiles extend to the
+         // texture edge, so sizes not divisible by 8 are fully covered.
          int xStep = source.width / 8;
          int yStep = source.height / 8;
          for (int y = 0; y < 8; ++y)
          {
             for (int x = 0; x < 8; ++x)
             {
-               threads.EnqueueJob(new RawRFloatTextureToFloatArrayJob() { Source = sourceArrayRef, Destination = destination, StartX = x * xStep, EndX = x * xStep + xStep, StartY = y * yStep, EndY = y * yStep + yStep });
+               threads.EnqueueJob(new RawRFloatTextureToFloatArrayJob() { Source = sourceArrayRef, Destination = destination, StartX = x * xStep, EndX = x == 7 ? source.width : x * xStep + xStep, StartY = y * yStep, EndY = y == 7 ? source.height : y * yStep + yStep });
             }
          }
          // Waits for every tile so the native data is not used after the method returns.
