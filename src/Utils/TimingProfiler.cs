@@ -88,11 +88,11 @@ namespace IXNOREN.Utils {
                 }
             }
 
-            total = (long)new System.TimeSpan(total).TotalMilliseconds;
+            total = (long)(total * 1000.0 / System.Diagnostics.Stopwatch.Frequency);
 
             //Format the RecordSummary timing values into milliseconds and append it to the summaries.
             foreach (var summaryPair in summaries) {
-                summaryPair.Value.ElapsedMs = (long)new System.TimeSpan (summaryPair.Value.ElapsedMs).TotalMilliseconds;
+                summaryPair.Value.ElapsedMs = (long)(summaryPair.Value.ElapsedMs * 1000.0 / System.Diagnostics.Stopwatch.Frequency);
                 // Computed from the already truncated milliseconds: 10 ms over 3 calls gives about
                 // 3.33.
                 summaryPair.Value.MsPerInvocation = summaryPair.Value.ElapsedMs / (double)summaryPair.Value.Invocations;
