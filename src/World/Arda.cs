@@ -16,7 +16,7 @@ namespace IXNOREN.World
     public class Arda : ISaveable<ArdaSection>
     {
         public const float WORLD_DIMENSIONS = 32768.0f;
-        public const float ONE_OVER_WORLD_DIMENSIONS = 6.1e-05f;
+        public const float ONE_OVER_WORLD_DIMENSIONS = 1.0f / WORLD_DIMENSIONS;
         /// <summary>
         /// 16384 world units.
         /// </summary>
