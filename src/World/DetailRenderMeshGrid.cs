@@ -11,7 +11,7 @@ namespace IXNOREN.World
 		private GameObject Target;
 
 		private Vector3 LastPosition;
-		private (int, int) CurrentTerrainIndex;
+		private (int, int) CurrentTerrainIndex = (int.MinValue, int.MinValue);
 		
 		private const float DistanceThreshold = 1f;
 
