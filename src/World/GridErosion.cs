@@ -76,7 +76,7 @@ namespace IXNOREN.World
 
             for (int z = 0; z < this.Dimensions; z++)
                 for (int x = 0; x < this.Dimensions; x++)
-                    this.Heights[x, z] = (source[x, z] * this.MaxHeight) + this.MinHeight;
+                    this.Heights[x, z] = (source[x, z] * this.MinMaxDelta) + this.MinHeight;
         }
 
         private void ConvertWorldHeightsTo01(float[,] destination)
@@ -85,7 +85,7 @@ namespace IXNOREN.World
 
             for (int z = 0; z < this.Dimensions; z++)
                 for (int x = 0; x < this.Dimensions; x++)
-                    destination[x, z] = Mathf.Clamp01(this.Heights[x, z] * reciprocalMinMaxDelta);
+                    destination[x, z] = Mathf.Clamp01((this.Heights[x, z] - this.MinHeight) * reciprocalMinMaxDelta);
         }
 
         private void SimulateErosion(float[,] tempHeights, float[,] sediment, float[,] water, float[,] velocity, ErosionResult result)
@@ -110,7 +110,7 @@ namespace IXNOREN.World
                     float hd = SafeSampleWorldHeight(heights, x, z - 1);
 
                     // Calculate gradient
-                    Vector3 normal = new Vector3(hl - hr, 0f, hu - hd);
+                    Vector3 normal = new Vector3(hl - hr, 0f, hd - hu);
                     normal.Normalize();
 
                     // Adding 0.5 and truncating rounds to the nearest neighbour cell, diagonals
@@ -139,6 +139,8 @@ namespace IXNOREN.World
                         // Flow out to the neighbor
                         water[destinationX, destinationZ] += water[x, z];
                         sediment[destinationX, destinationZ] += sediment[x, z];
+                        water[x, z] = 0f;
+                        sediment[x, z] = 0f;
                     }
 
                     // Use gravity and the height difference to calculate the flow speed
@@ -160,15 +162,16 @@ namespace IXNOREN.World
             float deposited = 0;
 
             if (heightDelta < 0f)
-                deposited = Math.Min(heightDelta, sediment[x, z]);
+                deposited = Math.Min(-heightDelta, sediment[x, z]);
             else if (sediment[x, z] > sedimentCapacity)
                 deposited = this.DepositionRate * (sediment[x, z] - sedimentCapacity);
             else
                 deposited = this.ErosionRate * (sediment[x, z] - sedimentCapacity);
 
-            // Deposition can never exceed the climb to the target, so a cell is not built up past
-            // its neighbour.
-            deposited = Math.Max(-heightDelta, deposited);
+            // Erosion can never exceed the drop to the target, so a cell is not cut below its
+            // neighbour.
+            if (heightDelta >= 0f)
+                deposited = Math.Max(-heightDelta, deposited);
 
             return deposited;
         }
