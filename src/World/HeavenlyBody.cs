@@ -139,8 +139,8 @@ namespace IXNOREN.World
             }
             // Scale is never overridden by weather, only colors and intensity.
             CurrentScaleFactor = Mathf.Lerp(HorizonScaleFactor, ZenithScaleFactor, interpolatedScaleFactor); 
-            // Renderer is not null-checked here, unlike in UpdateBounds.
-            Renderer.material.SetColor("_EmissionTint", CurrentSurfaceColor);
+            // Renderer is null-checked here, as in UpdateBounds.
+            if (Renderer != null) { Renderer.material.SetColor("_EmissionTint", CurrentSurfaceColor); }
         }
 
         /// <summary>
