@@ -77,7 +77,7 @@ namespace IXNOREN.World.Navigation.WorldGraph
         /// The graph counts as scanned once any segment holds nodes. HasNodes reads GraphSegments
         /// without a null check, so it must not be called before generation.
         /// </summary>
-        public override bool isScanned => HasNodes();
+        public override bool isScanned => GraphSegments != null && HasNodes();
 
         public bool HasNodes()
         {
@@ -362,9 +362,7 @@ namespace IXNOREN.World.Navigation.WorldGraph
                 return;
             }
 
-            // Walks TerrainNodes.GetLength(0) steps of StepSize each. With a step above 1, the
-            // index (segX + i * StepSize) runs past the node array. Keep StepSize at 1, or change
-            // the loop bound, when altering GridStepSize.
+            // TerrainNodes are StepSize apart already, so the edge is walked one node at a time.
             for (var i = 0; i < segment.TerrainNodes.GetLength(0); i++)
             {
                 var incrX = i * incX;
@@ -396,19 +394,19 @@ namespace IXNOREN.World.Navigation.WorldGraph
             {
                 case NavigationNodeDirection.Left:
                 {
-                    return (0, 0, max, 0, 0, segment.StepSize);
+                    return (0, 0, max, 0, 0, 1);
                 }
                 case NavigationNodeDirection.Right:
                 {
-                    return (max, 0, 0, 0, 0, segment.StepSize);
+                    return (max, 0, 0, 0, 0, 1);
                 }
                 case NavigationNodeDirection.Upper:
                 {
-                    return (0, max, 0, 0, segment.StepSize, 0);
+                    return (0, max, 0, 0, 1, 0);
                 }
                 case NavigationNodeDirection.Lower:
                 {
-                    return (0, 0, 0, max, segment.StepSize, 0);
+                    return (0, 0, 0, max, 1, 0);
                 }
                 default:
                     throw new Exception("Invalid NavigationNodeDirection specified.");
