@@ -44,11 +44,13 @@ namespace IXNOREN.World.Navigation.WorldGraph
         }
 
         /// <summary>
-        /// Unlike the overload that takes a node, this one does not guard against null connections.
+        /// Like the overload that takes a node, this one returns false when there are no connections.
         /// </summary>
         public bool IsConnectedTo(WorldGraphSegment segment)
         {
             var connections = this.connections;
+            if (connections == null)
+                return false;
 
             foreach (var connection in connections)
             {
@@ -275,8 +277,9 @@ namespace IXNOREN.World.Navigation.WorldGraph
             if (connections == null || connections.Length <= index)
                 return;
             
-            // ConnectionUpdatedAt is only allocated by AddConnection. Nodes whose links were
-            // written directly by the generation job have no stamp array.
+            // Nodes whose links were written directly by the generation job get their stamp
+            // array allocated here on first use.
+            EnsureConnectionStamps();
             if (ConnectionUpdatedAt[index] == Time.frameCount)
                 return;
             
@@ -330,10 +333,20 @@ namespace IXNOREN.World.Navigation.WorldGraph
                 if (connection.node == connectionTo)
                 {
                     connections[i].shapeEdgeInfo = Pathfinding.Connection.PackShapeEdgeInfo(active, active);
+                    EnsureConnectionStamps();
                     ConnectionUpdatedAt[i] = Time.frameCount;
                     return;
                 }
             }
+        }
+
+        private void EnsureConnectionStamps()
+        {
+            if (ConnectionUpdatedAt != null)
+                return;
+
+            ConnectionUpdatedAt = new int[connections.Length];
+            Array.Fill(ConnectionUpdatedAt, -1);
         }
     }
 }
