@@ -55,7 +55,7 @@ namespace IXNOREN.World.Navigation.WorldGraph
             // remainder, e.g. 100 / 3 gives 33 nodes per side covering 99 units.
             NodesPerDimension         = dimensions / StepSize;
             // Also integer division; with Dimensions 100 each sub-segment covers 12 units, so
-            // local coordinates 96..99 map to index 8, which lies outside the 8x8 array.
+            // local coordinates 96..99 are clamped into the last sub-segment of the 8x8 array.
             DynamicSegmentDimensions  = Dimensions / DynamicSegmentsPerDimension;
 
             WorldOffsetX = IndexX * dimensions;
@@ -154,7 +154,7 @@ namespace IXNOREN.World.Navigation.WorldGraph
             var (localX, localZ) = TransformWorldToLocal(x, z);
             // Example: with StepSize 4 and WorldOffsetX 64, world x 70.9 truncates to 70, local 6,
             // index 1.
-            return (localX / StepSize, localZ / StepSize);
+            return (Mathf.Min(localX / StepSize, NodesPerDimension - 1), Mathf.Min(localZ / StepSize, NodesPerDimension - 1));
         }
 
         public (int x, int z) TransformWorldToLocal(Vector3 positionWS) => TransformWorldToLocal(positionWS.x, positionWS.z);
@@ -174,7 +174,8 @@ namespace IXNOREN.World.Navigation.WorldGraph
         }
 
         private (int indexX, int indexZ) TransformLocalToSubSegmentIndex(int localX, int localZ) =>
-            (localX / DynamicSegmentDimensions, localZ / DynamicSegmentDimensions);
+            (Mathf.Min(localX / DynamicSegmentDimensions, DynamicSegmentsPerDimension - 1),
+             Mathf.Min(localZ / DynamicSegmentDimensions, DynamicSegmentsPerDimension - 1));
 
 
         private (WorldGraphNode node, Vector3 position, float distanceSqr) GetNearestTerrainNode(Vector3 targetPosition, float maxDistanceSqr)
@@ -323,8 +324,9 @@ namespace IXNOREN.World.Navigation.WorldGraph
             }
 
             // Replaces both arrays, so all terrain and dynamic nodes are dropped; DynamicNodeMap
-            // is not cleared and still maps old guids to the discarded segments.
+            // is cleared so no old guids map to the discarded segments.
             ResetNodes();
+            DynamicNodeMap.Clear();
         }
 
         public List<WorldGraphNode> GetNodes(Bounds bounds, bool fetchTerrainNodes = true, bool fetchDynamicNodes = true, float minDistance = 0f)
@@ -519,22 +521,25 @@ namespace IXNOREN.World.Navigation.WorldGraph
 
                 if (p.NodeType == WorldGraphNode.WorldGraphNodeType.Terrain)
                 {
-                    // The post-increment counts a node even when it is rejected, so the counter
-                    // overshoots the number of actual connections.
-                    if (outgoingTerrainConnections++ >= request.MaxTerrainConnections)
+                    if (outgoingTerrainConnections >= request.MaxTerrainConnections)
                         continue;
                 }
 
                 if (p.NodeType == WorldGraphNode.WorldGraphNodeType.Dynamic)
                 {
-                    if (outgoingDynamicConnections++ >= request.MaxDynamicConnections)
+                    if (outgoingDynamicConnections >= request.MaxDynamicConnections)
                         continue;
                 }
 
-                // The total check runs after per-type counters were already incremented, so a
-                // candidate turned away here still consumes budget.
+                // The total check runs before the per-type counters are incremented, so only
+                // actual connections consume budget.
                 if (outgoingTerrainConnections + outgoingDynamicConnections >= request.MaxConnections)
                     continue;
+
+                if (p.NodeType == WorldGraphNode.WorldGraphNodeType.Terrain)
+                    outgoingTerrainConnections++;
+                else if (p.NodeType == WorldGraphNode.WorldGraphNodeType.Dynamic)
+                    outgoingDynamicConnections++;
 
                 // Actually connect the nodes
                 var cost = (uint)(p.position - node.position).costMagnitude;
@@ -654,9 +659,8 @@ namespace IXNOREN.World.Navigation.WorldGraph
                 // so that the forcefully pruned edges when offloading segments are identical when loaded once again.
                 node.UpdateConnectionTo(oneWayDirectionIndex, collisionMask);
 
-                // The stop condition compares the total against MaxTerrainConnections, not
-                // MaxConnections.
-                if (outgoingTerrainConnections + outgoingDynamicConnections >= request.MaxTerrainConnections)
+                // The stop condition compares the total against MaxConnections.
+                if (outgoingTerrainConnections + outgoingDynamicConnections >= request.MaxConnections)
                     return;
             }
         }
