@@ -80,17 +80,21 @@ namespace IXNOREN.World
                 {
                     // Jobs share the Random instance, the heightmap and the result, and particles
                     // can run in any order.
-                    var particle = new ErosionParticle((int)spawnPoint.x, (int)spawnPoint.y, Erosion.Speed, Erosion.Rng, Erosion.Resolution);
-
-                    for (int iteration = 0; iteration < Erosion.MaxIterations; iteration++)
+                    lock (this.Erosion.SyncRoot)
                     {
-                        if (this.Erosion.SimulateParticle(particle, this.Result, iteration))
-                            break;
+                        var particle = new ErosionParticle((int)spawnPoint.x, (int)spawnPoint.y, Erosion.Speed, Erosion.Rng, Erosion.Resolution);
+
+                        for (int iteration = 0; iteration < Erosion.MaxIterations; iteration++)
+                        {
+                            if (this.Erosion.SimulateParticle(particle, this.Result, iteration))
+                                break;
+                        }
                     }
                 }
             }
         }
 
+        private readonly object SyncRoot = new object();
         private int Dimensions;
         private float[,] Heights;
         private float MaxHeight;
@@ -249,8 +253,8 @@ namespace IXNOREN.World
             int sampleX = (int)(x < 0 ? 0 : (x >= this.Dimensions ? (this.Dimensions - 1) : x));
             int sampleZ = (int)(z < 0 ? 0 : (z >= this.Dimensions ? (this.Dimensions - 1) : z));
 
-            // Converts to world height with min + max * h01, matching the grid erosion conversion.
-            return this.MinHeight + (this.MaxHeight * this.Heights[sampleX, sampleZ]);
+            // Converts to world height with min + (max - min) * h01, matching the grid erosion conversion.
+            return this.MinHeight + ((this.MaxHeight - this.MinHeight) * this.Heights[sampleX, sampleZ]);
         }
 
         private Vector3 CalculateSurfaceNormal(float x, float z)
@@ -264,7 +268,7 @@ namespace IXNOREN.World
             float dhdx = hl - hr;
             // A fixed Y of 2 sets how steep a height difference has to be to tilt the normal.
             float dhdy = 2;
-            float dhdz = hu - hd;
+            float dhdz = hd - hu;
 
             Vector3 normal = new Vector3(dhdx, dhdy, dhdz).normalized;
 
