@@ -119,10 +119,10 @@ namespace IXNOREN.World
 			x = Clamp(x);
 			z = Clamp(z);
 
-			var indexX = x / TileDimensions;
-			var indexZ = z / TileDimensions;
-			var localX = x % TileDimensions;
-			var localZ = z % TileDimensions;
+			var indexX = Mathf.Min(x / TileDimensions, Tiles.GetLength(0) - 1);
+			var indexZ = Mathf.Min(z / TileDimensions, Tiles.GetLength(1) - 1);
+			var localX = x - indexX * TileDimensions;
+			var localZ = z - indexZ * TileDimensions;
 
 			return Tiles[indexX, indexZ].GetRegionIndexAt(localX, localZ);
 		}
@@ -205,13 +205,15 @@ namespace IXNOREN.World
 		}
 
 		/// <summary>
-		/// Callers must pass coordinates that are already clamped; this method does no bounds
-		/// checking.
+		/// Callers must pass coordinates that are already clamped. A point in the strip past the
+		/// last whole tile has no tile to hold it, so it is skipped and reads as the default region.
 		/// </summary>
 		private void SetRegion(int x, int z, int key)
 		{
 			var indexX = x / TileDimensions;
 			var indexZ = z / TileDimensions;
+			if (indexX >= Tiles.GetLength(0) || indexZ >= Tiles.GetLength(1))
+				return;
 			var localX = x % TileDimensions;
 			var localZ = z % TileDimensions;
 			Tiles[indexX, indexZ].SetRegionIndexAt(key, localX, localZ);
@@ -633,22 +635,25 @@ namespace IXNOREN.World
 			// On first write the whole tile is filled with the default region, and the default's
 			// count is set to the number of points in the tile. For example a 256 tile starts with
 			// 65536 references.
-			if (RegionIndexMap == null)
+			lock (ReferenceTracker)
 			{
-				var indexMap = new int[Dimensions, Dimensions];
-				CollectionUtils.Fill(ref indexMap, DefaultRegionIndex);
-				RegionIndexMap = indexMap;
-				ReferenceTracker.Reset(DefaultRegionIndex, Dimensions * Dimensions);
+				if (RegionIndexMap == null)
+				{
+					var indexMap = new int[Dimensions, Dimensions];
+					CollectionUtils.Fill(ref indexMap, DefaultRegionIndex);
+					RegionIndexMap = indexMap;
+					ReferenceTracker.Reset(DefaultRegionIndex, Dimensions * Dimensions);
+				}
+
+				var prevRegionIndex = RegionIndexMap[localX, localZ];
+
+				// The old region is decremented before the new one is incremented, so writing the same
+				// key again leaves the counts unchanged.
+				ReferenceTracker.DecrementReference(prevRegionIndex);
+				ReferenceTracker.IncrementReference(regionIndex);
+
+				RegionIndexMap[localX, localZ] = regionIndex;
 			}
-
-			var prevRegionIndex = RegionIndexMap[localX, localZ];
-
-			// The old region is decremented before the new one is incremented, so writing the same
-			// key again leaves the counts unchanged.
-			ReferenceTracker.DecrementReference(prevRegionIndex);
-			ReferenceTracker.IncrementReference(regionIndex);
-
-			RegionIndexMap[localX, localZ] = regionIndex;
 		}
 
 		public void OnSave(RegionMapTileSection saveSection, int slot, string sceneId, SaveAction saveAction)
