@@ -54,12 +54,12 @@ namespace IXNOREN.World
                         float normalizedDistance4 = Mathf.Lerp(1, 0, Mathf.Clamp01(distance4 / Band4.InfluenceDistance));
 
 
-                        // A band whose SaturationWeight is zero (MaxWater 0, no rivers) divides to
-                        // NaN or infinity here, so with no rivers the gradient is not simply zero.
-                        float normalizedWeight1 = Mathf.Clamp01(weight1 / Band1.SaturationWeight);
-                        float normalizedWeight2 = Mathf.Clamp01(weight2 / Band2.SaturationWeight);
-                        float normalizedWeight3 = Mathf.Clamp01(weight3 / Band3.SaturationWeight);
-                        float normalizedWeight4 = Mathf.Clamp01(weight4 / Band4.SaturationWeight);
+                        // A band whose SaturationWeight is zero (MaxWater 0, no rivers) adds a
+                        // weight of zero, so with no rivers the gradient is zero.
+                        float normalizedWeight1 = Band1.SaturationWeight > 0 ? Mathf.Clamp01(weight1 / Band1.SaturationWeight) : 0;
+                        float normalizedWeight2 = Band2.SaturationWeight > 0 ? Mathf.Clamp01(weight2 / Band2.SaturationWeight) : 0;
+                        float normalizedWeight3 = Band3.SaturationWeight > 0 ? Mathf.Clamp01(weight3 / Band3.SaturationWeight) : 0;
+                        float normalizedWeight4 = Band4.SaturationWeight > 0 ? Mathf.Clamp01(weight4 / Band4.SaturationWeight) : 0;
 
                         // Linear combination of distance and weight from each band
                         float gradientValue =
@@ -402,18 +402,18 @@ namespace IXNOREN.World
             GradientBand band4 = new GradientBand(RiverNodes, Dimensions, 32, MaxWater, maxInfluenceDistance, persistence, bandContribution4, 4, true);
 
             float[,] gradient = new float[Dimensions, Dimensions];
-            // Integer division: leftover rows and columns beyond threadsPerDimension * perThread
-            // are never written. The clamp to Dimensions - 1 also leaves the last row and column
-            // at 0. Example: 1000 / 8 gives 125 per job, and the last tile stops at 999.
+            // Integer division: the last tile in each direction also takes the leftover rows and
+            // columns beyond threadsPerDimension * perThread. Example: 1000 / 8 gives 125 per
+            // job, and the last tile stops at 1000 (exclusive).
             int perThread = Dimensions / threadsPerDimension;
             for (int z = 0; z < threadsPerDimension; z++)
             {
                 for (int x = 0; x < threadsPerDimension; x++)
                 {
                     int startX = Math.Clamp(x * perThread, 0, Dimensions - 1);
-                    int endX = Math.Clamp(startX + perThread, 0, Dimensions - 1);
+                    int endX = x == threadsPerDimension - 1 ? Dimensions : Math.Clamp(startX + perThread, 0, Dimensions);
                     int startZ = Math.Clamp(z * perThread, 0, Dimensions - 1);
-                    int endZ = Math.Clamp(startZ + perThread, 0, Dimensions - 1);
+                    int endZ = z == threadsPerDimension - 1 ? Dimensions : Math.Clamp(startZ + perThread, 0, Dimensions);
 
                     GenerateGradientJob job = new GenerateGradientJob()
                     {
