@@ -41,6 +41,9 @@ namespace IXNOREN.World
 
             if (threads != null) TextureUtils.FillFloatArrayFromRFloatTexture(tmp, destination, threads);
             else TextureUtils.FillFloatArrayFromRFloatTexture(tmp, destination);
+            UnityEngine.Object.DestroyImmediate(tmp);
+            UnityEngine.Object.DestroyImmediate(ScaleAndBlendMaterial.GetTexture(ShaderIds.LocalHeightmap));
+            UnityEngine.Object.DestroyImmediate(ScaleAndBlendMaterial.GetTexture(ShaderIds.WorldHeightmap));
             
 
             return true;

@@ -67,7 +67,7 @@ namespace UnityEngine
         /// <summary>The sub-element picks what a shader samples; the texture is kept as it is.</summary>
         public void SetTexture(string name, RenderTexture value, RenderTextureSubElement element) => SetTexture(name, value);
 
-        private Texture GetTexture(int nameID) => Textures.TryGetValue(nameID, out Texture value) ? value : null;
+        public Texture GetTexture(int nameID) => Textures.TryGetValue(nameID, out Texture value) ? value : null;
 
         public void SetTextureScale(int nameID, Vector2 value) => TextureScales[nameID] = value;
 
