@@ -53,7 +53,7 @@ namespace IXNOREN.World
 			SurfaceFound = (entity != null) || (terrainLayer != null);
 
 			if (SurfaceFound) {
-				if (entitySurfaceDist < terrainSurfaceDist) {
+				if (terrainLayer == null || entitySurfaceDist < terrainSurfaceDist) {
 					SetResults (entity, entitySurfaceDist);
 				} else {
 					SetResults (terrainLayer, terrainSurfaceDist);
