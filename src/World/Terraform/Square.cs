@@ -58,8 +58,8 @@ namespace IXNOREN.World.Terraform
             int startZ = BoundsExtensions.ClampZ(Bounds, CenterZ - Radius);
 
             //add two radius sizing (in both dims) to end pos, clamped within bounds, so we have a square
-            int endX = BoundsExtensions.ClampX(Bounds, startX + StepSize + Radius * 2 + 1);
-            int endZ = BoundsExtensions.ClampZ(Bounds, startZ + StepSize + Radius * 2 + 1);
+            int endX = BoundsExtensions.ClampX(Bounds, startX + Radius * 2 + 1);
+            int endZ = BoundsExtensions.ClampZ(Bounds, startZ + Radius * 2 + 1);
 
             for (int z = startZ; z < endZ; z++)
             {
