@@ -12,6 +12,29 @@ namespace IXNOREN.World
         private int StartZ;
         private int TerrainDimensions;
         private float MaxHeight;
+        private readonly OptionsListener Listener;
+
+        private sealed class OptionsListener
+        {
+            private readonly System.WeakReference<TerrainDetailMaterial> Owner;
+
+            public OptionsListener(TerrainDetailMaterial target)
+            {
+                Owner = new System.WeakReference<TerrainDetailMaterial>(target);
+            }
+
+            public void Handle(System.Collections.Generic.HashSet<OptionType> options)
+            {
+                if (Owner.TryGetTarget(out var target))
+                {
+                    target.OnGraphicsOptionsUpdated(options);
+                }
+                else
+                {
+                    GameOptions.Events.OptionsUpdatedEvent -= Handle;
+                }
+            }
+        }
 
         /// <summary>
         /// Caches the segment's grid origin and height span so Apply can pass them to the shader
@@ -34,14 +57,17 @@ namespace IXNOREN.World
             // the shared asset and other segments untouched.
             MaterialInstance = UnityEngine.Object.Instantiate(material);
             Descriptor = detailDescriptor;
-            // The finalizer removes this handler, but while subscribed the event keeps this object
-            // reachable.
-            GameOptions.Events.OptionsUpdatedEvent += OnGraphicsOptionsUpdated;
+            // The event holds only a weak listener, so this object stays collectable and the
+            // finalizer removes the handler.
+            Listener = new OptionsListener(this);
+            GameOptions.Events.OptionsUpdatedEvent += Listener.Handle;
         }
 
         ~TerrainDetailMaterial()
         {
-            GameOptions.Events.OptionsUpdatedEvent -= OnGraphicsOptionsUpdated;
+            // Null when the constructor failed before subscribing.
+            if (Listener != null)
+                GameOptions.Events.OptionsUpdatedEvent -= Listener.Handle;
         }
 
         /// <summary>
