@@ -221,8 +221,8 @@ namespace IXNOREN.World
         /// </summary>
         public float GetSteepnessEuler(int x, int z)
         {
-            // Maps 0..1 linearly onto 0..90 degrees; 0.5 gives 45.
-            return GetSteepness01(x, z) * 90f;
+            // Steepness is one minus the cosine of the slope angle, so the angle is recovered with acos.
+            return Mathf.Acos(Mathf.Clamp01(1f - GetSteepness01(x, z))) * Mathf.Rad2Deg;
         }
 
         #region ISaveable Implementation
@@ -252,6 +252,11 @@ namespace IXNOREN.World
         public void OnLoad(TerrainHeightDataSection saveSection, int slot, string sceneId)
         {
             Dimensions = saveSection.Dimensions;
+            if (LocalHeightMap.GetLength(0) != Dimensions || LocalHeightMap.GetLength(1) != Dimensions)
+            {
+                LocalHeightMap = new float[Dimensions, Dimensions];
+                LocalSteepnessMap = new float[Dimensions, Dimensions];
+            }
             SegmentIndexX = saveSection.SegmentIndexX;
             SegmentIndexZ = saveSection.SegmentIndexZ;
             saveSection.LocalHeightmap.OnLoad();

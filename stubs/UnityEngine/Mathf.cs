@@ -16,6 +16,7 @@ namespace UnityEngine
         public static float Cos(float f) => MathF.Cos(f);
         public static float Tan(float f) => MathF.Tan(f);
         public static float Atan2(float y, float x) => MathF.Atan2(y, x);
+        public static float Acos(float f) => MathF.Acos(f);
         public static float Sqrt(float f) => MathF.Sqrt(f);
         public static float Abs(float f) => MathF.Abs(f);
         public static float Pow(float f, float p) => MathF.Pow(f, p);
