@@ -19,7 +19,7 @@ namespace IXNOREN.World
             if (!PrefabResource.Ready)
             {
                 var obj = PrefabResource.GetGameObject();
-                Descriptor = obj?.GetComponent<TerrainLayerDescriptor>();
+                Descriptor = obj?.GetComponent<TerrainLayerView>()?.Descriptor;
             }
 
             return PrefabResource.Ready;
