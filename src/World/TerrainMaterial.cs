@@ -135,19 +135,28 @@ namespace IXNOREN.World
 
         private void SetSplatDetails()
         {
-            // Counts non-null regions regardless of position, so a gap such as Region1 null with
-            // Region2 set still counts Region2.
-            var splatCount = 0;
-            splatCount += Region0 != null ? 1 : 0;
-            splatCount += Region1 != null ? 1 : 0;
-            splatCount += Region2 != null ? 1 : 0;
-            splatCount += Region3 != null ? 1 : 0;
+            // Counts regions in order up to the first missing or invalid one, matching the slices
+            // gathered in BuildTexturesFromRegions.
+            var splatCount = !IsPopulatedRegion(Region0) ? 0
+                : !IsPopulatedRegion(Region1) ? 1
+                : !IsPopulatedRegion(Region2) ? 2
+                : !IsPopulatedRegion(Region3) ? 3
+                : 4;
             SetSplatCount(splatCount);
 
             SetLocalSplatScale(ShaderIds.SplatScale0, Region0);
             SetLocalSplatScale(ShaderIds.SplatScale1, Region1);
             SetLocalSplatScale(ShaderIds.SplatScale2, Region2);
             SetLocalSplatScale(ShaderIds.SplatScale3, Region3);
+        }
+
+        private bool IsPopulatedRegion(RegionDescriptor region)
+        {
+            if (region == null) return false;
+            var layers = GameManager.Instance.Layers.LayerDictionary;
+            return IsValidTerrainLayer(layers.GetDescriptor(region.BaseLayerId))
+                && IsValidTerrainLayer(layers.GetDescriptor(region.LowSteepnessLayerId))
+                && IsValidTerrainLayer(layers.GetDescriptor(region.HighSteepnessLayerId));
         }
 
         private void SetSplatCount(int splatCount)
@@ -245,8 +254,11 @@ namespace IXNOREN.World
             saveSection.SplatMap.OnLoad();
             SplatMap = saveSection.SplatMap.Texture;
 
-            saveSection.RegrowthMap.OnLoad();
-            RegrowthMap = saveSection.RegrowthMap.Texture;
+            if (saveSection.RegrowthMap != null)
+            {
+                saveSection.RegrowthMap.OnLoad();
+                RegrowthMap = saveSection.RegrowthMap.Texture;
+            }
 
             // Initialize runs before the texture arrays are rebuilt and Apply pushes them with the
             // splat count and scales to the material.
