@@ -95,6 +95,7 @@ namespace IXNOREN.World
 
             HighResolutionFilter.mesh = high.Mesh;
             LowResolutionFilter.mesh = low.Mesh;
+            WasMeshUpdated = true;
 
             // Only the high resolution mesh gets a collider, so physics follows the detailed
             // surface.
