@@ -347,12 +347,12 @@ namespace IXNOREN.World
             // regrowth map on the next lines.
             if (saveSection.TerrainMaterial != null)
             {
-                TerrainMaterial ??= new TerrainMaterial();
+                TerrainMaterial = TerrainMaterial as TerrainMaterial ?? new TerrainMaterial();
                 (TerrainMaterial as TerrainMaterial).OnLoad(saveSection.TerrainMaterial, slot, sceneId);
             }
             else if (saveSection.TerrainMaterialRFloat != null)
             {
-                TerrainMaterial ??= new TerrainMaterialRFloat();
+                TerrainMaterial = TerrainMaterial as TerrainMaterialRFloat ?? new TerrainMaterialRFloat();
                 (TerrainMaterial as TerrainMaterialRFloat).OnLoad(saveSection.TerrainMaterialRFloat, slot, sceneId);
             }
 
