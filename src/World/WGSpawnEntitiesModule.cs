@@ -197,10 +197,10 @@ namespace IXNOREN.World
                 int annulusSpawnCount = Context.Rng.NextInclusiveRange(cluster.MinAnnulusSpawnCount, cluster.MaxAnnulusSpawnCount);
                 if (annulusSpawnCount != 0)
                 {
-                    // The step is PI over the count, so the ring covers only a half circle
-                    // starting at a random offset; for example 4 spawns are 45 degrees apart
-                    // across 180 degrees.
-                    float avgAngle = Mathf.PI / annulusSpawnCount;
+                    // The step is two PI over the count, so the ring covers a full circle
+                    // starting at a random offset; for example 4 spawns are 90 degrees apart
+                    // across 360 degrees.
+                    float avgAngle = 2f * Mathf.PI / annulusSpawnCount;
                     float randomAngleOffset = Context.Rng.NextFloat() * Mathf.PI;
                     for (int j = 0; j < annulusSpawnCount; j++)
                     {
