@@ -75,7 +75,7 @@ namespace IXNOREN.World
                     float hDown = SampleWorldHeight(localNoise, x, z - 1);
 
                     // Gradient: slope direction (downhill)
-                    Vector3 gradient = new Vector3(hLeft - hRight, 0, hUp - hDown);
+                    Vector3 gradient = new Vector3(hLeft - hRight, 0, hDown - hUp);
                     // A zero gradient on flat ground stays zero after Normalize, so the flow
                     // direction is (0,0) and heightDelta is 0.
                     gradient.Normalize();
@@ -94,18 +94,19 @@ namespace IXNOREN.World
                     float dSediment = CalculateDepositedSediment(x, z, heightDelta, water, sediment, velocity);
 
                     sediment[x, z] -= dSediment;
-                    localNoiseTemp[x, z] = localNoise[x, z] + dSediment;
+                    localNoiseTemp[x, z] = localNoise[x, z] + dSediment / Zone.MaximumTerrainHeight;
 
                     // 5: Move water and sediment
                     if (heightDelta > 0
                         && x + dirX >= 0 && x + dirX < Zone.ZoneDimensions
                         && z + dirZ >= 0 && z + dirZ < Zone.ZoneDimensions)
                     {
-                        // Water and sediment are added downstream but not taken from the source,
-                        // so the totals grow as the sweep moves on.
+                        // Water and sediment are added downstream and taken from the source.
                         water[x + dirX, z + dirZ] += water[x, z];
+                        water[x, z] = 0;
 
                         sediment[x + dirX, z + dirZ] += sediment[x, z];
+                        sediment[x, z] = 0;
                     }
 
                     // 6. Compute water flux based on height
@@ -130,9 +131,9 @@ namespace IXNOREN.World
             float dSediment = 0;
             if (heightDelta < 0)
             {
-                // When moving uphill, the deposit is the smaller of the negative delta and the
+                // When moving uphill, the deposit is the smaller of the climb and the
                 // stored sediment.
-                dSediment = Math.Min(heightDelta, sediment[x, z]);
+                dSediment = Math.Min(-heightDelta, sediment[x, z]);
             }
             else if (sediment[x, z] > sedimentCapacity)
             {
@@ -144,7 +145,8 @@ namespace IXNOREN.World
             }
 
             // clamp to total height
-            dSediment = Math.Max(-heightDelta, dSediment);
+            if (heightDelta >= 0)
+                dSediment = Math.Max(-heightDelta, dSediment);
 
             return dSediment;
         }
