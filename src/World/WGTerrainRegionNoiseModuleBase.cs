@@ -94,8 +94,7 @@ namespace IXNOREN.World
                     int ex = Math.Min(sx + xPerThread, endX);
                     int ez = Math.Min(sz + yPerThread, endZ);
 
-                    // Circle shape has no job here, so nothing is written for it on the threaded
-                    // path.
+                    // Each shape enqueues its own job for this chunk on the threaded path.
                     switch (Shape) {
                         case RegionShape.Sphere:
                             Systems.Threads.EnqueueJob(new GenerateOverSphereJob() {
@@ -110,6 +109,17 @@ namespace IXNOREN.World
                             break;
                         case RegionShape.Cube:
                             Systems.Threads.EnqueueJob(new GenerateOverCubeJob() {
+                                Module = this, 
+                                StartX = sx, 
+                                EndX = ex, 
+                                StartZ = sz, 
+                                EndZ = ez
+                                ,StartY = startY,
+                                EndY = endY
+                            });
+                            break;
+                        case RegionShape.Circle:
+                            Systems.Threads.EnqueueJob(new GenerateOverCircleJob() {
                                 Module = this, 
                                 StartX = sx, 
                                 EndX = ex, 
