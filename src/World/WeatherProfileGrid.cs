@@ -555,10 +555,8 @@ namespace IXNOREN.World
             CurrentProfile.Fog.StartColor = PreviousProfile.Fog.StartColor.Mix(TargetProfile.Fog.StartColor, progress);
             CurrentProfile.Fog.EndColor = PreviousProfile.Fog.EndColor.Mix(TargetProfile.Fog.EndColor, progress);
             CurrentProfile.Fog.EndContribution = Mathf.Lerp(PreviousProfile.Fog.EndContribution, TargetProfile.Fog.EndContribution, progress);
-            // This line blends from the current curve, not from PreviousProfile as the other
-            // fields do. The curve is therefore mixed again on every step from its already-blended
-            // state.
-            CurrentProfile.Fog.SkyboxIntensityCurve = CurrentProfile.Fog.SkyboxIntensityCurve.Mix(TargetProfile.Fog.SkyboxIntensityCurve, progress);
+            // The curve blends from PreviousProfile, as the other fields do.
+            CurrentProfile.Fog.SkyboxIntensityCurve = PreviousProfile.Fog.SkyboxIntensityCurve.Mix(TargetProfile.Fog.SkyboxIntensityCurve, progress);
             CurrentProfile.Fog.SkyboxIntensity = Mathf.Lerp(PreviousProfile.Fog.SkyboxIntensity, TargetProfile.Fog.SkyboxIntensity, progress);
             CurrentProfile.Fog.SkyboxCoverage = Mathf.Lerp(PreviousProfile.Fog.SkyboxCoverage, TargetProfile.Fog.SkyboxCoverage, progress);
             CurrentProfile.Fog.SkyboxFallOff = Mathf.Lerp(PreviousProfile.Fog.SkyboxFallOff, TargetProfile.Fog.SkyboxFallOff, progress);
