@@ -93,7 +93,7 @@ namespace IXNOREN.World
 
 		private void FixedUpdate()
 		{
-			if (this.Context == null)
+			if (this.Context == null || this.Status == null)
 				return;
 
 			if (this.Status.Status != WorldGenerationStatus.Generating)
