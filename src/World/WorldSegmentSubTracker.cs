@@ -155,10 +155,10 @@ namespace IXNOREN.World
                     {
                         Set(x, z, WorldSegmentState.InMemory);
                     }
-                    else
+                    else if (Segments[x, z].State != WorldSegmentState.Unloaded)
                     {
-                        // Segments already Unloaded are also forced back to Deactivated, which
-                        // restarts their timer and lists them as deactivated again.
+                        // Segments already Unloaded stay Unloaded; their timer is not restarted
+                        // and they are not listed as deactivated again.
                         Set(x, z, WorldSegmentState.Deactivated);
                     }
                 }
