@@ -83,10 +83,10 @@ namespace IXNOREN.World
 		
 		public float GetZoneHeight(int localZoneX, int localZoneZ)
 		{
-			// Indices are clamped to the range [0, ZoneDimensions - 1] before the height map is
+			// Indices are clamped to the range [0, HeightMapDimensions - 1] before the height map is
 			// read.
-			localZoneX = localZoneX < 0 ? 0 : localZoneX >= this.ZoneDimensions ? this.ZoneDimensions - 1 : localZoneX;
-			localZoneZ = localZoneZ < 0 ? 0 : localZoneZ >= this.ZoneDimensions ? this.ZoneDimensions - 1 : localZoneZ;
+			localZoneX = localZoneX < 0 ? 0 : localZoneX >= this.HeightMapDimensions ? this.HeightMapDimensions - 1 : localZoneX;
+			localZoneZ = localZoneZ < 0 ? 0 : localZoneZ >= this.HeightMapDimensions ? this.HeightMapDimensions - 1 : localZoneZ;
 
 			// The result is the minimum plus the maximum times the sample, so a sample of 1 gives
 			// -10 + 200 = 190 with the defaults.
@@ -97,8 +97,8 @@ namespace IXNOREN.World
 		{
 			float heightL = GetZoneHeight(x - 1, z);
 			float heightR = GetZoneHeight(x + 1, z);
-			float heightD = GetZoneHeight(x, z + 1);
-			float heightU = GetZoneHeight(x, z - 1);
+			float heightD = GetZoneHeight(x, z - 1);
+			float heightU = GetZoneHeight(x, z + 1);
 			
 			// This is a central difference of neighbours two cells apart, so the Y term is 2 to
 			// match that spacing.
