@@ -81,9 +81,10 @@ namespace IXNOREN.World
                 return;
             }
 
-            // An existing array is reused as it is. If it is shorter than Zones, the loop below
-            // goes out of range.
-            saveSection.Zones  = saveSection.Zones ?? new ZoneSection[Zones.Count];
+            // An existing array is resized to match Zones, keeping the sections it already holds.
+            var zoneSections = saveSection.Zones;
+            Array.Resize(ref zoneSections, Zones.Count);
+            saveSection.Zones  = zoneSections;
 
             for (int i = 0; i < Zones.Count; i++)
             {
