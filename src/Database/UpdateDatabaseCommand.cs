@@ -17,7 +17,7 @@ namespace IXNOREN.Database
 
 			// The value is added to the SQL without quotes, so a string value must already carry
 			// its own quotes.
-			query += $@", {column} = {value}";
+			query += System.FormattableString.Invariant($@", {column} = {value}");
 		}
 		/// <summary>
 		/// This overload tests the condition for null but writes the separate value, which lets a
@@ -28,7 +28,7 @@ namespace IXNOREN.Database
 			if (condition == null)
 				return;
 
-			query += $@", {column} = {value}";
+			query += System.FormattableString.Invariant($@", {column} = {value}");
 		}
 	}
 }
