@@ -91,8 +91,11 @@ namespace IXNOREN.World
             saveSection.SplatMap.OnLoad();
             SplatMap = saveSection.SplatMap.Texture;
             
-            saveSection.RegrowthMap.OnLoad();
-            RegrowthMap = saveSection.RegrowthMap.Texture;
+            if (saveSection.RegrowthMap != null)
+            {
+                saveSection.RegrowthMap.OnLoad();
+                RegrowthMap = saveSection.RegrowthMap.Texture;
+            }
 
             // No texture rebuild step is needed; Apply pulls the cached arrays after Initialize.
             Initialize();
