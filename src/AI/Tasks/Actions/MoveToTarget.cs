@@ -29,6 +29,7 @@ namespace IXNOREN.AI.Tasks.Actions
             
             if (target == null)
             {
+                if (Controller != null) Controller.SetInputDirection(Vector3.zero);
                 return TaskStatus.Failure;
             }
             
@@ -44,6 +45,7 @@ namespace IXNOREN.AI.Tasks.Actions
 
                 if (!hasSight)
                 {
+                    if (Controller != null) Controller.SetInputDirection(Vector3.zero);
                     return TaskStatus.Failure;
                 }
 
