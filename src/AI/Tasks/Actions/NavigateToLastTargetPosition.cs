@@ -30,14 +30,14 @@ namespace IXNOREN.AI.Tasks.Actions
             // Don't allow AI to pathfind towards a position forever (e.g. player ran far away)
             if ((Time.time - FollowStartTime) > MaxFollowTime)
             {
-                return TaskStatus.Failure;
+                return Finished();
             }
             
             // Confirm we have a last position to pathfind towards and move along a path to reach
             var targetPosition = AIContext.LastTargetPosition;
             if (targetPosition == null)
             {
-                return TaskStatus.Failure;
+                return Finished();
             }
             
             // Use a fresh vector so that AI memory is not accidentally modified
