@@ -186,7 +186,8 @@ namespace IXNOREN.SaveLoad
                     return Entities.ActivateSegmentJob.Progress.TotalProgress();
                 case LoadStageType.GenerateWorld:
                     // Example: scope index 3 of 12 scopes gives 0.25. WorldGenerator is only
-                    // assigned during generation, so this case needs the generation path.
+                    // assigned during generation, and stays null when the scene has none.
+                    if (WorldGenerator == null) return 0F;
                     return (float)WorldGenerator.Status.CurrentScopeIndex / (float)WorldGenerator.Status.GenerationScopes.Count;
                 default:
                     return 0F;
