@@ -808,8 +808,8 @@ namespace IXNOREN.World
             // halves the slope there.
             float hL = GetHeight(x > 0 ? x - 1 : x, z);
             float hR = GetHeight(x < WorldDimensions - 1 ? x + 1 : x, z);
-            float hD = GetHeight(x, z < WorldDimensions - 1 ? z + 1 : z);
-            float hU = GetHeight(x, z > 0 ? z - 1 : z);
+            float hD = GetHeight(x, z > 0 ? z - 1 : z);
+            float hU = GetHeight(x, z < WorldDimensions - 1 ? z + 1 : z);
 
             // The fixed 2.0 is the horizontal distance between the left and right samples, which
             // lie one cell apart on each side.
