@@ -13,7 +13,8 @@ namespace IXNOREN.Utils
     {
         /// <summary>
         /// Splits the field into subdivisions x subdivisions tiles, one job each, and waits for
-        /// them. As in GaussianBlur, rows and columns left over by the integer division stay 0.
+        /// them. As in GaussianBlur, the last tile in each row and column also covers the rows and
+        /// columns left over by the integer division.
         /// </summary>
         public float[,] Process(float[,] data, int subdivisions, ThreadPool threadPool)
         {
@@ -34,8 +35,8 @@ namespace IXNOREN.Utils
                         Height = height,
                         StartX = sliceX * x,
                         StartY = sliceY * y,
-                        SliceX = sliceX,
-                        SliceY = sliceY,
+                        SliceX = (x == subdivisions - 1) ? width - sliceX * x : sliceX,
+                        SliceY = (y == subdivisions - 1) ? height - sliceY * y : sliceY,
                         Source = data,
                         Destination = edges
                     });
