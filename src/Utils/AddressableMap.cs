@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using UnityEngine.AddressableAssets;
 using UnityEngine.ResourceManagement.AsyncOperations;
 using UnityEngine.ResourceManagement.ResourceLocations;
@@ -24,15 +25,18 @@ namespace IXNOREN.Utils
         private AsyncOperationHandle<IList<IResourceLocation>> ResourceLocationHandle;
         private AsyncOperationHandle<IList<AsyncOperationHandle>> GroupResourceAssignmentHandle;
 
+        private readonly SynchronizationContext Context = SynchronizationContext.Current;
+
         public AddressableMap(string label)
         {
             Label = label;
         }
 
         /// <summary>
-        /// The finalizer runs on the finalizer thread, so this release happens off the main thread.
+        /// The finalizer runs on the finalizer thread, so the release is posted back to the thread
+        /// that made the map.
         /// </summary>
-        ~AddressableMap() => Unload();
+        ~AddressableMap() => Context?.Post(_ => Unload(), null);
 
         private void Unload()
         {
