@@ -35,12 +35,7 @@ namespace IXNOREN.Items
 
         ~ItemSyncMonitor()
         {
-            // Read once: the finalizer thread can run while the game manager is replaced.
-            var items = MonitoredItem?.Systems?.Items;
-            if (items != null)
-            {
-                items.Events.InventorySlotUpdatedEvent -= OnInventorySlotUpdated;
-            }
+            OnDestruction();
         }
 
         public void OnUpdate()
@@ -89,9 +84,12 @@ namespace IXNOREN.Items
 
         public void OnDestruction()
         {
-            if (MonitoredItem?.Systems?.Items != null)
+            // Read once: the finalizer thread can run while the game manager is replaced, before
+            // the new item manager has its events.
+            var events = MonitoredItem?.Systems?.Items?.Events;
+            if (events != null)
             {
-                MonitoredItem.Systems.Items.Events.InventorySlotUpdatedEvent -= OnInventorySlotUpdated;
+                events.InventorySlotUpdatedEvent -= OnInventorySlotUpdated;
             }
         }
 

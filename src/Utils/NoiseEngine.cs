@@ -49,8 +49,11 @@ namespace IXNOREN.Utils
 
             for(var y = 0; y < subdivisions; ++y) {
                 for(var x = 0; x < subdivisions; ++x) {
-                    // Each job writes its own disjoint block of results, but all jobs call the
-                    // same Noise instance at once.
+                    // Each job writes its own block of results (the last one overlaps its
+                    // neighbour with the same values), but all jobs call the same Noise instance
+                    // at once.
+                    var startX = Mathf.Min(x * subSteps, steps - subSteps);
+                    var startY = Mathf.Min(y * subSteps, steps - subSteps);
                     threadPool.EnqueueJob(new NoiseEngineJob
                     {
                         Noise                   = Noise,
@@ -58,10 +61,10 @@ namespace IXNOREN.Utils
                         TotalWidth              = totalWidth,
                         TotalHeight             = totalHeight,
                         Steps                   = subSteps,
-                        StartX                  = Mathf.Min(x * subSteps, steps - subSteps),
-                        StartY                  = Mathf.Min(y * subSteps, steps - subSteps),
-                        OffsetX                 = xOffset + stepSizeX * Mathf.Min(x * subSteps, steps - subSteps),
-                        OffsetY                 = yOffset + stepSizeY * Mathf.Min(y * subSteps, steps - subSteps),
+                        StartX                  = startX,
+                        StartY                  = startY,
+                        OffsetX                 = xOffset + stepSizeX * startX,
+                        OffsetY                 = yOffset + stepSizeY * startY,
                         StepSizeX               = stepSizeX,
                         StepSizeY               = stepSizeY,
                         Tileable                = this.Tileable,
