@@ -1,6 +1,7 @@
 using IXNOREN.Entities;
 using IXNOREN.Entities.State.Character;
 using IXNOREN.Input;
+using RootMotion.FinalIK;
 using UnityEngine;
 using Xunit;
 
@@ -44,6 +45,7 @@ namespace IXNOREN.Tests
             Assert.True(Player.transform.position.z - start.z > walked + 3f);
             Assert.True(Player.Context.IsGrounded);
             Assert.InRange(Player.transform.position.y, GroundBelowPlayer - 0.6f, GroundBelowPlayer + 0.6f);
+            Assert.Equal("Pelvis", Player.GetComponentInChildren<FullBodyBipedIK>().references.pelvis.name);
         }
 
         [Fact]

@@ -37,7 +37,7 @@ namespace IXNOREN.Animation
             BipedReferences bipedReferences = new BipedReferences
             {
                 root = Animator.gameObject.transform,
-                pelvis = Animator.GetRigPart(RigKey.Root),
+                pelvis = Animator.GetRigPart(RigKey.Pelvis),
                 leftThigh = Animator.GetRigPart(RigKey.UpperLegLeft),
                 leftCalf = Animator.GetRigPart(RigKey.LowerLegLeft),
                 leftFoot = Animator.GetRigPart(RigKey.FootLeft),
