@@ -75,5 +75,23 @@ namespace IXNOREN.Tests
             Assert.Equal((TextureWrapMode.Clamp, FilterMode.Point), (loaded.Texture.wrapMode, loaded.Texture.filterMode));
             Assert.Equal(pixels, loaded.Texture.GetPixels());
         }
+
+        [Fact]
+        public void SaveableMeshKeepsVerticesAndTangents()
+        {
+            GameManager game = StartGame();
+            var mesh = new Mesh { name = "Hull" };
+            mesh.vertices = new[] { Vector3.zero, Vector3.right, Vector3.forward };
+            mesh.tangents = new[] { new Vector4(1f, 0f, 0f, 1f), new Vector4(1f, 0f, 0f, -1f), new Vector4(0f, 0f, 1f, 1f) };
+            mesh.SetIndices(new[] { 0, 1, 2 }, MeshTopology.Triangles, 0);
+
+            new SaveableMesh(mesh, 0, SceneId).OnSave();
+            game.Threads.Sync();
+            SaveableMesh loaded = ThroughSaveFile(new SaveableMesh(mesh, 0, SceneId));
+            loaded.OnLoad();
+
+            Assert.Equal(mesh.vertices, loaded.Mesh.vertices);
+            Assert.Equal(mesh.tangents, loaded.Mesh.tangents);
+        }
     }
 }

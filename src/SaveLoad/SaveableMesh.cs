@@ -160,9 +160,6 @@ namespace IXNOREN.SaveLoad
             });
         }
 
-        /// <summary>
-        /// Tangents are stored but never applied here, so a loaded mesh has no tangents.
-        /// </summary>
         private void OnLoadBinary(string fileName)
         {
             MeshBinaryFile deserializedData = MessagePackSerializer.Deserialize<MeshBinaryFile>(File.ReadAllBytes(fileName), CompressedSerializationOptions);
@@ -170,6 +167,7 @@ namespace IXNOREN.SaveLoad
             Mesh.name = deserializedData.Name;
             Mesh.SetVertices(deserializedData.Vertices);
             Mesh.SetNormals(deserializedData.Normals);
+            Mesh.tangents = deserializedData.Tangents;
             Mesh.SetUVs(0, deserializedData.UVs);
             Mesh.subMeshCount = deserializedData.Submeshes.Length;
             for (int i = 0; i < deserializedData.Submeshes.Length; i++)
