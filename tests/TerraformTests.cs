@@ -129,6 +129,17 @@ namespace IXNOREN.Tests
             terrain.SetWorldHeight(11, 10, -50f);
             Assert.Equal(100f, terrain.GetHeight(10, 10));
             Assert.Equal(0f, terrain.GetHeight(11, 10));
+
+            // Heights in other limits are remapped into the world's on a copy of the caller's array.
+            var zone = new float[32, 32];
+            CollectionUtils.Fill(ref zone, 0.5f);
+            Assert.True(terrain.UpdateHeightData(zone, 0, 0, 0f, 40f));
+            Assert.Equal(0.2f, terrain.GetHeight01(5, 5), 4);
+            Assert.All(zone.Cast<float>(), height => Assert.Equal(0.5f, height));
+
+            // A world that is not a whole number of tiles gives the strip past them the edge tile.
+            var strip = new TerrainGrid(100, 3, 0f, 10f);
+            Assert.Same(strip.GetTerrainByIndex(2, 2), strip.GetTerrainByPosition(99f, 99f));
         }
 
         private GameManager LoadWorld()

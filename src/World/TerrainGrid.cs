@@ -115,9 +115,9 @@ namespace IXNOREN.World
         /// </summary>
         private void InitializeTerrainSegments()
         {
-            // Existing tiles are kept on a second Initialize, so a reload with a different
-            // TerrainsPerDimension keeps the old array size.
-            if (TerrainSegments != null) return;
+            // Existing tiles are kept on a second Initialize, unless a reload brings a different
+            // TerrainsPerDimension.
+            if (TerrainSegments != null && TerrainSegments.GetLength(0) == TerrainsPerDimension) return;
             TerrainSegments = new ITerrainSegment[TerrainsPerDimension, TerrainsPerDimension];
 
             for (int y = 0; y < TerrainsPerDimension; y++)
@@ -225,16 +225,15 @@ namespace IXNOREN.World
                 return null;
             }
 
-            // Clamped to size minus one so the tile index below stays at most TerrainsPerDimension
-            // minus one, as long as the world is an exact multiple of the tile size.
             x = Mathf.Clamp(x, 0f, this.WorldDimensions - 1);
             z = Mathf.Clamp(z, 0f, this.WorldDimensions - 1);
 
             // World units map straight to samples; with 1024-unit tiles, x = 2500 falls in tile 2.
+            // A position in the strip past the last whole tile gets the edge tile.
             int xi = (int)x / this.TerrainSegmentDimensions;
             int yi = (int)z / this.TerrainSegmentDimensions;
 
-            return TerrainSegments[xi, yi];
+            return GetTerrainByIndex(xi, yi);
         }
 
         /// <summary>
@@ -427,6 +426,8 @@ namespace IXNOREN.World
                 return false;
             }
 
+            // The jobs remap the heights in place, so they work on a copy of the caller's array.
+            heights = (float[,])heights.Clone();
             int xStart = xOffset / this.TerrainSegmentDimensions;
             int zStart = zOffset / this.TerrainSegmentDimensions;
             // Only whole tiles are taken from the source; a 3000-wide array over 1024-unit tiles

@@ -625,8 +625,8 @@ namespace IXNOREN.World.Navigation.WorldGraph
             var x = (int)Mathf.Clamp(position.x, 0, World.WorldDimensions - 1);
             var z = (int)Mathf.Clamp(position.z, 0, World.WorldDimensions - 1);
 
-            var segmentX = x / World.Terrain.TerrainSegmentDimensions;
-            var segmentZ = z / World.Terrain.TerrainSegmentDimensions;
+            var segmentX = Mathf.Min(x / World.Terrain.TerrainSegmentDimensions, World.TerrainsPerDimensions - 1);
+            var segmentZ = Mathf.Min(z / World.Terrain.TerrainSegmentDimensions, World.TerrainsPerDimensions - 1);
 
             return GraphSegments[segmentX, segmentZ];
         }
@@ -651,8 +651,8 @@ namespace IXNOREN.World.Navigation.WorldGraph
             var x = (int)Mathf.Clamp(position.x, 0, World.WorldDimensions - 1);
             var z = (int)Mathf.Clamp(position.z, 0, World.WorldDimensions - 1);
 
-            var segmentX = x / World.Terrain.TerrainSegmentDimensions;
-            var segmentZ = z / World.Terrain.TerrainSegmentDimensions;
+            var segmentX = Mathf.Min(x / World.Terrain.TerrainSegmentDimensions, World.TerrainsPerDimensions - 1);
+            var segmentZ = Mathf.Min(z / World.Terrain.TerrainSegmentDimensions, World.TerrainsPerDimensions - 1);
 
             var segment = TryGetSegment(segmentX, segmentZ);
 
