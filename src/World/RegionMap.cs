@@ -559,8 +559,8 @@ namespace IXNOREN.World
 			var endZ = Clamp(zOffset + height);
 
 			// The +1 widens the area by one past the clamped end. The integer division by the
-			// subdivision count then drops any remainder. For example a width of 101 split 4 ways
-			// gives jobs 25 wide, which covers 100 columns.
+			// subdivision count leaves a remainder to the last job of each row and column. For
+			// example a width of 101 split 4 ways gives jobs 25 wide, and the last 26 wide.
 			var fullWidth = (endX - startX) + 1;
 			var fullHeight = (endZ - startZ) + 1;
 
@@ -582,8 +582,8 @@ namespace IXNOREN.World
 						RegionKey = regionKey,
 						StartX = jobStartX,
 						StartZ = jobStartZ,
-						EndX = jobStartX + jobWidth,
-						EndZ = jobStartZ + jobHeight,
+						EndX = x == subdivisions - 1 ? startX + fullWidth : jobStartX + jobWidth,
+						EndZ = z == subdivisions - 1 ? startZ + fullHeight : jobStartZ + jobHeight,
 					};
 
 					GameManager.Instance.Threads.EnqueueJob(job);
