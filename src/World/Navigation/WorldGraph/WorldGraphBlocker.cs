@@ -152,11 +152,11 @@ namespace IXNOREN.World.Navigation.WorldGraph
             }
 
             // The old bounds are kept for clearing before anything is recomputed. Occupied
-            // segments are fetched from those old bounds, before RefreshBounds.
+            // segments are fetched from the new bounds, after RefreshBounds.
             PriorBounds = CachedBounds;
-            FetchOccupiedSegments();
 
             RefreshBounds();
+            FetchOccupiedSegments();
             return result;
         }
 
