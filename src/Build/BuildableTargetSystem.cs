@@ -544,7 +544,7 @@ namespace IXNOREN.Build
                         }
 
                         //Look for the nearest SnapPoint from the position of this preview snap
-                        (float snappedDist, Vector3 buildableSnapPointPositionWS, Vector3 buildableSnapPointNormalWS) = BuildableDescriptor.GetNearestSnapPoint(previewSnapWS, snapBundle.SnapRadius, buildableReference.BuildType, preview.SharedDescriptor, preview.PreviewInstance.gameObject.transform);
+                        (float snappedDist, Vector3 buildableSnapPointPositionWS, Vector3 buildableSnapPointNormalWS) = BuildableDescriptor.GetNearestSnapPoint(previewSnapWS, snapBundle.SnapRadius, preview.BuildType, this.BuildManager.BuildableDescriptors.GetSharedDescriptor(buildableReference.Entity.Id), buildableReference.transform);
 
                         // !(snappedDist > 0) admits only distances of zero or less, so a positive
                         // nearest distance is never accepted.
