@@ -150,7 +150,7 @@ namespace IXNOREN.General.Behaviors.Buoyancy {
 				// The body's momentum is shared by area; the factor 2 doubles each triangle's
 				// share.
 				Vector3 momentum = mass * t.Velocity * (2f * t.Area * mesh.OneOverTotalSurfaceArea);
-				Vector3 slammingForce = Mathf.Pow(Mathf.Clamp(magnitude / buoyancy.SlammingMaxMagnitude, 0f, 1f), buoyancy.SlammingForcePower) * t.DotVelocityNormal * momentum;
+				Vector3 slammingForce = -Mathf.Pow(Mathf.Clamp(magnitude / buoyancy.SlammingMaxMagnitude, 0f, 1f), buoyancy.SlammingForcePower) * t.DotVelocityNormal * momentum;
 
 				// Tracks a triangle when at least 90% of its original area became submerged since
 				// the last step.
