@@ -7,10 +7,10 @@ namespace IXNOREN.UI
     /// </summary>
     public abstract class GuiLayerMonoBehaviour : IXNORENBehaviour, IGuiLayer
     {
-        public GuiLayerMonoBehaviour()
+        protected virtual void Awake()
         {
-            // Registers during construction; a later layer of the same kind replaces the earlier
-            // one.
+            // Registers when the scene instance wakes; a later layer of the same kind replaces the
+            // earlier one.
             GuiManager.Instance.Layers.Register(this);
         }
 
