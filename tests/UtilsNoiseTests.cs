@@ -52,6 +52,9 @@ namespace IXNOREN.Tests
                 Assert.All(values, v => Assert.InRange(v, 0f, 1f));
                 Assert.True(values.Min() < 0.2f && values.Max() > 0.8f, $"range {values.Min()}..{values.Max()}");
             }
+
+            // In 3D, layers after the first at zero weight leave the first layer's value.
+            Assert.Equal(single.GetValue(0.3f, 0.7f, 0.1f), Simplex(7, gain: 0f).GetValue(0.3f, 0.7f, 0.1f), 5);
         }
 
         [Fact]

@@ -99,9 +99,9 @@ namespace IXNOREN.Utils
                 value                                           = ModifyNoise(value);
 
                 res                                             += value * amp;
+                scaling                                         += amp;
                 freq                                            *= Lacunarity;
                 amp                                             *= Gain;
-                scaling                                         += amp;
             }
 
             return ((res / scaling) + 1) * 0.5F;
